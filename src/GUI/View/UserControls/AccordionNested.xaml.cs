@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+
+using TachiFox.Library.Helpers;
+using TachiFox.Library;
+using TachiFox.Library.Helpers.Knowledge;
+
+
+namespace TachiFox.GUI.View.UserControls
+{
+    /// <summary>
+    /// Logique d'interaction pour AccordionNested.xaml
+    /// </summary>
+    public partial class AccordionNested : UserControl
+    {
+        public AccordionNested()
+        {
+            // Builds MainGrid and lboxYear; both fields are null before this call.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+using TachiFox.Library.Helpers.Knowledge;
+
+namespace TachiFox.GUI.View.UserControls
+{ 
+    /// <summary>
+    /// Logique d'interaction pour CardDataView.xaml
+    /// </summary>
+    public partial class CardDataView : UserControl
+    {
+        public CardDataView()
+        {
+            // Loads CardDataView.xaml; this control declares no handlers.
+            InitializeComponent();
+        }
+    }
+}

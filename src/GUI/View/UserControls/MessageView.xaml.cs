@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using TachiFox.Service;
+
+namespace TachiFox.GUI.View.UserControls
+{
+    /// <summary>
+    /// Interaktionslogik für MessageView.xaml
+    /// </summary>
+    public partial class MessageView : UserControl
+    {
+        public MessageView()
+        {
+            // Only the generated component initialisation runs in the code-behind.
+            InitializeComponent();
+        }
+    }
+}

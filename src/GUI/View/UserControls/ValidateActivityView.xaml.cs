@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Controls;
+using vhDatePicker;
+namespace TachiFox.GUI.View.UserControls
+{
+    /// <summary>
+    /// Logique d'interaction pour ValidateActivityView.xaml
+    /// </summary>
+    public partial class ValidateActivityView : UserControl
+    {
+        public ValidateActivityView()
+        {
+            InitializeComponent();
+        }
+
+        private void Dpk_Start_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Both pickers take this view's Language, so their dates follow the view's culture.
+            vhDatePicker.DatePicker t = (vhDatePicker.DatePicker)sender;
+            t.FooterVisibility = Visibility.Visible;
+            // For this picker the week column is set on its inner Calendar.
+            t.Calendar.WeekColumnVisibility = Visibility.Visible;
+            t.Language = this.Language;
+        }
+
+        private void Dpk_End_Loaded(object sender, RoutedEventArgs e)
+        {
+            vhDatePicker.DatePicker t = (vhDatePicker.DatePicker)sender;
+            t.FooterVisibility = Visibility.Visible;
+            t.WeekColumnVisibility = Visibility.Visible;
+            t.Language = this.Language;
+        }
+    }
+}
