@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace AlriVio.GUI.View.UserControls
+namespace TachiFox.GUI.View.UserControls
 {
     /// <summary>
     /// Interaction logic for AccordionDetailView.xaml

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace AlriVio.GUI.View.UserControls
+namespace TachiFox.GUI.View.UserControls
 {
     public partial class SerialNumberTextBox : UserControl
     {

@@ -10,21 +10,21 @@ using System.Windows;
 
 using NLog;
 
-using AlriVio.GUI.View;
-using AlriVio.GUI.View.UserControls;
-using AlriVio.GUI.View.Windows;
-using AlriVio.GUI.ViewData.UserControlData;
-using AlriVioLib.Common.Types;
-using AlriVio.Common;
-using AlriVio.Extensions;
-using AlriVioLib;
-using AlriVioLib.Models;
-using AlriVioLib.Models.Directory;
-using AlriVioLib.Models.SmartCard;
-using AlriVioLib.Models.SmartCard.Events;
+using TachiFox.GUI.View;
+using TachiFox.GUI.View.UserControls;
+using TachiFox.GUI.View.Windows;
+using TachiFox.GUI.ViewData.UserControlData;
+using TachiFoxLib.Common.Types;
+using TachiFox.Common;
+using TachiFox.Extensions;
+using TachiFoxLib;
+using TachiFoxLib.Models;
+using TachiFoxLib.Models.Directory;
+using TachiFoxLib.Models.SmartCard;
+using TachiFoxLib.Models.SmartCard.Events;
 using WPFControls;
 
-namespace AlriVio.GUI.ViewData.SmartCard
+namespace TachiFox.GUI.ViewData.SmartCard
 {
     public class CardDataWorker : BaseViewData
     {
@@ -165,10 +165,10 @@ namespace AlriVio.GUI.ViewData.SmartCard
             int totalDeleteRecs = 0;
             // The database records are removed before any file is touched. The four counts are
             // summed for the status text at 30 percent.
-            totalDeleteRecs = AlriVioLib.Models.Activity.DeleteRecs(userID, deleteTillDate);
-            totalDeleteRecs += AlriVioLib.Models.WorkingDay.DeleteRecs(userID, deleteTillDate);
-            totalDeleteRecs += AlriVioLib.Models.Vehicle.DeleteRecs(userID, deleteTillDate);
-            totalDeleteRecs += AlriVioLib.Models.Import.DeleteRecs(userID, deleteTillDate);
+            totalDeleteRecs = TachiFoxLib.Models.Activity.DeleteRecs(userID, deleteTillDate);
+            totalDeleteRecs += TachiFoxLib.Models.WorkingDay.DeleteRecs(userID, deleteTillDate);
+            totalDeleteRecs += TachiFoxLib.Models.Vehicle.DeleteRecs(userID, deleteTillDate);
+            totalDeleteRecs += TachiFoxLib.Models.Import.DeleteRecs(userID, deleteTillDate);
 
             backgroundWorker.ReportProgress(30, string.Format(Properties.Resources.DeleteOldData_DbRecs_DeletedRecs, totalDeleteRecs));
             Thread.Sleep(1000);

@@ -1,4 +1,4 @@
-namespace AlriVio.GUI.ViewData.UserControlData
+namespace TachiFox.GUI.ViewData.UserControlData
 {
 	#region using
 
@@ -8,11 +8,11 @@ namespace AlriVio.GUI.ViewData.UserControlData
 	using System.Windows.Input;
 	using System.Windows.Media.Imaging;
 
-	using AlriVio.Properties;
+	using TachiFox.Properties;
 
-	using AlriVioLib;
-	using AlriVioLib.Models;
-	using AlriVioLib.Models.Base;
+	using TachiFoxLib;
+	using TachiFoxLib.Models;
+	using TachiFoxLib.Models.Base;
 
 	using vhCalendar;
 

@@ -6,15 +6,15 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Input;
-using AlriVio.GUI.ViewData.UserControlData.Accordion;
-using AlriVio.Models;
-using AlriVioLib;
-using AlriVioLib.Models;
-using AlriVioLib.Models.Base;
-using AlriVioLib.Models.TachoDrive.InternalData.VehicleUnit;
-using AlriVio.Properties;
+using TachiFox.GUI.ViewData.UserControlData.Accordion;
+using TachiFox.Models;
+using TachiFoxLib;
+using TachiFoxLib.Models;
+using TachiFoxLib.Models.Base;
+using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
+using TachiFox.Properties;
 
-namespace AlriVio.GUI.ViewData.UserControlData
+namespace TachiFox.GUI.ViewData.UserControlData
 {
     /// <summary>
     /// Accordion of a vehicle's activity dates. Years load on construction, months when a year is

@@ -1,10 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Controls;
-using AlriVio.Common;
-using AlriVioLib.Models.Base;
+using TachiFox.Common;
+using TachiFoxLib.Models.Base;
 
-namespace AlriVio.GUI.ViewData.UserControlData
+namespace TachiFox.GUI.ViewData.UserControlData
 {
     /// <summary>
     /// Hosts one sub-view data object of type T. The numeric Tag of the selected combo item chooses

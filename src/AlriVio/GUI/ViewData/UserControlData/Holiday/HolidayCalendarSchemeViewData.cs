@@ -5,15 +5,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using NLog;
-using AlriVio.Properties.Resx.TFPro;
-using AlriVioLib;
-using AlriVioLib.Models;
-using AlriVioLib.Models.Base;
-using AlriVioLib.Models.Content.HolidayModel;
-using AlriVioLib.Models.Content.SpecialDayModel;
+using TachiFox.Properties.Resx.TFPro;
+using TachiFoxLib;
+using TachiFoxLib.Models;
+using TachiFoxLib.Models.Base;
+using TachiFoxLib.Models.Content.HolidayModel;
+using TachiFoxLib.Models.Content.SpecialDayModel;
 using WPFControls;
 
-namespace AlriVio.GUI.ViewData.UserControlData.Holiday
+namespace TachiFox.GUI.ViewData.UserControlData.Holiday
 {
     /// <summary>
     /// A screen model that lists holiday calendar schemes and handles loading, creating, editing,

@@ -1,0 +1,106 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
+using NLog;
+using TachiFox.GUI.View;
+using TachiFox.GUI.ViewData;
+using TachiFox.Properties;
+using TachiFoxLib;
+using TachiFoxLib.Models;
+using TachiFoxLib.Models.INI;
+using WPFControls;
+
+namespace TachiFox
+{
+    /// <summary>
+    /// The start: authorisation and activation, the user storage path, then the main window.
+    /// The dialogs before the main window are ordinary windows, so the application shuts down
+    /// only when told to (ShutdownMode OnExplicitShutdown in App.xaml).
+    /// </summary>
+    public partial class App : Application
+    {
+        private const string RegistryKey = "SOFTWARE\\Solmenia\\TachiFox\\Pro";
+
+        private static readonly Logger logger = LogManager.GetCurrentClassLogger();
+
+        public App()
+        {
+            Startup += Application_Startup;
+            DispatcherUnhandledException += Application_DispatcherUnhandledException;
+        }
+
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            logger.Info("{0} starts", Resources.ProgramName);
+
+            if (TachiFox.Common.Settings.Language == 2)
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
+            }
+
+            new InternetTimeWorker();
+
+            string iniFilePath = Paths.InstallationPath(RegistryKey) + "\\" + Ini.FileName;
+            if (!ActivationViewData.IsInstallationAuthorized(iniFilePath))
+            {
+                Shutdown();
+                return;
+            }
+
+            // The portal writes the INI file when it activates the installation.
+            if (!File.Exists(iniFilePath))
+            {
+                ActivationWindows activationWindow = new ActivationWindows();
+                ActivationViewData activationViewData = new ActivationViewData(Activation.Load());
+                activationViewData.RequestClose += activationWindow.Close;
+                activationWindow.DataContext = activationViewData;
+                activationWindow.ShowDialog();
+
+                if (!File.Exists(iniFilePath))
+                {
+                    logger.Info("The installation is not activated.");
+                    Shutdown();
+                    return;
+                }
+            }
+
+            if (!BaseViewData.ShowSaveUserStoragePath())
+            {
+                Shutdown();
+                return;
+            }
+
+            Paths paths = new Paths(Resources.ProgramNameInternal);
+            string userStoragePath = RegistryProvider.GetValueFromHKLMSubKeyEntry(RegistryKey, "UserStoragePath");
+            if (!string.IsNullOrEmpty(userStoragePath))
+            {
+                paths.UserStoragePath = userStoragePath;
+            }
+
+            LogManager.Configuration.Variables["TracePath"] = paths.TracePath;
+
+            MainViewData mainViewData = new MainViewData(iniFilePath, paths);
+            MainWindow mainWindow = new MainWindow { DataContext = mainViewData };
+            mainViewData.RequestClose += mainWindow.Close;
+            mainWindow.Closed += (s, args) => Shutdown();
+
+            MainWindow = mainWindow;
+            mainWindow.Show();
+        }
+
+        private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            logger.Error(e.Exception);
+            _ = WPFMessageBox.Show(
+                Resources.ProgramName,
+                e.Exception.Message,
+                e.Exception.ToString(),
+                WPFMessageBoxButtons.OK,
+                WPFMessageBoxImage.Error);
+            e.Handled = true;
+        }
+    }
+}
