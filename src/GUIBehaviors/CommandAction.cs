@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
-using Microsoft.Expression.Interactivity;
+using System.Windows.Interactivity;
 
 namespace TachiFox.GUIBehaviors
 {

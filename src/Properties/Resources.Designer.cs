@@ -2497,6 +2497,12 @@ namespace TachiFox.Properties {
             }
         }
         
+        public static string ReportWeek_SelectDayOfWeek_Confirm {
+            get {
+                return ResourceManager.GetString("ReportWeek_SelectDayOfWeek_Confirm", resourceCulture);
+            }
+        }
+        
         public static string RestoreActivites_Info {
             get {
                 return ResourceManager.GetString("RestoreActivites_Info", resourceCulture);

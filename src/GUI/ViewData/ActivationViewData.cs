@@ -683,7 +683,7 @@ namespace TachiFox.GUI.ViewData
                 {
                     if (ini.Status.Authorized == 0)
                     {
-                        string giveSupport = $"{Resources.Support_Text_Part2} {Resources.Routiers_Email_Support}";
+                        string giveSupport = $"{Resources.Support_Text_Part2} {Resources.Dorteza_Email_Support}";
                         string subscriptionHasExpired = string.Format(ResponseParameterValues.RS_1075_Msg, Resources.ProgramName);
                         _ = WPFMessageBox.Show(
                             string.Format(Resources.Window_Title_Program, Resources.Portal_Connect),

@@ -220,7 +220,7 @@ namespace TachiFox.GUI.ViewData
 
         public BitmapImage ImageRightSource
         {
-            get { return Resources.RoutiersWimpel.ToBitmapImage(); }
+            get { return Resources.DortezaWimpel.ToBitmapImage(); }
         }
 
         public BitmapImage ImageHome

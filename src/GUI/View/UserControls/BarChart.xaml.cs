@@ -7,7 +7,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using TachiFox.GUI.ViewData.UserControlData;
 using TachiFoxLib;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 
 namespace TachiFox.GUI.View.UserControls
 {

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using vhDatePicker;
+using DatePicker = vhDatePicker.DatePicker;
 
 namespace TachiFox.GUI.View.UserControls
 {

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using vhDatePicker;
+using DatePicker = vhDatePicker.DatePicker;
 
 namespace TachiFox.GUI.View.UserControls
 {

@@ -509,7 +509,7 @@ namespace TachiFox.GUI.ViewData.Communication
                             isClosingProgram = true;
                         }
 
-                        string support = Properties.Resources.Support_Text_Part2 + " " + Properties.Resources.Routiers_Email_Support;
+                        string support = Properties.Resources.Support_Text_Part2 + " " + Properties.Resources.Dorteza_Email_Support;
 
                         WPFMessageBox.Show(string.Format(Properties.Resources.Window_Title_Program, Properties.Resources.Portal_Connect),
                             responseErrorDescription + Environment.NewLine + Environment.NewLine + support,

@@ -110,4 +110,16 @@ namespace TachiFox.GUI.ViewData.Menu {
         }
         #endregion
     }
+
+    /// <summary>
+    /// Responsible for representing the TimeType menu item</summary>
+    public class TimeTypeMenuItem : BaseMenuItem {
+        #region Constructor
+
+        public TimeTypeMenuItem(string header, string cmdParameter) {
+            Header = header;
+            CommandParameter = cmdParameter;
+        }
+        #endregion
+    }
 }

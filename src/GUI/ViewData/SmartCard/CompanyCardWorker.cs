@@ -14,7 +14,7 @@ using TachiFox.GUI.ViewData.UserControlData;
 using TachiFox.Properties;
 using TachiFoxLib;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.SmartCard;
 using WPFControls;
 using Application = System.Windows.Application;

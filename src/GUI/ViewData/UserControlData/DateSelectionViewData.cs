@@ -7,7 +7,7 @@ using TachiFoxLib.Models;
 using ViewDataList = TachiFox.GUI.ViewData.List;
 
 using Res = TachiFox.Properties.Resources;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using WPFControls;
 
 namespace TachiFox.GUI.ViewData.UserControlData

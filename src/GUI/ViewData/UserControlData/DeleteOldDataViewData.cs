@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using TachiFox.GUI.ViewData.SmartCard;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.Directory;
 using WPFControls;
 

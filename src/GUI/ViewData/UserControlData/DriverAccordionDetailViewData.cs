@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using TachiFoxLib.Models;
 using TachiFoxLib;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 
 namespace TachiFox.GUI.ViewData.UserControlData
 {

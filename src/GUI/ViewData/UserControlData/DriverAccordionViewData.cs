@@ -10,7 +10,7 @@ using System.Windows.Input;
 using TachiFox.GUI.ViewData.UserControlData.Accordion;
 using TachiFoxLib;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFox.Common;
 
 #endregion

@@ -9,9 +9,8 @@ using System.Windows.Media.Imaging;
 using TachiFox.Properties;
 using TachiFoxLib;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using WPFControls;
-using WPFControls.ViewData;
 using CE = TachiFoxLib.CustomExtensions;
 
 namespace TachiFox.GUI.ViewData.UserControlData

@@ -265,7 +265,7 @@ namespace TachiFox.GUI.ViewData.UserControlData {
         public System.Windows.Media.Imaging.BitmapImage ImageLeftSource {
             get {
                 // Converts the resource on every read, so each binding gets a new bitmap.
-                return Properties.Resources.RoutiersWimpel.ToBitmapImage();
+                return Properties.Resources.DortezaWimpel.ToBitmapImage();
             }
         }
 

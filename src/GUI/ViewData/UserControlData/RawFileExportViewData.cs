@@ -10,7 +10,7 @@ using Microsoft.Win32;
 using NLog;
 using TachiFox.GUI.ViewData;
 using TachiFox.Helpers;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.Directory;
 using vhCalendar;
 using WPFControls;

@@ -14,7 +14,7 @@ using TachiFox.Properties;
 using TachiFoxLib;
 using TachiFox.Models;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.Directory;
 using TachiFoxLib.Models.SmartCard;
 using TachiFoxLib.Models.SQL;

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using TachiFox.GUI.ViewData.List;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.TachoDrive.InternalData;
 using vhCalendar;
 using WPFControls;

@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using TachiFox.Properties;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.TachoDrive.InternalData;
 using vhCalendar;
 

@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using TachiFox.GUI.ViewData.List;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using vhCalendar;
 using WPFControls;
 

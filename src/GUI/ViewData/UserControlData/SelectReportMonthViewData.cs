@@ -1,9 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using vhCalendar = vhControls.Calendar;
+using vhCalendar;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFox.Models;
 using TachiFoxLib.Models.TachoDrive.InternalData;
 using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;

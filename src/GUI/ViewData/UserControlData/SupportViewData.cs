@@ -12,7 +12,7 @@ namespace TachiFox.GUI.ViewData.UserControlData {
     using GUI.View.UserControls;
 
     using TachiFoxLib.Models;
-    using TachiFoxLib.Models.Base;
+    using static TachiFoxLib.Models.Base;
     using TachiFoxLib.Models.Directory;
 
     using vhCalendar;

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Windows.Input;
 using TachiFox.Properties;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using vhCalendar;
 using WPFControls;
 

@@ -7,7 +7,7 @@ using TachiFox.GUI.ViewData.UserControlData.Report;
 using TachiFox.Common;
 using TachiFoxLib;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.TachoDrive.InternalData.DataTypes;
 using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
 

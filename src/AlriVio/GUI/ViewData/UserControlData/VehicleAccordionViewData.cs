@@ -10,7 +10,7 @@ using TachiFox.GUI.ViewData.UserControlData.Accordion;
 using TachiFox.Models;
 using TachiFoxLib;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
 using TachiFox.Properties;
 

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Controls;
 using TachiFox.Common;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 
 namespace TachiFox.GUI.ViewData.UserControlData
 {

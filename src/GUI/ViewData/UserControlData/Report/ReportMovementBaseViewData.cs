@@ -12,7 +12,7 @@ using TachiFox.Models;
 using TachiFox.GUI.ViewData.List;
 
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using vhCalendar;
 
 namespace TachiFox.GUI.ViewData.UserControlData.Report

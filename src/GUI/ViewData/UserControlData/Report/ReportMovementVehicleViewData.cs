@@ -11,7 +11,7 @@ using TachiFox.GUI.ViewData.List;
 using vhCalendar;
 
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TVU = TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
 
 namespace TachiFox.GUI.ViewData.UserControlData.Report

@@ -11,7 +11,7 @@ using TachiFox.GUI.ViewData.MainWindow;
 using TachiFox.Properties.Resx.TFPro;
 using TachiFoxLib;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.Content.HolidayModel;
 using TachiFoxLib.Models.Content.SpecialDayModel;
 

@@ -8,7 +8,7 @@ using NLog;
 using TachiFox.Properties.Resx.TFPro;
 using TachiFoxLib;
 using TachiFoxLib.Models;
-using TachiFoxLib.Models.Base;
+using static TachiFoxLib.Models.Base;
 using TachiFoxLib.Models.Content.HolidayModel;
 using TachiFoxLib.Models.Content.SpecialDayModel;
 using WPFControls;
