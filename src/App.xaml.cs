@@ -43,7 +43,24 @@ namespace TachiFox
 
             new InternetTimeWorker();
 
-            string iniFilePath = Paths.InstallationPath(RegistryKey) + "\\" + Ini.FileName;
+            // The INI files live in the user storage folder (as PortalWorker and ResponseController
+            // read and write them), so the folder is chosen first.
+            if (!BaseViewData.ShowSaveUserStoragePath())
+            {
+                Shutdown();
+                return;
+            }
+
+            string userStoragePath = RegistryProvider.GetValueFromHKLMSubKeyEntry(RegistryKey, "UserStoragePath");
+            Paths paths = new Paths(Resources.ProgramNameInternal);
+            if (!string.IsNullOrEmpty(userStoragePath))
+            {
+                paths.UserStoragePath = userStoragePath;
+            }
+
+            LogManager.Configuration.Variables["TracePath"] = paths.TracePath;
+
+            string iniFilePath = userStoragePath + "\\" + Ini.FileName;
             if (!ActivationViewData.IsInstallationAuthorized(iniFilePath))
             {
                 Shutdown();
@@ -66,21 +83,6 @@ namespace TachiFox
                     return;
                 }
             }
-
-            if (!BaseViewData.ShowSaveUserStoragePath())
-            {
-                Shutdown();
-                return;
-            }
-
-            Paths paths = new Paths(Resources.ProgramNameInternal);
-            string userStoragePath = RegistryProvider.GetValueFromHKLMSubKeyEntry(RegistryKey, "UserStoragePath");
-            if (!string.IsNullOrEmpty(userStoragePath))
-            {
-                paths.UserStoragePath = userStoragePath;
-            }
-
-            LogManager.Configuration.Variables["TracePath"] = paths.TracePath;
 
             MainViewData mainViewData = new MainViewData(iniFilePath, paths);
             MainWindow mainWindow = new MainWindow { DataContext = mainViewData };

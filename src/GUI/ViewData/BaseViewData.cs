@@ -5,8 +5,6 @@ using TachiFox.GUI.ViewData.List;
 using System.Windows;
 using System.Windows.Input;
 using TachiFoxLib.Models;
-using TachiFoxLib.Interfaces;
-using TachiFox.DataContext.Dispatch;
 using NLog;
 using TachiFox.GUI.ViewData.UserControlData;
 using TachiFoxLib;

@@ -5,6 +5,7 @@ using TachiFox.Common;
 using TachiFox.Properties;
 using TachiFoxLib;
 using TachiFoxLib.Models;
+using Settings = TachiFox.Common.Settings;
 
 namespace TachiFox.GUI.ViewData.Menu {
     /// <summary>
