@@ -3,14 +3,32 @@ using System.ComponentModel;
 namespace TachiFoxLib.Models
 {
     /// <summary>
-    /// Base of the models and view data: change notification, and the types and formats that
-    /// the whole program shares (callers write Base.X or import them with using static).
+    /// Base of the models and view data: change notification, validation for bindings, and the
+    /// types and formats that the whole program shares (callers write Base.X or import them with
+    /// using static).
     /// </summary>
-    public class Base : INotifyPropertyChanged
+    public class Base : INotifyPropertyChanged, IDataErrorInfo
     {
         public const string ShortDatePattern = "dd.MM.yyyy";
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The last validation message (null when valid).
+        /// </summary>
+        public string ErrorMessage { get; set; }
+
+        public virtual string Error => ErrorMessage;
+
+        public virtual string this[string propertyName] => GetValidationError(propertyName);
+
+        /// <summary>
+        /// The message for an invalid property, null when it is valid; subclasses validate.
+        /// </summary>
+        public virtual string GetValidationError(string propertyName)
+        {
+            return null;
+        }
 
         protected virtual void OnPropertyChanged(string propertyName)
         {

@@ -7,7 +7,150 @@ CREATE TABLE Settings (
 );
 
 -- Drivers and their activities
+CREATE TABLE Users (
+    UserID INTEGER NOT NULL CONSTRAINT PK_Users PRIMARY KEY,
+    UserGUID TEXT(38),
+    CardNumber TEXT(20),
+    CardExpiryDate DATETIME,
+    LastName TEXT(100),
+    FirstName TEXT(100),
+    DateOfBirth TEXT(20),
+    UserLanguage TEXT(10),
+    BeginDate DATETIME,
+    EndDate DATETIME,
+    StateID INTEGER,
+    HolidaySchemeID INTEGER
+);
+
+CREATE TABLE DriverImports (
+    ImportID INTEGER NOT NULL CONSTRAINT PK_DriverImports PRIMARY KEY,
+    FK_UserID INTEGER NOT NULL,
+    CardReadingDate DATETIME,
+    FirstActivityDate DATETIME,
+    LastActivityDate DATETIME
+);
+
+CREATE TABLE DriverWorkingDays (
+    RecID INTEGER NOT NULL CONSTRAINT PK_DriverWorkingDays PRIMARY KEY,
+    FK_UserID INTEGER NOT NULL,
+    ImportID INTEGER,
+    Datum DATETIME,
+    Distance INTEGER,
+    PresenceCounter INTEGER
+);
+
+CREATE TABLE DriverActivities (
+    RecID INTEGER NOT NULL CONSTRAINT PK_DriverActivities PRIMARY KEY,
+    FK_UserID INTEGER NOT NULL,
+    ImportID INTEGER,
+    Zeit DATETIME,
+    Datum DATETIME,
+    TatArt INTEGER,
+    TatArtOrgin INTEGER,
+    TatArtID INTEGER,
+    KStat INTEGER,
+    Platz TEXT(5),
+    OdoMeterValueMidnight INTEGER,
+    CopyState INTEGER,
+    ActivityComment TEXT(255),
+    LastChange DATETIME,
+    TimeFormat INTEGER,
+    TimeZoneOffset INTEGER
+);
+
+CREATE TABLE DriverVehicles (
+    RecID INTEGER NOT NULL CONSTRAINT PK_DriverVehicles PRIMARY KEY,
+    FK_UserID INTEGER NOT NULL,
+    ImportID INTEGER,
+    VuFirstUse DATETIME,
+    VuLastUse DATETIME,
+    VuOdometerBegin INTEGER,
+    VuOdometerEnd INTEGER,
+    VuRegistrationNationShort TEXT(5),
+    VuRegistrationNumber TEXT(20)
+);
 
 -- Vehicle units
+CREATE TABLE VIN (
+    VIN_ID INTEGER NOT NULL CONSTRAINT PK_VIN PRIMARY KEY,
+    VehicleIdentificationNumber TEXT(17),
+    VehicleRegistrationNumber TEXT(20),
+    VinAlias TEXT(100),
+    BeginDate DATETIME,
+    EndDate DATETIME,
+    VinState INTEGER,
+    IsActive INTEGER,
+    VinDescription TEXT(255)
+);
+
+CREATE TABLE VIN_History (
+    HistoryID INTEGER NOT NULL CONSTRAINT PK_VIN_History PRIMARY KEY,
+    VIN_ID INTEGER NOT NULL,
+    VinState INTEGER,
+    BeginDate DATETIME,
+    EndDate DATETIME
+);
+
+CREATE TABLE PRDT_Overview (
+    OverviewID INTEGER NOT NULL CONSTRAINT PK_PRDT_Overview PRIMARY KEY,
+    VIN_ID INTEGER NOT NULL,
+    DownloadTime DATETIME,
+    CompanyName TEXT(100)
+);
+
+CREATE TABLE PRDT_Activities (
+    PRDT_ID INTEGER NOT NULL CONSTRAINT PK_PRDT_Activities PRIMARY KEY,
+    VIN_ID INTEGER NOT NULL,
+    ActivityDate DATETIME,
+    OdoMeterValueMidnight INTEGER
+);
+
+CREATE TABLE PRDT_ActivityChanges (
+    RecID INTEGER NOT NULL CONSTRAINT PK_PRDT_ActivityChanges PRIMARY KEY,
+    PRDT_ID INTEGER NOT NULL,
+    VIN_ID INTEGER NOT NULL,
+    Zeit DATETIME,
+    TatArt INTEGER,
+    KStat INTEGER,
+    Platz TEXT(5)
+);
+
+CREATE TABLE VuCardIW (
+    RecordID INTEGER NOT NULL CONSTRAINT PK_VuCardIW PRIMARY KEY,
+    PRDT_ID INTEGER NOT NULL,
+    VIN_ID INTEGER NOT NULL,
+    HolderSurname TEXT(100),
+    HolderFirstNames TEXT(100),
+    CardNumber TEXT(20),
+    CardInsertionTime DATETIME,
+    OdometerAtInsertion INTEGER
+);
+
+CREATE TABLE VuPlaceDailyWorkPeriod (
+    RecordID INTEGER NOT NULL CONSTRAINT PK_VuPlaceDailyWorkPeriod PRIMARY KEY,
+    PRDT_ID INTEGER NOT NULL,
+    VIN_ID INTEGER NOT NULL,
+    EntryTime DATETIME,
+    VehicleOdometerValue INTEGER
+);
 
 -- Company cards
+CREATE TABLE CompanyCards (
+    CardID INTEGER NOT NULL CONSTRAINT PK_CompanyCards PRIMARY KEY,
+    CardChipIC TEXT(50),
+    CardNumber TEXT(20),
+    CardIssuingMemberState INTEGER,
+    CardIssuingAuthorityName TEXT(100),
+    CardIssueDate DATETIME,
+    CardValidityBegin DATETIME,
+    CardExpiryDate DATETIME,
+    CompanyName TEXT(100),
+    CompanyAddress TEXT(255),
+    CardHolderPreferredLanguage TEXT(10)
+);
+
+CREATE TABLE CompanyCardImports (
+    ImportID INTEGER NOT NULL CONSTRAINT PK_CompanyCardImports PRIMARY KEY,
+    CardNumber TEXT(20),
+    ImportTime DATETIME
+);

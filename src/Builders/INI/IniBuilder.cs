@@ -13,7 +13,6 @@ using TachiFoxLib.Models.INI.IniModel;
 using TachiFoxLib.Models.INI.IniSignatureModel;
 using TachiFoxLib.Models.Program;
 using TachiFoxLib.OS;
-using TachiFoxLib.Registry;
 
 namespace TachiFox.Builders.INI
 {

@@ -1,13 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 using TachiFox.GUI.View.UserControls;
-using TachiFox.GUI.Model;
-using AssemblyInfo.Extension;
 using TachiFoxLib;
 using TachiFox.GUI.View;
-using TachiFox.GUI.Model.Archive;
 using NLog;
-using TachiFox.InterfaceV2;
 using TachiFox.Properties;
 
 namespace TachiFox.GUI.View {

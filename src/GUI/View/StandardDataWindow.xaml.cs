@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using TachiFoxLib;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
-using TachiFox.InterfaceV2;
 using TachiFox.Properties;
 
 namespace TachiFox.GUI.View {

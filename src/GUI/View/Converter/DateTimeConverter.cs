@@ -7,16 +7,8 @@ using TachiFox.Helpers;
 using TachiFox.GUI.ViewData;
 using TachiFoxLib.Models;
 using TachiFoxLib;
-using TachiFoxLib.Controllers;
-using TachiFox.GUI.ViewModel;
-using TachiFox.GUI.ViewModel.SubViewModel;
 using TachiFox.GUI.View.UserControls;
-using TachiFox.GUI.View.UserControls.DayCardTabItem;
 using TachiFox.GUI.View.UserControls.Card;
-using TachiFox.GUI.View.UserControls.Management;
-using TachiFox.GUI.View.UserControls.Analysis;
-using TachiFox.GUI.View.UserControls.ActionManager;
-using TachiFox.GUI.View.Controls;
 using TachiFox.GUI.View;
 using TachiFoxLib.Models.Content.CompanyModel;
 

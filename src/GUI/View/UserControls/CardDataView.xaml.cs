@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 
-using TachiFox.Library.Helpers.Knowledge;
 
 namespace TachiFox.GUI.View.UserControls
 { 

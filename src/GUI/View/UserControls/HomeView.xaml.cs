@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using TachiFox.Properties;
-using TachiFox.Service;
 using TachiFoxLib;
 
 namespace TachiFox.GUI.View.UserControls

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TachiFox.Service;
 
 namespace TachiFox.GUI.View.UserControls
 {

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using TachiFox.GUI.ViewModel;
 
 namespace TachiFox.GUI.View.UserControls
 {

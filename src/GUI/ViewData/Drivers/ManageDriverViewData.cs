@@ -4,21 +4,15 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using Microsoft.Win32;
 
-using TachiFox.GUI.View.Dialogs;
 using TachiFox.GUI.View.Drivers;
-using TachiFox.GUI.View.Functions;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.ViewData.List;
-using TachiFox.GUI.ViewData.Tools;
 using TachiFox.GUI.ViewData.UserControlData;
 using TachiFoxLib.Classes;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.SQL;
-using TachiFoxLib.Models.MiscSettings;
-using TachiFoxLib.Models.Drivers;
 using WPFControls;
 using System.Windows;
-using TachiFoxLib.Functions;
 using NLog;
 
 

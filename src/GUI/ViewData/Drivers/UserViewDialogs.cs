@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using TachiFox.GUI.View.Dialogs;
 using TachiFox.GUI.View.Drivers;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.ViewData.List;
 using TachiFox.GUI.ViewData.UserControlData;
-using TachiFoxLib.Models.Drivers;
 using TachiFoxLib.Classes;
 using WPFControls;
 using System.Windows;

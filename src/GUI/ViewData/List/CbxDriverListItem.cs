@@ -1,5 +1,4 @@
 using System;
-using TachiFoxLib.Models.BasicSettings;
 
 namespace TachiFox.GUI.ViewData.List
 {

@@ -9,7 +9,6 @@ using TachiFox.GUI.View;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.ViewData.List;
 using TachiFox.GUI.ViewData.UserControlData;
-using TachiFox.GUI.ViewData.Utils;
 using TachiFox.Properties;
 using TachiFoxLib;
 using TachiFoxLib.Models;

@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using TachiFox.GUI.UserControls;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.SmartCard;
 using TachiFox.Properties.Resx.TFPro;

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 
 using WPFControls;
 
-using TachiFox.GUI.UserControls;
 using TachiFox.Common;
 using TachiFoxLib;
 using TachiFoxLib.Models;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using TachiFox.Common;
 using TachiFox.GUI.ViewData.List;
-using TachiFox.Interfaces;
 using TachiFox.Properties;
 using TachiFox.Properties.Resx.TFPro;
 using TachiFoxLib;

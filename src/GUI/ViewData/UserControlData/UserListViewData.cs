@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using TachiFox.GUI.ViewData.List;
-using TachiFox.Interfaces;
 using TachiFox.Properties;
 using TachiFoxLib.Models;
 using TachiFox.Properties.Resx.TFPro;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using TachiFox.Common;
 using TachiFox.GUI.ViewData.List;
-using TachiFox.Interfaces;
 using TachiFox.Properties;
 using TachiFoxLib.Models.Content.HolidayModel;
 using TachiFoxLib.Models.Content.SpecialDayModel;

@@ -1,10 +1,8 @@
 using System;
 using System.Windows.Input;
 using TachiFox.GUI.ViewData.List;
-using TachiFox.Interfaces;
 using TachiFox.Properties;
 using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
-using TachiFoxLib.Models.TachoDrive.UsefulData.VehicleUnit;
 using TachiFox.Properties.Resx.TFPro;
 using System.Windows.Media.Imaging;
 using TachiFoxLib;

@@ -12,11 +12,9 @@ using NLog;
 
 using TachiFox.GUI.View;
 using TachiFox.GUI.View.UserControls;
-using TachiFox.GUI.View.Windows;
 using TachiFox.GUI.ViewData.UserControlData;
 using TachiFoxLib.Common.Types;
 using TachiFox.Common;
-using TachiFox.Extensions;
 using TachiFoxLib;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.Directory;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TachiFox.GUI.ViewModel.SubViewModel;
 
 namespace TachiFox.GUI.View.UserControls.Card {
 	/// <summary>

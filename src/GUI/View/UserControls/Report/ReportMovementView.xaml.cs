@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using TachiFox.GUI.ViewData.DialogData;
 
 namespace TachiFox.GUI.View.UserControls.Report
 {

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TachiFox.GUI.Utility;
 using TachiFox.GUI.ViewData;
-using TachiFox.SQLDataLayer;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.Content;
 using TachiFoxLib.Models.Content.HolidayModel;
 using TachiFoxLib.Utility;
-using ViewCommand;
 using modelHelper = TachiFoxLib.Utility.HolidayModelHelper;
 using wpfs = TachiFoxLib.Utility.ExternalSpecialWPFServices;
 

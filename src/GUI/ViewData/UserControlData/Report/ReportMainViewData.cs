@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 
 using TachiFoxLib.Models.Report.Content;
 
-using TachiFox.Util;
 using TachiFox.GUI.View;
 using TachiFox.GUI.View.UserControls.Report;
 using TachiFox.GUI.View.UserControls;

@@ -4,11 +4,9 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TachiFox.GUI.Utility;
 using TachiFox.Properties;
 using TachiFoxLib.Models;
 using ReportTime = TachiFoxLib.Models.Base.ReportTime;
-using ViewCommand;
 using User = TachiFoxLib.Models.User;
 using vhCalendar;
 

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using TachiFox.GUI.ViewData.MainWindow;
 using TachiFox.Properties.Resx.TFPro;
 using TachiFoxLib;
 using TachiFoxLib.Models;

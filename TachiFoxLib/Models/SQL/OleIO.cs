@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using NLog;
 using TachiFoxLib.Models;
 
-namespace TachiFoxLib.OS.IO
+namespace TachiFoxLib.Models.SQL
 {
     /// <summary>
     /// Maintenance of the Access database file.

@@ -1,0 +1,73 @@
+using System;
+using System.Globalization;
+
+namespace TachiFoxLib.Models
+{
+    /// <summary>
+    /// One reading of a driver card, stored in the table DriverImports (reading time and the
+    /// first and last activity on the card). The times are shown as text.
+    /// </summary>
+    public class Import : BaseModelData
+    {
+        /// <summary>
+        /// When the card was read, "dd.MM.yyyy HH:mm:ss".
+        /// </summary>
+        public string CardReadingDateTime { get; set; }
+
+        /// <summary>
+        /// The first activity on the card, "dd.MM.yyyy HH:mm".
+        /// </summary>
+        public string FirstActivityDateTime { get; set; }
+
+        /// <summary>
+        /// The last activity on the card, "dd.MM.yyyy HH:mm".
+        /// </summary>
+        public string LastActivityDateTime { get; set; }
+
+        /// <summary>
+        /// A reading with the given times (nothing is stored).
+        /// </summary>
+        public static Import CreateImport(string cardReadingDateTime, string firstActivityDateTime, string lastActivityDateTime)
+        {
+            return new Import
+            {
+                CardReadingDateTime = cardReadingDateTime,
+                FirstActivityDateTime = firstActivityDateTime,
+                LastActivityDateTime = lastActivityDateTime
+            };
+        }
+
+        /// <summary>
+        /// When the driver's card was last read; default when never.
+        /// </summary>
+        public static DateTime GetLastImportDate(int userId)
+        {
+            object last = Database.IsValid ? Database.Scalar("SELECT MAX(CardReadingDate) FROM DriverImports WHERE FK_UserID = @userID", userId) : null;
+            return ToDate(last);
+        }
+
+        /// <summary>
+        /// Deletes the readings of a driver up to the end of the day of tillDate.
+        /// </summary>
+        /// <returns>The number of rows deleted.</returns>
+        public static int DeleteRecs(int userId, DateTime tillDate)
+        {
+            if (!Database.IsValid)
+            {
+                return 0;
+            }
+
+            return Database.Execute("DELETE FROM DriverImports WHERE FK_UserID = @userID AND CardReadingDate < @till", userId, tillDate.Date.AddDays(1));
+        }
+
+        private static DateTime ToDate(object value)
+        {
+            if (value == null || value == DBNull.Value)
+            {
+                return default(DateTime);
+            }
+
+            return value is DateTime date ? date : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace TachiFoxLib.Models
+{
+    /// <summary>
+    /// A list of drivers.
+    /// </summary>
+    public class UserCollection : List<User>
+    {
+    }
+}
