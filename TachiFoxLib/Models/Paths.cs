@@ -223,12 +223,12 @@ namespace TachiFoxLib.Models
         {
             if (string.IsNullOrWhiteSpace(UserStoragePath))
             {
-                return BaseDirectory.Localize("Bitte wählen Sie einen Ordner.", "Veuillez choisir un dossier.");
+                return Properties.Resources.MsgFolderNotSelected;
             }
 
             if (!System.IO.Directory.Exists(UserStoragePath))
             {
-                return string.Format(BaseDirectory.Localize("Der Ordner {0} existiert nicht.", "Le dossier {0} n'existe pas."), UserStoragePath);
+                return string.Format(Properties.Resources.MsgFolderNotExist, UserStoragePath);
             }
 
             return null;

@@ -76,7 +76,7 @@ namespace TachiFoxLib.Models.Directory
                     return string.Empty;
                 }
 
-                return string.Format(Localize("Das Verzeichnis {0} existiert nicht.", "Le répertoire {0} n'existe pas."), Path);
+                return string.Format(Properties.Resources.MsgDirectoryNotExist, Path);
             }
         }
 
@@ -306,14 +306,6 @@ namespace TachiFoxLib.Models.Directory
                 logger.Warn(ex, "No write access to {0}.", path);
                 return false;
             }
-        }
-
-        /// <summary>
-        /// The French text when the UI culture is French, else the German one.
-        /// </summary>
-        internal static string Localize(string german, string french)
-        {
-            return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "fr" ? french : german;
         }
 
         private List<FileInfo> FindFiles(DateTime start, DateTime end, string filter, string startsWith)

@@ -57,11 +57,6 @@ namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
         public string Description { get; set; }
 
         /// <summary>
-        /// Not stored: the last problem found with this vehicle.
-        /// </summary>
-        public string ErrorMessage { get; set; }
-
-        /// <summary>
         /// Not stored: the vehicle unit files of this vehicle on the download key.
         /// </summary>
         public List<string> DDDFilenames { get; set; }
