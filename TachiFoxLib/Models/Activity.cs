@@ -292,7 +292,7 @@ namespace TachiFoxLib.Models
             foreach (DataRow row in Database.Query("SELECT DISTINCT Zeit FROM DriverActivities WHERE " + where + " ORDER BY Zeit", values.ToArray()).Rows)
             {
                 Activity activity = new Activity();
-                activity.SetLoadedTime(ToDate(row["Zeit"]), reportTime);
+                activity.SetLoadedTime(RowValue.DateOrDefault(row["Zeit"]), reportTime);
                 if (activity.Zeit.Date >= from.Date && activity.Zeit.Date <= to.Date && seen.Add(activity.Zeit.Date))
                 {
                     days.Add(activity);
@@ -399,20 +399,20 @@ namespace TachiFoxLib.Models
                 Activity activity = new Activity
                 {
                     RecID = Convert.ToInt32(row["RecID"]),
-                    FK_UserID = ToInt(row["FK_UserID"]),
+                    FK_UserID = RowValue.Int(row["FK_UserID"]),
                     ImportID = row["ImportID"] == DBNull.Value ? 0 : Convert.ToInt64(row["ImportID"]),
-                    Datum = ToDate(row["Datum"]),
-                    TatArt = (ActivityStatus)ToInt(row["TatArt"]),
-                    TatArtOrgin = (ActivityStatus)ToInt(row["TatArtOrgin"]),
-                    TatArtID = ToInt(row["TatArtID"]),
-                    KStat = (byte)ToInt(row["KStat"]),
+                    Datum = RowValue.DateOrDefault(row["Datum"]),
+                    TatArt = (ActivityStatus)RowValue.Int(row["TatArt"]),
+                    TatArtOrgin = (ActivityStatus)RowValue.Int(row["TatArtOrgin"]),
+                    TatArtID = RowValue.Int(row["TatArtID"]),
+                    KStat = (byte)RowValue.Int(row["KStat"]),
                     Platz = row["Platz"] as string,
                     OdoMeterValueMidnight = row["OdoMeterValueMidnight"] == DBNull.Value ? 0 : Convert.ToInt64(row["OdoMeterValueMidnight"]),
-                    CopyState = ToInt(row["CopyState"]),
+                    CopyState = RowValue.Int(row["CopyState"]),
                     Comment = row["ActivityComment"] as string,
-                    LastModified = ToDate(row["LastChange"])
+                    LastModified = RowValue.DateOrDefault(row["LastChange"])
                 };
-                activity.SetLoadedTime(ToDate(row["Zeit"]), reportTime);
+                activity.SetLoadedTime(RowValue.DateOrDefault(row["Zeit"]), reportTime);
                 if (activity.Zeit.Date >= fromDay && activity.Zeit.Date <= toDay)
                 {
                     activities.Add(activity);
@@ -426,7 +426,7 @@ namespace TachiFoxLib.Models
         /// Adds "column within the days fromDay..toDay" (widened by 'margin' days) where the days
         /// are not the open ends DateTime.MinValue/MaxValue.
         /// </summary>
-        private static void AddRange(StringBuilder where, List<object> values, string column, DateTime fromDay, DateTime toDay, int margin)
+        internal static void AddRange(StringBuilder where, List<object> values, string column, DateTime fromDay, DateTime toDay, int margin)
         {
             if (fromDay > DateTime.MinValue.AddDays(margin + 1))
             {
@@ -496,21 +496,6 @@ namespace TachiFoxLib.Models
                 field = value;
                 OnPropertyChanged(propertyName);
             }
-        }
-
-        private static int ToInt(object value)
-        {
-            return value == null || value == DBNull.Value ? 0 : Convert.ToInt32(value);
-        }
-
-        private static DateTime ToDate(object value)
-        {
-            if (value == null || value == DBNull.Value)
-            {
-                return default(DateTime);
-            }
-
-            return value is DateTime date ? date : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
     }
 }

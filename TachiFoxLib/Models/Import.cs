@@ -43,7 +43,7 @@ namespace TachiFoxLib.Models
         public static DateTime GetLastImportDate(int userId)
         {
             object last = Database.IsValid ? Database.Scalar("SELECT MAX(CardReadingDate) FROM DriverImports WHERE FK_UserID = @userID", userId) : null;
-            return ToDate(last);
+            return RowValue.DateOrDefault(last);
         }
 
         /// <summary>
@@ -58,16 +58,6 @@ namespace TachiFoxLib.Models
             }
 
             return Database.Execute("DELETE FROM DriverImports WHERE FK_UserID = @userID AND CardReadingDate < @till", userId, tillDate.Date.AddDays(1));
-        }
-
-        private static DateTime ToDate(object value)
-        {
-            if (value == null || value == DBNull.Value)
-            {
-                return default(DateTime);
-            }
-
-            return value is DateTime date ? date : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
     }
 }

@@ -209,8 +209,8 @@ namespace TachiFoxLib.Models
             // Jet takes no 64-bit parameters: HolidaySchemeID goes in as int.
             Database.Execute("INSERT INTO Users (" + Columns + ") VALUES (@id, @guid, @cardNumber, @cardExpiryDate, @lastName, @firstName, "
                              + "@dateOfBirth, @language, @beginDate, @endDate, @stateID, @holidaySchemeID)",
-                             ID, ID_GUID.ToString(), CardNumber, DateOrNull(CardExpiryDate), LastName, FirstName, DateOfBirth, Language,
-                             DateOrNull(BeginDate), DateOrNull(EndDate), StateID, (int)HolidaySchemeID);
+                             ID, ID_GUID.ToString(), CardNumber, RowValue.ToDb(CardExpiryDate), LastName, FirstName, DateOfBirth, Language,
+                             RowValue.ToDb(BeginDate), RowValue.ToDb(EndDate), StateID, (int)HolidaySchemeID);
             return true;
         }
 
@@ -227,8 +227,8 @@ namespace TachiFoxLib.Models
             return Database.Execute("UPDATE Users SET CardNumber = @cardNumber, CardExpiryDate = @cardExpiryDate, LastName = @lastName, "
                                     + "FirstName = @firstName, DateOfBirth = @dateOfBirth, UserLanguage = @language, BeginDate = @beginDate, "
                                     + "EndDate = @endDate, StateID = @stateID, HolidaySchemeID = @holidaySchemeID WHERE UserID = @id",
-                                    CardNumber, DateOrNull(CardExpiryDate), LastName, FirstName, DateOfBirth, Language, DateOrNull(BeginDate),
-                                    DateOrNull(EndDate), StateID, (int)HolidaySchemeID, ID) > 0;
+                                    CardNumber, RowValue.ToDb(CardExpiryDate), LastName, FirstName, DateOfBirth, Language, RowValue.ToDb(BeginDate),
+                                    RowValue.ToDb(EndDate), StateID, (int)HolidaySchemeID, ID) > 0;
         }
 
         private static List<User> Load(string where, params object[] values)
@@ -247,34 +247,19 @@ namespace TachiFoxLib.Models
                     ID = Convert.ToInt32(row["UserID"]),
                     ID_GUID = string.IsNullOrEmpty(guid) ? Guid.Empty : new Guid(guid),
                     CardNumber = row["CardNumber"] as string,
-                    CardExpiryDate = ToDate(row["CardExpiryDate"]),
+                    CardExpiryDate = RowValue.DateOrDefault(row["CardExpiryDate"]),
                     LastName = row["LastName"] as string,
                     FirstName = row["FirstName"] as string,
                     DateOfBirth = row["DateOfBirth"] as string,
                     Language = row["UserLanguage"] as string,
-                    BeginDate = ToDate(row["BeginDate"]),
-                    EndDate = ToDate(row["EndDate"]),
+                    BeginDate = RowValue.DateOrDefault(row["BeginDate"]),
+                    EndDate = RowValue.DateOrDefault(row["EndDate"]),
                     StateID = row["StateID"] == DBNull.Value ? 0 : Convert.ToInt32(row["StateID"]),
                     HolidaySchemeID = row["HolidaySchemeID"] == DBNull.Value ? 0 : Convert.ToInt64(row["HolidaySchemeID"])
                 });
             }
 
             return users;
-        }
-
-        private static object DateOrNull(DateTime date)
-        {
-            return date == default(DateTime) ? null : (object)date;
-        }
-
-        private static DateTime ToDate(object value)
-        {
-            if (value == null || value == DBNull.Value)
-            {
-                return default(DateTime);
-            }
-
-            return value is DateTime date ? date : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         }
     }
 }

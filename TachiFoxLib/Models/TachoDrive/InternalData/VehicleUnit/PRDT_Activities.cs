@@ -122,12 +122,12 @@ namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
 
             if (groupByParentDate)
             {
-                AddRange(where, values, "a.ActivityDate", from.Date, to.Date, 0);
+                Activity.AddRange(where, values, "a.ActivityDate", from.Date, to.Date, 0);
                 return Load(where.ToString(), values, reportTime, DateTime.MinValue, DateTime.MaxValue);
             }
 
             // The UTC range is one day wider on each side; the exact days are picked after the shift.
-            AddRange(where, values, "c.Zeit", from.Date, to.Date, 1);
+            Activity.AddRange(where, values, "c.Zeit", from.Date, to.Date, 1);
             return Load(where.ToString(), values, reportTime, from.Date, to.Date);
         }
 
@@ -467,25 +467,6 @@ namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
             }
 
             return activities;
-        }
-
-        /// <summary>
-        /// Adds "column within the days fromDay..toDay" (widened by 'margin' days) where the days
-        /// are not the open ends DateTime.MinValue/MaxValue.
-        /// </summary>
-        private static void AddRange(StringBuilder where, List<object> values, string column, DateTime fromDay, DateTime toDay, int margin)
-        {
-            if (fromDay > DateTime.MinValue.AddDays(margin + 1))
-            {
-                where.Append(" AND " + column + " >= @from");
-                values.Add(fromDay.AddDays(-margin));
-            }
-
-            if (toDay < DateTime.MaxValue.Date.AddDays(-margin - 1))
-            {
-                where.Append(" AND " + column + " < @to");
-                values.Add(toDay.AddDays(margin + 1));
-            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
+using System.Globalization;
 
-namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
+namespace TachiFoxLib.Models
 {
     /// <summary>
     /// Reads column values the same way from Jet and SQLite (Jet gives Int32 where SQLite gives
@@ -35,7 +36,15 @@ namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
                 return null;
             }
 
-            return value is DateTime date ? date : Convert.ToDateTime(value);
+            return value is DateTime date ? date : DateTime.Parse(Convert.ToString(value, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A stored date, default(DateTime) where there is none.
+        /// </summary>
+        public static DateTime DateOrDefault(object value)
+        {
+            return Date(value) ?? default(DateTime);
         }
 
         /// <summary>
