@@ -263,16 +263,7 @@ namespace TachiFoxLib.Models
         {
             StringBuilder where = new StringBuilder("1 = 1");
             List<object> values = new List<object>();
-            if (status == ActivityStatus.Approved)
-            {
-                where.Append(" AND TatArt <> @status");
-                values.Add(ActivityStatus.PeriodWithUnknownStatus);
-            }
-            else if (status != ActivityStatus.All)
-            {
-                where.Append(" AND TatArt = @status");
-                values.Add(status);
-            }
+            AddStatus(where, values, "TatArt", status);
 
             if (activeOnly)
             {
@@ -420,6 +411,24 @@ namespace TachiFoxLib.Models
             }
 
             return activities;
+        }
+
+        /// <summary>
+        /// Adds the activity type filter: All takes every type, Approved every type but
+        /// PeriodWithUnknownStatus, any other value that type.
+        /// </summary>
+        internal static void AddStatus(StringBuilder where, List<object> values, string column, ActivityStatus status)
+        {
+            if (status == ActivityStatus.Approved)
+            {
+                where.Append(" AND " + column + " <> @status");
+                values.Add(ActivityStatus.PeriodWithUnknownStatus);
+            }
+            else if (status != ActivityStatus.All)
+            {
+                where.Append(" AND " + column + " = @status");
+                values.Add(status);
+            }
         }
 
         /// <summary>

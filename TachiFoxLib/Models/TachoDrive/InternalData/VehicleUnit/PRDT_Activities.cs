@@ -109,16 +109,7 @@ namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
                 where.Append(" AND c.VIN_ID IN (SELECT VIN_ID FROM VIN WHERE IsActive = 1)");
             }
 
-            if (status == ActivityStatus.Approved)
-            {
-                where.Append(" AND c.TatArt <> @status");
-                values.Add(ActivityStatus.PeriodWithUnknownStatus);
-            }
-            else if (status != ActivityStatus.All)
-            {
-                where.Append(" AND c.TatArt = @status");
-                values.Add(status);
-            }
+            Activity.AddStatus(where, values, "c.TatArt", status);
 
             if (groupByParentDate)
             {
@@ -181,16 +172,7 @@ namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
 
                 StringBuilder where = new StringBuilder("Zeit >= @from AND Zeit < @to");
                 List<object> values = new List<object> { from.Date, to.Date.AddDays(1) };
-                if (status == ActivityStatus.Approved)
-                {
-                    where.Append(" AND TatArt <> @status");
-                    values.Add(ActivityStatus.PeriodWithUnknownStatus);
-                }
-                else if (status != ActivityStatus.All)
-                {
-                    where.Append(" AND TatArt = @status");
-                    values.Add(status);
-                }
+                Activity.AddStatus(where, values, "TatArt", status);
 
                 HashSet<DateTime> seen = new HashSet<DateTime>();
                 foreach (DataRow row in Database.Query("SELECT Zeit, TatArt FROM PRDT_ActivityChanges WHERE " + where + " ORDER BY Zeit", values.ToArray()).Rows)
