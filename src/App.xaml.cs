@@ -10,6 +10,7 @@ using TachiFox.GUI.ViewData;
 using TachiFox.Properties;
 using TachiFoxLib;
 using TachiFoxLib.Models;
+using TachiFoxLib.Models.Activate;
 using TachiFoxLib.Models.INI;
 using WPFControls;
 
@@ -34,7 +35,7 @@ namespace TachiFox
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
-            logger.Info("{0} starts", Resources.ProgramName);
+            logger.Info("{0} starts", TachiFox.Properties.Resources.ProgramName);
 
             if (TachiFox.Common.Settings.Language == 2)
             {
@@ -52,7 +53,7 @@ namespace TachiFox
             }
 
             string userStoragePath = RegistryProvider.GetValueFromHKLMSubKeyEntry(RegistryKey, "UserStoragePath");
-            Paths paths = new Paths(Resources.ProgramNameInternal);
+            Paths paths = new Paths(TachiFox.Properties.Resources.ProgramNameInternal);
             if (!string.IsNullOrEmpty(userStoragePath))
             {
                 paths.UserStoragePath = userStoragePath;
@@ -97,7 +98,7 @@ namespace TachiFox
         {
             logger.Error(e.Exception);
             _ = WPFMessageBox.Show(
-                Resources.ProgramName,
+                TachiFox.Properties.Resources.ProgramName,
                 e.Exception.Message,
                 e.Exception.ToString(),
                 WPFMessageBoxButtons.OK,

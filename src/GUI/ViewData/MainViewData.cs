@@ -85,7 +85,7 @@ namespace TachiFox.GUI.ViewData
 		private TachiFox.Models.Licence _licence;
 		private TachoDriveWorker _tachoDriveWorker;
 		private List<HolidayYear> _yearsFromXml;
-		private ProgressBar _progressBar;
+		private TachiFox.GUI.View.UserControls.ProgressBar _progressBar;
 		private ProgressBarViewData _progressBarViewData;
 
 		private RelayCommand _exportXmlCommand;
@@ -407,7 +407,7 @@ namespace TachiFox.GUI.ViewData
 	                CardImport lastCardImport = cardMgr.LoadLastCardImport(card.CardNumber).FirstOrDefault();
 
                     // Companycard expiry
-	                if(GetTimeAlert(card.CardExpiryDate ?? DateTime.MinValue, _settings.CompanyCardExpiryWarning))
+	                if(GetTimeAlert(card.CardExpiryDate ?? DateTime.MinValue, -_settings.CompanyCardExpiryWarning))
 	                {
                         item.State = 1;
                         item.ToolTipInfo = "Karte läuft in weniger als 11 Tagen ab";
@@ -1251,7 +1251,7 @@ namespace TachiFox.GUI.ViewData
 
                 if (workspace.UserControlDataContext != null)
                 {
-                    workspace.UserControlDataContext.BtnEditItemClicked += MainViewData_BtnEditItemClicked;
+                    ((SpecialDayViewData)workspace.UserControlDataContext).BtnEditItemClicked += MainViewData_BtnEditItemClicked;
                     // The special-day view can replace its data context later. The handler
                     // re-subscribes the edit event on the new one.
                     workspace.PropertyChanged += specialDayViewData_PropertyChanged;
@@ -1288,7 +1288,7 @@ namespace TachiFox.GUI.ViewData
         #endregion
 
 		/// <summary>
-		/// The empty view is shown first because ShowWorkspace ignores a workspace of the same type
+		/// The empty view is shown first because ShowWorkspace ignores a workspace of the same type and title
 		/// as the first open one. Without it, the home view would not be rebuilt.
 		/// </summary>
 		public void RefreshWorkspace()
@@ -1327,7 +1327,7 @@ namespace TachiFox.GUI.ViewData
             if (e.PropertyName != "UserControlDataContext") return;
 
             WorkspaceTemplateViewData<SpecialDayViewData> viewData = sender as WorkspaceTemplateViewData<SpecialDayViewData>;
-            if (viewData != null) viewData.UserControlDataContext.BtnEditItemClicked += MainViewData_BtnEditItemClicked;
+            if (viewData != null) ((SpecialDayViewData)viewData.UserControlDataContext).BtnEditItemClicked += MainViewData_BtnEditItemClicked;
         }
 
         private void MainViewData_BtnEditItemClicked(object sender, EventArgs args)
@@ -1779,7 +1779,7 @@ namespace TachiFox.GUI.ViewData
         /// <summary>
         /// Builds the report chosen in any DateSelectionViewData. Properties are read by reflection
         /// because the generic types share no common base type here. The report runs only if the
-        /// dialog returned OK and has a view model.
+        /// dialog returned Yes and has a view model.
         /// </summary>
         private void SelectReportViewData_RequestClose(object sender, CloseEventArgs e)
         {
@@ -1798,7 +1798,7 @@ namespace TachiFox.GUI.ViewData
                     return;
                 }
                 WPFControls.WPFMessageBoxResult dr = (WPFControls.WPFMessageBoxResult)propDialogResult.GetValue(sender, null);
-                if (dr != WPFControls.WPFMessageBoxResult.OK)
+                if (dr != WPFControls.WPFMessageBoxResult.Yes)
                 {
                     return;
                 }
@@ -1911,7 +1911,7 @@ namespace TachiFox.GUI.ViewData
             if(viewExportYear != null)
 			{
 				DateSelectionViewData<SelectExportYearViewData> viewWorkspace = viewExportYear;
-				if(viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.OK) return;
+				if(viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.Yes) return;
 
 				bool? dlgResult = fileDialog.ShowDialog();
 				if(dlgResult == false)
@@ -1973,7 +1973,7 @@ namespace TachiFox.GUI.ViewData
 				if (viewExportMonth != null)
 				{
 					DateSelectionViewData<SelectExportMonthViewData> viewWorkspace = viewExportMonth;
-					if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.OK) return;
+					if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.Yes) return;
 
 					bool? dlgResult = fileDialog.ShowDialog();
 					if(dlgResult == false)
@@ -2036,7 +2036,7 @@ namespace TachiFox.GUI.ViewData
 					if (viewExportWeek != null)
 					{
 						DateSelectionViewData<SelectExportWeekViewData> viewWorkspace = viewExportWeek;
-						if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.OK) return;
+						if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.Yes) return;
 
 						bool? dlgResult = fileDialog.ShowDialog();
 						if (dlgResult == false)
@@ -2153,7 +2153,7 @@ namespace TachiFox.GUI.ViewData
 						}
 					}
 				
-				ShowHomeWorkspace();   
+				RefreshWorkspace();   
             }
             catch (Exception ex)
             {
@@ -2792,7 +2792,7 @@ namespace TachiFox.GUI.ViewData
         private void HandleShowEventOverview(List<ComboBoxItem> items)
         {
             WorkspaceTemplateViewData<EventOverviewViewData> workspace = new WorkspaceTemplateViewData<EventOverviewViewData>(items.ToArray()) { IsDropDownVisbile = true, DisplayName = Resources.Activities, TextTop = Resources.Person };
-            workspace.UserControlDataContext.BtnEditItemClicked += EventOverviewViewData_BtnEditItemClicked;
+            ((EventOverviewViewData)workspace.UserControlDataContext).BtnEditItemClicked += EventOverviewViewData_BtnEditItemClicked;
             workspace.PropertyChanged += EventOverviewViewData_PropertyChanged;
             ShowWorkspace(workspace, true);
         }
@@ -2864,7 +2864,7 @@ namespace TachiFox.GUI.ViewData
             if (e.PropertyName != "UserControlDataContext") return;
 
             WorkspaceTemplateViewData<EventOverviewViewData> viewData = sender as WorkspaceTemplateViewData<EventOverviewViewData>;
-            if (viewData != null) viewData.UserControlDataContext.BtnEditItemClicked += EventOverviewViewData_BtnEditItemClicked;
+            if (viewData != null) ((EventOverviewViewData)viewData.UserControlDataContext).BtnEditItemClicked += EventOverviewViewData_BtnEditItemClicked;
         }
         #endregion
 
@@ -2930,7 +2930,7 @@ namespace TachiFox.GUI.ViewData
                     Type t1 = workspaceData.GetType();
                     Type t2 = ws.GetType();
 
-                    if (t1.IsAssignableFrom(t2) || t2.IsAssignableFrom(t1))
+                    if ((t1.IsAssignableFrom(t2) || t2.IsAssignableFrom(t1)) && ws.DisplayName == workspaceData.DisplayName)
                     {
                         return;
                     }
@@ -3278,7 +3278,7 @@ namespace TachiFox.GUI.ViewData
 
         /// <summary>
         /// Compares only the calendar date of internet time and local time. A mismatch opens the
-        /// date dialog, and a result of NONE closes the application.
+        /// date dialog, and a result of No or NONE closes the application.
         /// </summary>
         private void CheckAndValidateTime()
         {
@@ -3288,7 +3288,7 @@ namespace TachiFox.GUI.ViewData
 
             WPFControls.WPFMessageBoxResult result = WPFControls.WPFMessageBoxResult.NONE;
             result = internetTime.Date == systemTime.Date ? WPFControls.WPFMessageBoxResult.OK : ShowDateControl();
-            if (result == WPFControls.WPFMessageBoxResult.NONE)
+            if (result == WPFControls.WPFMessageBoxResult.NONE || result == WPFControls.WPFMessageBoxResult.No)
             { 
                 Close();
             }
@@ -3364,7 +3364,7 @@ namespace TachiFox.GUI.ViewData
 
             if (data == null) return;
 
-            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.OK)
+            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.Yes)
             {
                 _cardWorker.RunStoreCardWorker(data);
             }
@@ -3376,7 +3376,7 @@ namespace TachiFox.GUI.ViewData
         /// </summary>
         private void CardWorker_StoreCardWorkerCompleted(object sender, EventArgs args)
         {
-			ShowHomeWorkspace();
+			RefreshWorkspace();
 			OleIO.CompactAccessDB();
         }
 
@@ -3393,7 +3393,7 @@ namespace TachiFox.GUI.ViewData
 
             if (data == null) return;
 
-            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.OK)
+            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.Yes)
             {
                 _companyCardWorker.RunStoreCardWorker(data);
             }
@@ -3401,7 +3401,7 @@ namespace TachiFox.GUI.ViewData
 
         private void CompanyCardWorker_StoreCardWorkerCompleted(object sender, EventArgs args)
         {
-            ShowHomeWorkspace();
+            RefreshWorkspace();
 			OleIO.CompactAccessDB();
         }
         #endregion
