@@ -1288,7 +1288,7 @@ namespace TachiFox.GUI.ViewData
         #endregion
 
 		/// <summary>
-		/// The empty view is shown first because ShowWorkspace ignores a workspace of the same type and title
+		/// The empty view is shown first because ShowWorkspace ignores a workspace of the same type
 		/// as the first open one. Without it, the home view would not be rebuilt.
 		/// </summary>
 		public void RefreshWorkspace()
@@ -2930,7 +2930,7 @@ namespace TachiFox.GUI.ViewData
                     Type t1 = workspaceData.GetType();
                     Type t2 = ws.GetType();
 
-                    if ((t1.IsAssignableFrom(t2) || t2.IsAssignableFrom(t1)) && ws.DisplayName == workspaceData.DisplayName)
+                    if (t1.IsAssignableFrom(t2) || t2.IsAssignableFrom(t1))
                     {
                         return;
                     }
