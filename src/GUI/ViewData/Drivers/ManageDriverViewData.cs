@@ -8,7 +8,6 @@ using TachiFox.GUI.View.Drivers;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.ViewData.List;
 using TachiFox.GUI.ViewData.UserControlData;
-using TachiFoxLib.Classes;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.SQL;
 using WPFControls;

@@ -3,7 +3,6 @@ using TachiFox.GUI.View.Drivers;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.ViewData.List;
 using TachiFox.GUI.ViewData.UserControlData;
-using TachiFoxLib.Classes;
 using WPFControls;
 using System.Windows;
 using System.Windows.Controls;

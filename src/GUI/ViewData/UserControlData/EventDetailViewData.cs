@@ -46,7 +46,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			if (String.IsNullOrEmpty(title))
 				title = String.Empty;
 
-			Activities = new ObservableCollection<TachiFox.GUI.ViewData.UserControlData.ActivityHelper>();
+			Activities = new ObservableCollection<TachiFox.GUI.ViewData.ActivityHelper>();
 			DisplayName = title;
 			_aoverview = ao;
 			_selectedDate = ao.Date;
@@ -537,7 +537,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			foreach (var act in activities)
 			{
 				act.FK_UserID = _aoverview.CurrentUser.ID;
-				Activities.Add(new TachiFox.GUI.ViewData.UserControlData.ActivityHelper(act));
+				Activities.Add(new TachiFox.GUI.ViewData.ActivityHelper(act));
 			}
 
 			this.Activities = PrepareList(this.Activities);

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using TachiFox.Common;
 using TachiFox.GUI.ViewData.List;
 using TachiFox.Properties;
-using TachiFoxLib.Models.Content.HolidayModel;
-using TachiFoxLib.Models.Content.SpecialDayModel;
 using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
 using TachiFox.Properties.Resx.TFPro;
 using System.Windows.Media.Imaging;
