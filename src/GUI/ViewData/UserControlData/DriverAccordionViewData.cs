@@ -256,7 +256,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     Day = date,
                     Header = day.ToString(CultureInfo.InvariantCulture),
                     DayOfWeek = Properties.Resources.ResourceManager.GetString(string.Format("DayOfWeek{0}", resourceNameCounter)).Substring(0, 3),
-                    DurationDrive = CalculateDurationOfActivities(delta, ActivityStatus.DrivePause),
+                    DurationDrive = CalculateDurationOfActivities(delta, ActivityStatus.Drive),
                     DurationWork = CalculateDurationOfActivities(delta, ActivityStatus.Work),
                     DurationStandBy = CalculateDurationOfActivities(delta, ActivityStatus.StandBy),
                     DurationRest = CalculateDurationOfActivities(delta, ActivityStatus.Rest),
