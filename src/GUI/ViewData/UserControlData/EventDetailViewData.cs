@@ -427,6 +427,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			{
 				Zeit = SelectedActivity.Zeit.AddMinutes(1),
 				CopyState = RecordState.HasDeleted,
+				TatArt = SelectedActivity.CurrentActivity.TatArt,
 				TatArtID = SelectedActivity.CurrentActivity.TatArtID,
 				ImportID = SelectedActivity.CurrentActivity.ImportID,
 				FK_UserID = SelectedActivity.CurrentActivity.FK_UserID,

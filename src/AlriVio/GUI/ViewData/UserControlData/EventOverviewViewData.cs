@@ -588,11 +588,11 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 Activities.Add(activity);
             }
 
+            PrepareActivities();
+
             // The default span starts one week before now. The end date stays at the construction
             // time.
             SelectedStartDate = DateTime.Now-TimeSpan.FromDays(1*7);
-
-            PrepareActivities();
         }
 
         /// <summary>
@@ -649,9 +649,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
                 if (firstActivityItem != null)
                 {
-                    // The overview Date keeps the time of the day's first entry, not midnight.
-                    // Filtering and deletion compare against this value.
-                    actOverview.Date = firstActivityItem.Zeit;
+                    // The overview Date is the day (midnight); filtering and deletion compare
+                    // against this value.
+                    actOverview.Date = firstActivityItem.Zeit.Date;
 
                     // In local time a day may begin after midnight. The gap before the first entry
                     // is filled with an entry of the same type. For example, a first entry at
