@@ -46,7 +46,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			if (String.IsNullOrEmpty(title))
 				title = String.Empty;
 
-			Activities = new ObservableCollection<TachiFox.GUI.ViewData.UserControlData.ActivityHelper>();
+			Activities = new ObservableCollection<TachiFox.GUI.ViewData.ActivityHelper>();
 			DisplayName = title;
 			_aoverview = ao;
 			_selectedDate = ao.Date;
@@ -427,6 +427,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			{
 				Zeit = SelectedActivity.Zeit.AddMinutes(1),
 				CopyState = RecordState.HasDeleted,
+				TatArt = SelectedActivity.CurrentActivity.TatArt,
 				TatArtID = SelectedActivity.CurrentActivity.TatArtID,
 				ImportID = SelectedActivity.CurrentActivity.ImportID,
 				FK_UserID = SelectedActivity.CurrentActivity.FK_UserID,
@@ -537,7 +538,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			foreach (var act in activities)
 			{
 				act.FK_UserID = _aoverview.CurrentUser.ID;
-				Activities.Add(new TachiFox.GUI.ViewData.UserControlData.ActivityHelper(act));
+				Activities.Add(new TachiFox.GUI.ViewData.ActivityHelper(act));
 			}
 
 			this.Activities = PrepareList(this.Activities);
