@@ -59,5 +59,23 @@ namespace TachiFoxLib.Models
 
             return Database.Execute("DELETE FROM DriverImports WHERE FK_UserID = @userID AND CardReadingDate < @till", userId, tillDate.Date.AddDays(1));
         }
+
+        /// <summary>
+        /// Stores a reading of the driver's card (first and last activity may be unknown).
+        /// </summary>
+        /// <returns>The new ImportID; 0 when this reading (the same second) is stored already.</returns>
+        public static long SaveNew(int userId, DateTime cardReadingDate, DateTime? firstActivity, DateTime? lastActivity)
+        {
+            if (!Database.IsValid || Convert.ToInt32(Database.Scalar("SELECT COUNT(*) FROM DriverImports WHERE FK_UserID = @userID AND CardReadingDate >= @from AND CardReadingDate < @to",
+                                                                     userId, cardReadingDate, cardReadingDate.AddSeconds(1))) > 0)
+            {
+                return 0;
+            }
+
+            int id = Database.NextId("DriverImports", "ImportID");
+            Database.Execute("INSERT INTO DriverImports (ImportID, FK_UserID, CardReadingDate, FirstActivityDate, LastActivityDate) VALUES (@id, @userID, @reading, @first, @last)",
+                             id, userId, cardReadingDate, RowValue.ToDb(firstActivity), RowValue.ToDb(lastActivity));
+            return id;
+        }
     }
 }

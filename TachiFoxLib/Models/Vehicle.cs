@@ -91,5 +91,27 @@ namespace TachiFoxLib.Models
         {
             return reportTime == ReportTime.Local ? time - TimeZoneInfo.Local.GetUtcOffset(DateTime.SpecifyKind(time, DateTimeKind.Unspecified)) : time;
         }
+
+        /// <summary>
+        /// Stores a use of a vehicle by the driver (times in UTC; lastUse null while in use) unless
+        /// the use with that first use and registration is stored already.
+        /// </summary>
+        /// <returns>False when it is stored already.</returns>
+        public static bool SaveNew(int userId, long importId, DateTime firstUse, DateTime? lastUse, long odometerBegin, long odometerEnd,
+                                   string nationShort, string registrationNumber)
+        {
+            if (!Database.IsValid || Convert.ToInt32(Database.Scalar("SELECT COUNT(*) FROM DriverVehicles WHERE FK_UserID = @userID AND VuFirstUse >= @from AND VuFirstUse < @to AND VuRegistrationNumber = @number",
+                                                                     userId, firstUse, firstUse.AddSeconds(1), registrationNumber ?? string.Empty)) > 0)
+            {
+                return false;
+            }
+
+            // Jet takes no 64-bit parameters: the long values go in as int.
+            Database.Execute("INSERT INTO DriverVehicles (RecID, FK_UserID, ImportID, VuFirstUse, VuLastUse, VuOdometerBegin, VuOdometerEnd, VuRegistrationNationShort, VuRegistrationNumber) "
+                             + "VALUES (@id, @userID, @importID, @first, @last, @begin, @end, @nation, @number)",
+                             Database.NextId("DriverVehicles", "RecID"), userId, (int)importId, firstUse, RowValue.ToDb(lastUse), (int)odometerBegin, (int)odometerEnd,
+                             nationShort, registrationNumber ?? string.Empty);
+            return true;
+        }
     }
 }

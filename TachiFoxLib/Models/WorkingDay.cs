@@ -36,5 +36,23 @@ namespace TachiFoxLib.Models
 
             return Database.Execute("DELETE FROM DriverWorkingDays WHERE FK_UserID = @userID AND Datum < @till", userId, tillDate.Date.AddDays(1));
         }
+
+        /// <summary>
+        /// Stores a working day of the driver unless the day is stored already.
+        /// </summary>
+        /// <returns>False when the day is stored already.</returns>
+        public static bool SaveNew(int userId, long importId, DateTime day, int distance, int presenceCounter)
+        {
+            if (!Database.IsValid || Convert.ToInt32(Database.Scalar("SELECT COUNT(*) FROM DriverWorkingDays WHERE FK_UserID = @userID AND Datum >= @from AND Datum < @to",
+                                                                     userId, day.Date, day.Date.AddDays(1))) > 0)
+            {
+                return false;
+            }
+
+            // Jet takes no 64-bit parameters: the ImportID goes in as int.
+            Database.Execute("INSERT INTO DriverWorkingDays (RecID, FK_UserID, ImportID, Datum, Distance, PresenceCounter) VALUES (@id, @userID, @importID, @datum, @distance, @presence)",
+                             Database.NextId("DriverWorkingDays", "RecID"), userId, (int)importId, day.Date, distance, presenceCounter);
+            return true;
+        }
     }
 }

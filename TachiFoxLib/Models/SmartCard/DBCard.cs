@@ -1,4 +1,5 @@
 using System;
+using TachiFoxLib.Models.Export.Tachodrive;
 
 namespace TachiFoxLib.Models.SmartCard
 {
@@ -31,5 +32,27 @@ namespace TachiFoxLib.Models.SmartCard
         public string CompanyAddress { get; set; }
 
         public string CardHolderPreferredLanguage { get; set; }
+
+        /// <summary>
+        /// The card of a company-card file read by DataFileReader (not stored).
+        /// </summary>
+        public static DBCard convertFrom(CompanyData companyData)
+        {
+            CardIdentification card = companyData.CardIdentification ?? new CardIdentification();
+            CompanyCardHolderIdentification company = companyData.CompanyCardHolderIdentification ?? new CompanyCardHolderIdentification();
+            return new DBCard
+            {
+                CardChipIC = companyData.CardChipIdentification?.IcSerialNumber,
+                CardNumber = card.CardNumber,
+                CardIssuingMemberState = card.CardIssuingMemberState,
+                CardIssuingAuthorityName = card.CardIssuingAuthorityName,
+                CardIssueDate = DriverCardDataType.ParseTime(card.CardIssueDate),
+                CardValidityBegin = DriverCardDataType.ParseTime(card.CardValidityBegin),
+                CardExpiryDate = DriverCardDataType.ParseTime(card.CardExpiryDate),
+                CompanyName = company.CompanyName,
+                CompanyAddress = company.CompanyAddress,
+                CardHolderPreferredLanguage = company.CardHolderPreferredLanguage
+            };
+        }
     }
 }

@@ -3364,7 +3364,7 @@ namespace TachiFox.GUI.ViewData
 
             if (data == null) return;
 
-            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.OK)
+            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.Yes)
             {
                 _cardWorker.RunStoreCardWorker(data);
             }
@@ -3393,7 +3393,7 @@ namespace TachiFox.GUI.ViewData
 
             if (data == null) return;
 
-            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.OK)
+            if (ShowCardDataInfo(user, import) == WPFControls.WPFMessageBoxResult.Yes)
             {
                 _companyCardWorker.RunStoreCardWorker(data);
             }

@@ -110,7 +110,7 @@ namespace TachiFox.GUI.ViewData.SmartCard
             var worker = sender as BackgroundWorker;
             if (worker == null) return;
 
-            if (Settings.Language == (int)Languages.French)
+            if (Settings.Language == (int)ProgramLanguage.FR)
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }

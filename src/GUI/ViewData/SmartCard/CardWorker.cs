@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using NLog;
+using TachiFox.Common;
 using TachiFox.GUI.View;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.ViewData.List;

@@ -243,7 +243,7 @@ namespace TachiFox.GUI.ViewData.SmartCard
 
             // A BackgroundWorker thread does not take on the UI thread's UI culture, so French is
             // set again here for the Resources strings used in progress text and errors.
-            if (Settings.Language == (int)Languages.French)
+            if (Settings.Language == (int)ProgramLanguage.FR)
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }
@@ -494,7 +494,7 @@ namespace TachiFox.GUI.ViewData.SmartCard
 
             // The UI culture is set again on the worker thread so the Resources lookups below
             // return French text.
-            if (Settings.Language == (int) Languages.French)
+            if (Settings.Language == (int)ProgramLanguage.FR)
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }

@@ -88,7 +88,7 @@ namespace TachiFox.GUI.ViewData.UserControlData {
         }
 
         public String GetDeleteDateString() {
-            return GetDeleteDate().ToString(Format.ShortDatePattern);
+            return GetDeleteDate().ToString(ShortDatePattern);
         }
 
         #endregion

@@ -186,7 +186,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 User userNewCard = User.CreateUser(User.GetStoredCardNumber(user), user.LastName, user.FirstName, user.DateOfBirth,
                                                     user.Language, user.BeginDate, user.EndDate, user.StateID);
 
-                if (BaseViewData.ShowNewCardInfo(user, userNewCard) == WPFControls.WPFMessageBoxResult.OK)
+                if (BaseViewData.ShowNewCardInfo(user, userNewCard) == WPFControls.WPFMessageBoxResult.Yes)
                 {
                     // The stored dates, state and calendar are copied from the record matched to
                     // the earlier card.

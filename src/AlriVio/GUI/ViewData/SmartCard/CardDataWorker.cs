@@ -13,13 +13,11 @@ using NLog;
 using TachiFox.GUI.View;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.ViewData.UserControlData;
-using TachiFoxLib.Common.Types;
 using TachiFox.Common;
 using TachiFoxLib;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.Directory;
 using TachiFoxLib.Models.SmartCard;
-using TachiFoxLib.Models.SmartCard.Events;
 using WPFControls;
 
 namespace TachiFox.GUI.ViewData.SmartCard
@@ -119,9 +117,9 @@ namespace TachiFox.GUI.ViewData.SmartCard
 
             if (backgroundWorker == null) return;
 
-            // The UI culture of the worker thread is set only when the German language setting is
+            // The UI culture of the worker thread is set when the French language setting is
             // active. Resource texts for progress are read on this thread.
-            if (Settings.Language == (int)LanguageEnum.Deutsch)
+            if (Settings.Language == (int)ProgramLanguage.FR)
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }
