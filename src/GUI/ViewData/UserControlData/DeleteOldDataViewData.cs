@@ -95,7 +95,7 @@ namespace TachiFox.GUI.ViewData.UserControlData {
 
         #region Methoden - Privat
 
-        void Store()
+        protected override void Store()
         {
             DialogResult = WPFMessageBoxResult.Yes;
             var filter = DownloadKeyArchiv.FileFilter;

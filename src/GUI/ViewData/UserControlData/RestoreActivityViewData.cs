@@ -378,17 +378,17 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 foreach (DriverCardDataType driverCardDataType in listDriverCardDataType)
                 {
-                    // Each driver is added once, and only when it is a new user or has a new card.
-                    if((driverCardDataType.driverInfo.IsNewUser || driverCardDataType.driverInfo.HasNewCard) && !userColl.Contains(driverCardDataType.driverInfo))
+                    // Each driver (by card number) is added once, and only when it is a new user or has a new card.
+                    if((driverCardDataType.driverInfo.IsNewUser || driverCardDataType.driverInfo.HasNewCard) && !userColl.Any(u => u.CardNumber == driverCardDataType.driverInfo.CardNumber))
                         userColl.Add(driverCardDataType.driverInfo);
                 }
 
-                // Only the last user's check is kept, so storing depends on the last user alone;
-                // with no users it stays true.
+                // Every user is checked; storing needs all of them to pass; with no users it stays
+                // true.
                 Boolean resultOfUserCheck = true;
                 foreach(User user in userColl)
                 {
-                    resultOfUserCheck = CheckUser(user);
+                    resultOfUserCheck = CheckUser(user) && resultOfUserCheck;
                 }
                 if(resultOfUserCheck)
                 {
