@@ -88,14 +88,14 @@ namespace TachiFox.GUI.ViewData.UserControlData {
         }
 
         public String GetDeleteDateString() {
-            return GetDeleteDate().ToString(Format.ShortDatePattern);
+            return GetDeleteDate().ToString(ShortDatePattern);
         }
 
         #endregion
 
         #region Methoden - Privat
 
-        void Store()
+        protected override void Store()
         {
             DialogResult = WPFMessageBoxResult.Yes;
             var filter = DownloadKeyArchiv.FileFilter;
