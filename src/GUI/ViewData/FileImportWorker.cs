@@ -164,7 +164,7 @@ namespace TachiFox.GUI.ViewData
 
             if (worker != null)
             {
-                if (Common.Settings.Language == (int)Settings.LanguageType.FR)
+                if (Common.Settings.Language == (int)Common.Settings.LanguageType.FR)
                 {
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
                 }
