@@ -190,16 +190,14 @@ namespace TachiFox.GUI.ViewData {
                     logger.Error(e.Error);
                     return;
                 }
-                // The message names Data.zip in the data path, although the file checked was the
-                // temporary outer zip.
                 if (!(bool)e.Result) {
                     WPFMessageBox.Show(
                         Resources.Export,
-                        Resources.File_NotFound + ": " + p.DataPath + DataFileName,
+                        Resources.File_NotFound + ": " + p.DataPath + TempZipFileName,
                         string.Empty,
                         WPFMessageBoxButtons.OK,
                         WPFMessageBoxImage.Exclamation);
-                    logger.Info("File {0} not found.", p.DataPath + DataFileName);
+                    logger.Info("File {0} not found.", p.DataPath + TempZipFileName);
                 }
                 // Subscribers are notified after both success and a false result, but not after an
                 // error or an exception in this handler.
