@@ -108,14 +108,15 @@ namespace TachiFox.GUI.ViewData
                 FileName = DateTime.Now.ToString("yyyyMMdd_HHmm") + "_" + Resources.ProgramNameInternal + "_Data",
                 Filter = "ZIP Files (.zip)|*.zip"
             };
-            if (saveFileDialog.ShowDialog() != true)
+            if (saveFileDialog.ShowDialog() == true)
             {
-                return;
+                File.Copy(package, saveFileDialog.FileName, true);
+                logger.Info("Export saved to {0}.", saveFileDialog.FileName);
+                WPFMessageBox.Show(Resources.Export, Resources.Export_SuccessfullyCompleted, WPFMessageBoxButtons.OK, WPFMessageBoxImage.Information);
             }
 
-            File.Copy(package, saveFileDialog.FileName, true);
-            logger.Info("Export saved to {0}.", saveFileDialog.FileName);
-            WPFMessageBox.Show(Resources.Export, Resources.Export_SuccessfullyCompleted, WPFMessageBoxButtons.OK, WPFMessageBoxImage.Information);
+            // A package left behind would be offered again after an export that built none.
+            File.Delete(package);
         }
     }
 }
