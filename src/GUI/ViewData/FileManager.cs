@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Microsoft.Win32;
 using NLog;
+using TachiFox.GUI.ViewData.UserControlData;
 using TachiFox.Properties;
 using TachiFoxLib.Models;
 using WPFControls;
@@ -62,8 +63,9 @@ namespace TachiFox.GUI.ViewData
 
         /// <summary>
         /// Copies the files of sourceDirName into destDirName (created when missing), over files of
-        /// the same name, and with copySubDirs its subfolders too. A folder that is not there, or
-        /// no target, has nothing to copy (e.g. no backup folder chosen yet).
+        /// the same name, and with copySubDirs its subfolders too, as the storage dialog copies the
+        /// data folder. A folder that is not there, or no target, has nothing to copy (e.g. no
+        /// backup folder chosen yet).
         /// </summary>
         public static void DirectoryCopy(string sourceDirName, string destDirName, bool copySubDirs)
         {
@@ -74,20 +76,16 @@ namespace TachiFox.GUI.ViewData
             }
 
             DirectoryInfo source = new DirectoryInfo(sourceDirName);
+            if (copySubDirs)
+            {
+                UserStorageViewData.CopyAll(source, new DirectoryInfo(destDirName));
+                return;
+            }
+
             Directory.CreateDirectory(destDirName);
             foreach (FileInfo file in source.GetFiles())
             {
                 file.CopyTo(Path.Combine(destDirName, file.Name), true);
-            }
-
-            if (!copySubDirs)
-            {
-                return;
-            }
-
-            foreach (DirectoryInfo subDir in source.GetDirectories())
-            {
-                DirectoryCopy(subDir.FullName, Path.Combine(destDirName, subDir.Name), true);
             }
         }
 
