@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.Data.Common;
@@ -192,8 +193,8 @@ namespace TachiFoxLib.Models
         }
 
         /// <summary>
-        /// Runs each CREATE TABLE of the schema script whose table is missing, so the script can
-        /// run on every start.
+        /// Runs each CREATE TABLE of the schema script whose table is missing, and the INSERTs into
+        /// the tables it has just created, so the script can run on every start.
         /// </summary>
         private void CreateTables()
         {
@@ -207,12 +208,20 @@ namespace TachiFoxLib.Models
 
             using (DbConnection connection = Open())
             {
+                List<string> created = new List<string>();
                 foreach (string statement in script.Split(';'))
                 {
+                    // The rows a script inserts fill a table only when it is created.
                     Match table = Regex.Match(statement, @"CREATE\s+TABLE\s+(\w+)", RegexOptions.IgnoreCase);
-                    if (!table.Success || TableExists(connection, table.Groups[1].Value))
+                    Match insert = Regex.Match(statement, @"INSERT\s+INTO\s+(\w+)", RegexOptions.IgnoreCase);
+                    if (insert.Success ? !created.Contains(insert.Groups[1].Value) : !table.Success || TableExists(connection, table.Groups[1].Value))
                     {
                         continue;
+                    }
+
+                    if (table.Success)
+                    {
+                        created.Add(table.Groups[1].Value);
                     }
 
                     using (DbCommand command = CreateCommand(connection, statement, new object[0]))

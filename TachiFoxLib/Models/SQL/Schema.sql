@@ -154,3 +154,70 @@ CREATE TABLE CompanyCardImports (
     CardNumber TEXT(20),
     ImportTime DATETIME
 );
+
+-- Holiday calendars and special days: a calendar (one community) with its years and their days,
+-- the drivers' special days and their types (filled below when the table is created).
+CREATE TABLE HolidaySchemes (
+    SchemeID INTEGER NOT NULL CONSTRAINT PK_HolidaySchemes PRIMARY KEY,
+    SchemeDescription TEXT(100),
+    SchemeVersion TEXT(20),
+    CountryCode TEXT(10),
+    CountryName TEXT(100),
+    RegionCode TEXT(10),
+    RegionName TEXT(100),
+    ComunityCode TEXT(100),
+    ComunityName TEXT(100),
+    CreateDate DATETIME,
+    ChangeDate DATETIME,
+    SchemeSource TEXT(255),
+    ChangeText TEXT(255),
+    SchemeComment TEXT(255)
+);
+
+CREATE TABLE HolidayYears (
+    YearID INTEGER NOT NULL CONSTRAINT PK_HolidayYears PRIMARY KEY,
+    SchemeID INTEGER NOT NULL,
+    HolidayYear INTEGER
+);
+
+CREATE TABLE HolidayDays (
+    DayID INTEGER NOT NULL CONSTRAINT PK_HolidayDays PRIMARY KEY,
+    YearID INTEGER NOT NULL,
+    HolidayDate DATETIME,
+    NameDE TEXT(100),
+    NameFR TEXT(100),
+    Share DOUBLE
+);
+
+CREATE TABLE SpecialDays (
+    SpecialDayID INTEGER NOT NULL CONSTRAINT PK_SpecialDays PRIMARY KEY,
+    UserID INTEGER NOT NULL,
+    HolidayID INTEGER,
+    SpecialDayTypeID INTEGER,
+    StartDate DATETIME,
+    EndDate DATETIME,
+    StartTime TEXT(6),
+    EndTime TEXT(6),
+    Duration TEXT(6),
+    IsFullDay INTEGER,
+    IsActive INTEGER,
+    SeriesIndex INTEGER,
+    SpecialDayComment TEXT(255)
+);
+
+CREATE TABLE SpecialDayTypes (
+    TypeID INTEGER NOT NULL CONSTRAINT PK_SpecialDayTypes PRIMARY KEY,
+    DescriptionDE TEXT(100),
+    DescriptionFR TEXT(100),
+    Is26WeekRelevant INTEGER,
+    IsWork INTEGER
+);
+
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (11, 'Ferien', 'Vacances', 1, 0);
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (12, 'Krankheit', 'Maladie', 1, 0);
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (13, 'Unfall', 'Accident', 1, 0);
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (14, 'Todesfall', 'Deuil', 1, 0);
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (15, 'Militärdienst', 'Service militaire', 1, 1);
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (16, 'Weiterbildung', 'Formation continue', 1, 1);
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (17, 'Kompensation Nachtarbeit', 'Compensation travail de nuit', 0, 0);
+INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (20, 'Feiertag', 'Jour férié', 1, 0);
