@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using System.Diagnostics;
 
 using TachiFoxLib;
-using TachiFoxLib.Models.Content.CompanyModel;
 using TachiFoxLib.Models;
 
 

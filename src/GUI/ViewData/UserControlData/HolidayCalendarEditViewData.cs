@@ -37,6 +37,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
 		#region Properties
 
+		public Base.Language ProgramLanguage { get; set; } = Base.Language.German;
+
 		public override object UserControlDataContext
 		{
 			get

@@ -35,7 +35,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
         private User _currentUser = null;
 
-        private SpecialDay _originalSpecialDay = null;
+        private TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay _originalSpecialDay = null;
 
         private readonly int _languageID = Common.Settings.Language;
 
@@ -71,14 +71,14 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     // of OnSpecialDayPropertyChanged resets HasChanged, so a freshly bound entry
                     // starts unchanged.
                     OnSpecialDayPropertyChanged(value, new System.ComponentModel.PropertyChangedEventArgs("UserControlDataContext"));
-                    ((SpecialDay)_userControlDataContext).PropertyChanged += new PropertyChangedEventHandler(SpecialDayEditViewData_PropertyChanged);
+                    ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)_userControlDataContext).PropertyChanged += new PropertyChangedEventHandler(SpecialDayEditViewData_PropertyChanged);
 
                     // Loads every special day of this user only to find the stored copy with the
                     // same ID; a new entry has no match and falls through to the copy built below.
-                    List<SpecialDay> allWorkingHours = SpecialDay.Load(((SpecialDay)UserControlDataContext).UserID);
-                    IEnumerable<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay> query = allWorkingHours.Where(specDay=>specDay.ID == ((SpecialDay)UserControlDataContext).ID);
+                    List<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay> allWorkingHours = TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.Load(((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).UserID);
+                    IEnumerable<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay> query = allWorkingHours.Where(specDay=>specDay.ID == ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).ID);
 
-                    SpecialDay workingHour = (SpecialDay) UserControlDataContext;
+                    TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay workingHour = (TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay) UserControlDataContext;
                     // Times are only editable on active, partial-day entries; full-day entries use
                     // a fixed duration instead.
                     TimeIsEditable = workingHour.IsActive && !workingHour.IsFullDay;
@@ -110,21 +110,21 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     {
                         // No stored match: snapshot the current values instead. ID, UserID, type
                         // and series are not copied.
-                        _originalSpecialDay = new SpecialDay()
+                        _originalSpecialDay = new TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay()
                                                   {
-                                                      Comment = ((SpecialDay)UserControlDataContext).Comment,
-                                                      DurationString = ((SpecialDay)UserControlDataContext).DurationString,
-                                                      StartDate = ((SpecialDay)UserControlDataContext).StartDate,
-                                                      StartTimeString = ((SpecialDay)UserControlDataContext).StartTimeString,
-                                                      EndDate = ((SpecialDay)UserControlDataContext).EndDate,
-                                                      EndTimeString = ((SpecialDay)UserControlDataContext).EndTimeString,
-                                                      HolidayID = ((SpecialDay)UserControlDataContext).HolidayID,
-                                                      IsFullDay = ((SpecialDay)UserControlDataContext).IsFullDay
+                                                      Comment = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).Comment,
+                                                      DurationString = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).DurationString,
+                                                      StartDate = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).StartDate,
+                                                      StartTimeString = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).StartTimeString,
+                                                      EndDate = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).EndDate,
+                                                      EndTimeString = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).EndTimeString,
+                                                      HolidayID = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).HolidayID,
+                                                      IsFullDay = ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).IsFullDay
                                                   };
                     }
 
                     // The cast to int assumes user IDs fit in an int.
-                    _currentUser = User.LoadUserById((int)((SpecialDay)UserControlDataContext).UserID);
+                    _currentUser = User.LoadUserById((int)((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).UserID);
                     UserName = _currentUser.LastName + ", " + _currentUser.FirstName;
                 }
             }
@@ -170,7 +170,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         {
             return new SpecialDayEditViewData()
                        {
-                           UserControlDataContext = userControlDataContext as SpecialDay,
+                           UserControlDataContext = userControlDataContext as TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay,
                            DisplayName = displayName
                        };
         }
@@ -243,12 +243,12 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     {
                         // Type 20 is offered only while the entry is inactive; choosing it makes
                         // the entry inactive, see the SpecialDayTypeID branch below.
-                        if(item.ID == 20 && ((SpecialDay)UserControlDataContext).IsActive)
+                        if(item.ID == 20 && ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).IsActive)
                             continue;
 
                         // Work types are hidden unless the entry already has that type, so they
                         // can be kept but not newly chosen.
-                        if (item.IsWork && !(((SpecialDay)UserControlDataContext).SpecialDayTypeID == item.ID))
+                        if (item.IsWork && !(((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).SpecialDayTypeID == item.ID))
                             continue;
 
                         Brush labelColor = Brushes.Black;
@@ -303,7 +303,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             if (result != WPFMessageBoxResult.OK) return;
 
-            SpecialDay day = (SpecialDay)UserControlDataContext;
+            TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day = (TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext;
             DeleteSpecialDay(day);
             goBack();
         }
@@ -315,7 +315,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         {
             get
             {
-                return ((SpecialDay) UserControlDataContext).IsActive;
+                return ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay) UserControlDataContext).IsActive;
             }
         }
 
@@ -329,7 +329,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 if (!HasChanged)
                     return false;
 
-                SpecialDay obj = (SpecialDay)UserControlDataContext;
+                TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay obj = (TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext;
                 if (!obj.IsValid) return false;
                 if (!obj.IsActive) return false;
                 if (obj.Comment == string.Empty) return false;
@@ -339,7 +339,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
         public override void Save()
         {
-            SpecialDay result = (SpecialDay)UserControlDataContext;
+            TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay result = (TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext;
 
             // Durations under ten minutes need confirmation; on Cancel the screen stays open with
             // nothing saved.
@@ -409,7 +409,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             }
         }
 
-        private void SaveSpecialDay(SpecialDay day)
+        private void SaveSpecialDay(TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day)
         {
             if (day != null && day.IsValid)
             {
@@ -422,12 +422,12 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     if (nbOfDays > 0)
                     {
                         // Next free series number: one more than the current maximum.
-                        long maxSerieID = SpecialDay.GetMaxSerieID() + 1;
+                        long maxSerieID = TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.GetMaxSerieID() + 1;
                         bool isFirst = false;
                         // The end date is inclusive, so nbOfDays + 1 rows are written.
                         for (int i = 0; i <= nbOfDays; i++)
                         {
-                            SpecialDay newDay = new SpecialDay()
+                            TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay newDay = new TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay()
                                                 {
                                                     UserID = day.UserID,
                                                     HolidayID = day.HolidayID,
@@ -462,7 +462,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                                     // before the first new row is written. The delete result is
                                     // overwritten, so the rows are written whether or not the
                                     // delete succeeded.
-                                    isFirst = day.SeriesIndex > 0 ? SpecialDay.DeleteBySerieId(day.SeriesIndex) : SpecialDay.Delete(day.ID);
+                                    isFirst = day.SeriesIndex > 0 ? TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.DeleteBySerieId(day.SeriesIndex) : TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.Delete(day.ID);
                                     isFirst = true;
                                 }
                                 if(!isFirst)
@@ -487,7 +487,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                         // this day as a new standalone row.
                         if (day.SeriesIndex > 0)
                         {
-                            SpecialDay.DeleteBySerieId(day.SeriesIndex);
+                            TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.DeleteBySerieId(day.SeriesIndex);
                             day.SeriesIndex = 0;
                             ErrorCode = day.Save();
                         }
@@ -510,13 +510,13 @@ namespace TachiFox.GUI.ViewData.UserControlData
             }
         }
 
-        private void DeleteSpecialDay(SpecialDay day)
+        private void DeleteSpecialDay(TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day)
         {
             if(day == null)
                 return;
 
             // Deleting any member of a series deletes the whole series.
-            bool res = day.SeriesIndex > 0 ? SpecialDay.DeleteBySerieId(day.SeriesIndex) : SpecialDay.Delete(day.ID);
+            bool res = day.SeriesIndex > 0 ? TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.DeleteBySerieId(day.SeriesIndex) : TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.Delete(day.ID);
         }
 
         private void OnSpecialDayPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -525,7 +525,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             // again.
             HasChanged = true;
 
-            SpecialDay obj = (SpecialDay) sender;
+            TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay obj = (TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay) sender;
 
             if (obj != null)
             {

@@ -5,9 +5,6 @@ using TachiFox.GUI.ViewData;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.Content;
 using TachiFoxLib.Models.Content.HolidayModel;
-using TachiFoxLib.Utility;
-using modelHelper = TachiFoxLib.Utility.HolidayModelHelper;
-using wpfs = TachiFoxLib.Utility.ExternalSpecialWPFServices;
 
 namespace TachiFox.GUI.ViewData.UserControlData.Holiday
 {

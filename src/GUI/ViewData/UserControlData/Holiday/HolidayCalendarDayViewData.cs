@@ -31,6 +31,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
         private HolidayScheme _scheme;
 
         public int NbrOfStoredHolidayCalendar { get; set; }
+        public Base.Language ProgramLanguage { get; set; } = Base.Language.German;
         public string InfoTextTop { get { return TFProUIStrings.HolidayCalendarDayOverviewTitle + ":"; } }
         public string BtnCreateNewText { get { return TFProUIStrings.HolidayCalendarMenuCreateDay; } }
         public BitmapImage ImageDeleteSymbol { get { return TFProUIStrings.DeleteSymbol.ToBitmapImage(); } }
@@ -187,7 +188,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
             {
                 return;
             }
-            SpecialDay specialDay = null;
+            TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay specialDay = null;
 
             day.ProgramLanguage = ProgramLanguage;
 
@@ -238,7 +239,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                             {
                                 // Duration is full-time hours times the day's share; 8.0 hours and
                                 // a share of 0.5 give 04:00.
-                                specialDay = new SpecialDay { UserID = user.ID, HolidayID = day.ID, SpecialDayTypeID = (long)SpecialDayTypes.Holiday, StartDate = day.Date, StartTimeString = TimeSpan.Zero.ToString24TimeFormat(), EndTimeString = TimeSpan.Zero.ToString24TimeFormat(), DurationString = TimeSpan.FromHours(fullTimeHours * day.Share).ToString24TimeFormat(), IsFullDay = true, SeriesIndex = 0, Comment = day.DisplayName };
+                                specialDay = new TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay { UserID = user.ID, HolidayID = day.ID, SpecialDayTypeID = (long)SpecialDayTypes.Holiday, StartDate = day.Date, StartTimeString = TimeSpan.Zero.ToString24TimeFormat(), EndTimeString = TimeSpan.Zero.ToString24TimeFormat(), DurationString = TimeSpan.FromHours(fullTimeHours * day.Share).ToString24TimeFormat(), IsFullDay = true, SeriesIndex = 0, Comment = day.DisplayName };
                                 specialDay.Save();
                             }
                         }
@@ -253,7 +254,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                 if (res > 0)
                 {
                     //WichtigeTermine aktualisieren
-                    specialDay = SpecialDay.LoadByHolidayDayID(day.ID);
+                    specialDay = TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.LoadByHolidayDayID(day.ID);
                     if (specialDay != null)
                     {
                         specialDay.Comment = day.DisplayName;

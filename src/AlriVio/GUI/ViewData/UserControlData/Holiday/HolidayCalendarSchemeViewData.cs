@@ -387,7 +387,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                              {
                                  foreach (var user in users)
                                  {
-                                             SpecialDay.SyncHolidayDaysByUserId(user.ID, holidayDays, fullTimeWorkHours);
+                                             TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId(user.ID, holidayDays, fullTimeWorkHours);
                                  }
                              }
                          }
