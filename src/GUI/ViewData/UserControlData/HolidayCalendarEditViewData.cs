@@ -216,7 +216,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
 				WPFMessageBoxResult resultMessageBox = WPFMessageBox.Show(String.Format(Properties.Resources.Window_Title_Program, Properties.Resources.Portal_Connect_Update_Data_Validate), sMessage, WPFMessageBoxButtons.OK, WPFMessageBoxImage.Warning);
 			}
-			else
+			else if(nResult > 0)
 			{
 				this.OnRequestClose();
 			}

@@ -108,6 +108,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                 return;
             }
 
+            HolidayComunities.Clear();
             foreach (HolidayCountry c in scheme.HolidayCountries)
             {
                 foreach (HolidayRegion r in c.HolidayRegions)
@@ -153,9 +154,10 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                 WPFMessageBoxImage.Question);
             if (result == WPFMessageBoxResult.OK)
             {
-                // The day leaves the list only when the database delete succeeds and a year is
-                // selected; otherwise the error box is shown even if the delete itself succeeded.
-                if (HolidayDay.Delete(day.ID) && SelectedHolidayYear != null)
+                // The day leaves the list when it was never stored or the database delete succeeds,
+                // and a year is selected; otherwise the error box is shown even if the delete itself
+                // succeeded.
+                if ((day.ID <= 0 || HolidayDay.Delete(day.ID)) && SelectedHolidayYear != null)
                 {
                     HolidayYear year = SelectedHolidayYear;
                     if (year != null && year.HolidayDays != null)

@@ -56,6 +56,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                 // The cursor is reset in finally so it cannot stay as the wait cursor if loading
                 // throws.
                 _schemeItems = HolidaySchemeFlat.LoadScheme(-1, -1, true, false);
+                HolidayCalendarSchemes.Clear();
                 SetSchemeItems(_schemeItems);
             }
             finally
@@ -348,6 +349,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
             if (scheme.ID <= 0)
             {
                 saveResult = scheme2Save.Save();
+                scheme.ID = scheme2Save.ID;
             }
             else
             {
