@@ -154,3 +154,20 @@ CREATE TABLE CompanyCardImports (
     CardNumber TEXT(20),
     ImportTime DATETIME
 );
+
+-- Licence and activation (issue 9): the customer data of the activation, one row
+CREATE TABLE Activation (
+    InstallationNumber TEXT(50),
+    SerialNumber TEXT(50),
+    UserName TEXT(100),
+    Parameter TEXT(100),
+    FirstName TEXT(100),
+    LastName TEXT(100),
+    CompanyName TEXT(100),
+    City TEXT(100),
+    PostalCode TEXT(20),
+    Country TEXT(100),
+    Email TEXT(255),
+    ClientLanguage TEXT(50),
+    NewsLetter INTEGER
+);
