@@ -3,8 +3,6 @@ using System.IO;
 
 using NLog;
 
-using ShLib.All.Lib;
-
 using TachiFox.Common;
 
 using TachiFoxLib.Models;

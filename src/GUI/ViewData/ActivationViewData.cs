@@ -14,6 +14,7 @@ namespace TachiFox.GUI.ViewData
     using TachiFoxLib.Models;
     using TachiFoxLib.Models.INI;
     using TachiFoxLib.Properties;
+    using Resources = TachiFox.Properties.Resources;
 
     using WPFControls;
 
