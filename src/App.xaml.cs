@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using NLog;
 using TachiFox.GUI.View;
 using TachiFox.GUI.ViewData;
+using TachiFox.Models.Communication;
 using TachiFox.Properties;
 using TachiFoxLib;
 using TachiFoxLib.Models;
@@ -67,21 +68,13 @@ namespace TachiFox
                 return;
             }
 
-            // The portal writes the INI file when it activates the installation.
-            if (!File.Exists(iniFilePath))
+            // Activations are decided by the portal, which writes the INI file when it activates.
+            Activation.Portal = new PortalActivation();
+            if (!File.Exists(iniFilePath) && !Prolog.ShowActivationWindow(false))
             {
-                ActivationWindows activationWindow = new ActivationWindows();
-                ActivationViewData activationViewData = new ActivationViewData(Activation.Load());
-                activationViewData.RequestClose += activationWindow.Close;
-                activationWindow.DataContext = activationViewData;
-                activationWindow.ShowDialog();
-
-                if (!File.Exists(iniFilePath))
-                {
-                    logger.Info("The installation is not activated.");
-                    Shutdown();
-                    return;
-                }
+                logger.Info("The installation is not activated.");
+                Shutdown();
+                return;
             }
 
             MainViewData mainViewData = new MainViewData(iniFilePath, paths);
