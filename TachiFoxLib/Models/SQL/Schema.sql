@@ -221,3 +221,19 @@ INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelev
 INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (16, 'Weiterbildung', 'Formation continue', 1, 1);
 INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (17, 'Kompensation Nachtarbeit', 'Compensation travail de nuit', 0, 0);
 INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (20, 'Feiertag', 'Jour férié', 1, 0);
+-- Licence and activation (issue 9): the customer data of the activation, one row
+CREATE TABLE Activation (
+    InstallationNumber TEXT(50),
+    SerialNumber TEXT(50),
+    UserName TEXT(100),
+    Parameter TEXT(100),
+    FirstName TEXT(100),
+    LastName TEXT(100),
+    CompanyName TEXT(100),
+    City TEXT(100),
+    PostalCode TEXT(20),
+    Country TEXT(100),
+    Email TEXT(255),
+    ClientLanguage TEXT(50),
+    NewsLetter INTEGER
+);
