@@ -51,7 +51,7 @@ namespace TachiFox.GUI.ViewData
         {
             try
             {
-                TachoDrive objDownloadKey = null;
+                TachiFoxLib.Models.TachoDrive.TachoDrive objDownloadKey = null;
 
                 if (!TestTachoDrive(ref objDownloadKey, RemovableDrive.TACHODRIVE_CMD.TD_PROTECT, true))
                 {
@@ -89,7 +89,7 @@ namespace TachiFox.GUI.ViewData
 
             try
             {
-                TachoDrive objDownloadKey = null;
+                TachiFoxLib.Models.TachoDrive.TachoDrive objDownloadKey = null;
 
                 if (!TestTachoDrive(ref objDownloadKey, RemovableDrive.TACHODRIVE_CMD.TD_PROTECT, true))
                 {
@@ -123,12 +123,12 @@ namespace TachiFox.GUI.ViewData
             }
         }
 
-        public void TestTachoDrive(ref TachoDrive drive, RemovableDrive.TACHODRIVE_CMD cmd)
+        public void TestTachoDrive(ref TachiFoxLib.Models.TachoDrive.TachoDrive drive, RemovableDrive.TACHODRIVE_CMD cmd)
         {
             TestTachoDrive(ref drive, cmd, false);
         }
 
-        public bool TestTachoDrive(ref TachoDrive drive, RemovableDrive.TACHODRIVE_CMD cmd, Boolean doSupressDefaultMsg)
+        public bool TestTachoDrive(ref TachiFoxLib.Models.TachoDrive.TachoDrive drive, RemovableDrive.TACHODRIVE_CMD cmd, Boolean doSupressDefaultMsg)
         {
             return TestTachoDrive(ref drive, cmd, doSupressDefaultMsg, false);
         }
@@ -138,7 +138,7 @@ namespace TachiFox.GUI.ViewData
         /// Returns false instead of throwing. The cursor is reset on every path because a wait
         /// cursor left behind would stick for the whole application.
         /// </summary>
-        internal bool TestTachoDrive(ref TachoDrive drive, RemovableDrive.TACHODRIVE_CMD cmd, Boolean doSupressDefaultMsg, Boolean doSupressErrorMsg)
+        internal bool TestTachoDrive(ref TachiFoxLib.Models.TachoDrive.TachoDrive drive, RemovableDrive.TACHODRIVE_CMD cmd, Boolean doSupressDefaultMsg, Boolean doSupressErrorMsg)
         {
             try
             {
@@ -148,7 +148,7 @@ namespace TachiFox.GUI.ViewData
 
                 try
                 {
-                    drive = TachoDrive.GetByName("TACHODRIVE", "TD ONE", "TACHODRIVE4");
+                    drive = TachiFoxLib.Models.TachoDrive.TachoDrive.GetByName("TACHODRIVE", "TD ONE", "TACHODRIVE4");
                 }
                 catch (ArgumentNullException exc)
                 {
@@ -207,7 +207,7 @@ namespace TachiFox.GUI.ViewData
         /// Calling this while an import is still running replaces the worker field before the busy
         /// check in RunWorker.
         /// </summary>
-        public void ReadAllDriverData(ref TachoDrive drive)
+        public void ReadAllDriverData(ref TachiFoxLib.Models.TachoDrive.TachoDrive drive)
         {
             worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
@@ -247,7 +247,7 @@ namespace TachiFox.GUI.ViewData
 
                 List<object> arguments = e.Argument as List<object>;
 
-                TachoDrive drive = (TachoDrive)arguments[0];
+                TachiFoxLib.Models.TachoDrive.TachoDrive drive = (TachiFoxLib.Models.TachoDrive.TachoDrive)arguments[0];
 
                 var collFileList = new List<string>();
 

@@ -12,7 +12,6 @@ using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.View;
 using TachiFox.GUI.ViewData.List;
 using TachiFox.GUI.ViewData.UserControlData;
-using TachiFoxLib.Classes;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.SQL;
 using TachiFoxLib.Models.TachoDrive;
