@@ -85,7 +85,7 @@ namespace TachiFox.GUI.ViewData
         /// </summary>
         public void ConfigureDLStick(object parameter)
         {
-            var config = (ConfigFile)parameter;
+            var config = (ConfigFile)Convert.ToInt32(parameter);
 
             try
             {
@@ -288,11 +288,11 @@ namespace TachiFox.GUI.ViewData
 
                     // File names containing C_ are driver-card files and those containing M_ are
                     // vehicle files. Anything else is skipped. A file counts as already imported
-                    // when an archive copy exists and the backup copy has the same length. Note
-                    // that this length check uses the backup file, not the archive file.
+                    // when an archive copy exists and the backup copy has the same length; a
+                    // missing backup copy makes it count as new, so it is imported and copied.
                     if (file.Contains("C_"))
                     {
-                        if (File.Exists(archiveFile))
+                        if (File.Exists(archiveFile) && File.Exists(backupFile))
                         { 
                             var f1 = new FileInfo(file);
                             var f2 = new FileInfo(backupFile);
@@ -322,7 +322,7 @@ namespace TachiFox.GUI.ViewData
                     {
                         if (file.Contains("M_"))
                         {
-                            if (File.Exists(archiveFile))
+                            if (File.Exists(archiveFile) && File.Exists(backupFile))
                             {
                                 var f1 = new FileInfo(file);
                                 var f2 = new FileInfo(backupFile);
