@@ -168,17 +168,33 @@ namespace TachiFoxLib.Models.TachoDrive
             return true;
         }
 
+        /// <summary>
+        /// The overview: the download is made at the unit's current time; the company is the
+        /// one of the newest company lock, else the one of the card that downloaded last.
+        /// </summary>
         private PRDT_Overview ReadOverview(out string vin, out string registration)
         {
             _position += 2 * CertificateLength;
             vin = ReadText(17);
             _position += 1;                                     // registration nation
             registration = ReadName(14);
-            _position += 4 + 8 + 1;                             // current time, downloadable period, card slots
-            DateTime downloadTime = ReadTime();
-            _position += FullCardNumberLength;                  // the card of the download
-            PRDT_Overview overview = new PRDT_Overview { DownloadTime = downloadTime, CompanyName = ReadName(NameLength) };
-            Skip(ReadNumber(1) * 98);                           // company locks
+            PRDT_Overview overview = new PRDT_Overview { DownloadTime = ReadTime() };
+            _position += 8 + 1 + 4 + FullCardNumberLength;      // downloadable period, card slots, last download time and card
+            overview.CompanyName = ReadName(NameLength);
+            DateTime newestLock = DateTime.MinValue;
+            for (int count = ReadNumber(1); count > 0; count--)
+            {
+                DateTime lockIn = ReadTime();
+                _position += 4;                                 // lock out
+                string company = ReadName(NameLength);
+                _position += NameLength + FullCardNumberLength; // address, card
+                if (lockIn >= newestLock)
+                {
+                    newestLock = lockIn;
+                    overview.CompanyName = company;
+                }
+            }
+
             Skip(ReadNumber(1) * 31);                           // controls
             _position += SignatureLength;
             return overview;
