@@ -64,6 +64,21 @@ namespace TachiFox.Tests
         [Fact]
         public void AnActivationIsNotValidWhenThePortalCannotBeReached()
         {
+            // Mono's web-services client replaces the configuration of its application domain (the
+            // other tests would lose their connection string), so the portal is asked in a domain of its own.
+            AppDomain domain = AppDomain.CreateDomain("portal", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                domain.DoCallBack(AskThePortal);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void AskThePortal()
+        {
             // A closed port on this machine: the portal cannot be reached from here.
             TachiFox.Properties.Settings.Default["TachiFox_ch_tachifox_portal_TachiFoxPortal"] = "http://127.0.0.1:1/TachiFoxPortal.asmx";
             Activation.Portal = new PortalActivation();
