@@ -1798,7 +1798,7 @@ namespace TachiFox.GUI.ViewData
                     return;
                 }
                 WPFControls.WPFMessageBoxResult dr = (WPFControls.WPFMessageBoxResult)propDialogResult.GetValue(sender, null);
-                if (dr != WPFControls.WPFMessageBoxResult.OK)
+                if (dr != WPFControls.WPFMessageBoxResult.Yes)
                 {
                     return;
                 }
@@ -1911,7 +1911,7 @@ namespace TachiFox.GUI.ViewData
             if(viewExportYear != null)
 			{
 				DateSelectionViewData<SelectExportYearViewData> viewWorkspace = viewExportYear;
-				if(viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.OK) return;
+				if(viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.Yes) return;
 
 				bool? dlgResult = fileDialog.ShowDialog();
 				if(dlgResult == false)
@@ -1973,7 +1973,7 @@ namespace TachiFox.GUI.ViewData
 				if (viewExportMonth != null)
 				{
 					DateSelectionViewData<SelectExportMonthViewData> viewWorkspace = viewExportMonth;
-					if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.OK) return;
+					if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.Yes) return;
 
 					bool? dlgResult = fileDialog.ShowDialog();
 					if(dlgResult == false)
@@ -2036,7 +2036,7 @@ namespace TachiFox.GUI.ViewData
 					if (viewExportWeek != null)
 					{
 						DateSelectionViewData<SelectExportWeekViewData> viewWorkspace = viewExportWeek;
-						if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.OK) return;
+						if (viewWorkspace.DialogResult != WPFControls.WPFMessageBoxResult.Yes) return;
 
 						bool? dlgResult = fileDialog.ShowDialog();
 						if (dlgResult == false)

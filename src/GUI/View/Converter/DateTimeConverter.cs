@@ -10,7 +10,6 @@ using TachiFoxLib;
 using TachiFox.GUI.View.UserControls;
 using TachiFox.GUI.View.UserControls.Card;
 using TachiFox.GUI.View;
-using TachiFoxLib.Models.Content.CompanyModel;
 
 
 namespace TachiFox.GUI.View.Converter {

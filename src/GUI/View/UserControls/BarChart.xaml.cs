@@ -373,7 +373,7 @@ namespace TachiFox.GUI.View.UserControls
 
             if (_ckeckBox != null && _ckeckBox.Tag.ToString() != String.Empty)
             {
-                Canvas _canvas = UserControls.GUIHelper.FindVisualChild<Canvas>(this);
+                Canvas _canvas = GUIHelper.FindVisualChild<Canvas>(this);
 
                 if (_canvas != null)
                 {
@@ -409,7 +409,7 @@ namespace TachiFox.GUI.View.UserControls
 
                 if (_ckeckBox != null && _ckeckBox.Tag.ToString() != String.Empty)
                 {
-                    Canvas _canvas = UserControls.GUIHelper.FindVisualChild<Canvas>(this);
+                    Canvas _canvas = GUIHelper.FindVisualChild<Canvas>(this);
 
                     if (_canvas != null)
                     {

@@ -31,33 +31,33 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
         private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
         private SelectBaseViewData _userControlDataContext;
-        private Models.BaseViewData.DataContextType DataCtxType =  Models.BaseViewData.DataContextType.Drivers;
+        private BaseViewData.DataContextType DataCtxType =  BaseViewData.DataContextType.Drivers;
  
 
         #region Constructor
 
-        public DateSelectionViewData(ComboBoxItem[] items, Models.BaseViewData.DataContextType ctxType): base()
+        public DateSelectionViewData(ComboBoxItem[] items, BaseViewData.DataContextType ctxType): base()
         {
             // Without data the combobox is shown, so the include-inactives checkbox stays hidden.
             this.Init(items, ctxType, null, true, null);
         }
 
-        public DateSelectionViewData(ComboBoxItem[] items, Models.BaseViewData.DataContextType ctxType, bool isShowComboBox): base()
+        public DateSelectionViewData(ComboBoxItem[] items, BaseViewData.DataContextType ctxType, bool isShowComboBox): base()
         {
             this.Init(items, ctxType, null, isShowComboBox, null);
         }
 
-        public DateSelectionViewData(ComboBoxItem[] items, Models.BaseViewData.DataContextType ctxType, bool isShowComboBox, string title ) : base()
+        public DateSelectionViewData(ComboBoxItem[] items, BaseViewData.DataContextType ctxType, bool isShowComboBox, string title ) : base()
         {
             this.Init(items, ctxType, null, isShowComboBox, title);
         }
 
-        public DateSelectionViewData(ComboBoxItem[] items, Models.BaseViewData.DataContextType ctxType, object data): base()
+        public DateSelectionViewData(ComboBoxItem[] items, BaseViewData.DataContextType ctxType, object data): base()
         {
             this.Init(items, ctxType, data, true, null);
         }
 
-        public DateSelectionViewData(ComboBoxItem[] items, Models.BaseViewData.DataContextType ctxType, object data, bool isShowComboBox) :
+        public DateSelectionViewData(ComboBoxItem[] items, BaseViewData.DataContextType ctxType, object data, bool isShowComboBox) :
             base()
         {
             this.Init(items, ctxType, data, isShowComboBox, null);
@@ -153,7 +153,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         /// <param name="items">Items for the combobox.</param>
         /// <param name="ctxType">Context type for creating subclasses instance on it's type.</param>
         /// <param name="data">Optional, store object data for the order report generation for instance.</param>
-        private void Init(ComboBoxItem[] items, Models.BaseViewData.DataContextType ctxType, object data, bool isComboBoxVisible, string title)
+        private void Init(ComboBoxItem[] items, BaseViewData.DataContextType ctxType, object data, bool isComboBoxVisible, string title)
         {
             // Stays -1 when no items are given, and the hosted instance is then built with that
             // id.
@@ -238,7 +238,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         /// The text and title of the previous instance are carried over, so switching items keeps
         /// what the user saw.
         /// </summary>
-        private T CreateInstance(int id, ReportTime reportTime, Models.BaseViewData.DataContextType ctxType, object data)
+        private T CreateInstance(int id, ReportTime reportTime, BaseViewData.DataContextType ctxType, object data)
         {
             string tmpTopText = null;
             string tmpTitle = this.Title;

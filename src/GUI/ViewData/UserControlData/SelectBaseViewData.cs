@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Linq;
 using TachiFox.GUI.ViewData.List;
 using static TachiFoxLib.Models.Base;
-using TachiFoxLib.Models.TachoDrive.InternalData;
+using VehicleUnit = TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
 using vhCalendar;
 using WPFControls;
 

@@ -5,7 +5,7 @@ using System.Linq;
 using TachiFox.Properties;
 using TachiFoxLib.Models;
 using static TachiFoxLib.Models.Base;
-using TachiFoxLib.Models.TachoDrive.InternalData;
+using VehicleUnit = TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
 using vhCalendar;
 
 namespace TachiFox.GUI.ViewData.UserControlData

@@ -529,7 +529,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
         {
             if (moveViewData == null) throw new ArgumentNullException("moveViewData");
             // A driver is required. A cancelled dialog or a null user creates no report.
-            if (moveViewData.DialogResult != WPFMessageBoxResult.Yes || _user == null)
+            if (moveViewData.DialogResult != WPFMessageBoxResult.OK || _user == null)
                 return;
 
             ReportBuilder appWrapper = new ReportBuilder();
@@ -596,8 +596,8 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
         private void ProcessReportViewData(int vinID, ReportMovementVehicleViewData viewData)
         {
-            // Any answer other than Yes, or a negative vehicle id, creates no report.
-            if (viewData.DialogResult != WPFMessageBoxResult.Yes || vinID < 0)
+            // Any answer other than OK, or a negative vehicle id, creates no report.
+            if (viewData.DialogResult != WPFMessageBoxResult.OK || vinID < 0)
                 return;
 
             ReportBuilder appWrapper = new ReportBuilder();

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+
+namespace TachiFoxLib.Models.Report.Content
+{
+    /// <summary>
+    /// One special day of a driver as the reports count it: a full day (counted as the full-time
+    /// work hours) or a part day of the given duration; Is26WeekRelevant adds it to the 26-week
+    /// working time.
+    /// </summary>
+    public class SpecialDayEntry
+    {
+        public DateTime Day { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsFullDay { get; set; }
+
+        public TimeSpan Duration { get; set; }
+
+        public bool Is26WeekRelevant { get; set; }
+
+        public TimeSpan Hours(TimeSpan fullTimeWorkHours)
+        {
+            return IsFullDay ? fullTimeWorkHours : Duration;
+        }
+
+        /// <summary>
+        /// The special days of a driver from the day of 'from' to the day of 'to'.
+        /// JOIN #8: the special days are stored by TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay
+        /// (issue #8); until that is joined here (SpecialDay.Load(userID, from, to, true) mapped to
+        /// entries), no special days are found.
+        /// </summary>
+        public static List<SpecialDayEntry> Load(int userID, DateTime from, DateTime to)
+        {
+            return new List<SpecialDayEntry>();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using TachiFoxLib.Models.Report.ReportModel;
+using static TachiFoxLib.Models.Base;
+
+namespace TachiFoxLib.Models.Report.Movement
+{
+    /// <summary>
+    /// The movements of a driver, one section per vehicle.
+    /// </summary>
+    public class MovementAllVehicleReport : MovementReportBase
+    {
+        public MovementAllVehicleReport(User user, DateTime startDate, DateTime endDate, int timeModel, ReportTime reportTime)
+            : base(user, startDate, endDate, timeModel, reportTime)
+        {
+        }
+
+        protected override void AddSections(XmlStore store, List<MovementDay> days)
+        {
+            AddSectionPerName(store, days);
+        }
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TachiFoxLib.Models.Report.ReportModel;
+using TachiFoxLib.Models.TachoDrive.InternalData.DataTypes;
+using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
+using static TachiFoxLib.Models.Base;
+
+namespace TachiFoxLib.Models.Report.Movement
+{
+    /// <summary>
+    /// Base of the movement reports: one row per day with activities (begin and end of the
+    /// working day, driving and work time, the vehicles of a driver or the drivers of a vehicle,
+    /// the kilometres), grouped into sections by the subclasses. Driver reports load the
+    /// driver's activities and vehicles; vehicle reports take the vehicle unit's activities
+    /// (filtered by the caller) and find the drivers from the card insertions.
+    /// </summary>
+    public abstract class MovementReportBase : BaseReport
+    {
+        protected MovementReportBase(User user, DateTime startDate, DateTime endDate, int timeModel, ReportTime reportTime)
+            : base(user, startDate, endDate, timeModel, reportTime)
+        {
+        }
+
+        protected MovementReportBase(int vinID, ActivityCollection activities, DateTime startDate, DateTime endDate, int timeModel)
+            : base(null, startDate, endDate, timeModel, ReportTime.UTC)
+        {
+            VinID = vinID;
+            Activities = activities ?? new ActivityCollection();
+        }
+
+        public int VinID { get; }
+
+        public ActivityCollection Activities { get; private set; }
+
+        protected override string TitleKey => "Report_MovementTitle";
+
+        /// <summary>
+        /// One day of the report; Names are the vehicles (driver reports) or drivers (vehicle reports).
+        /// </summary>
+        protected class MovementDay
+        {
+            public DayTimes Times { get; set; }
+
+            public DateTime? Begin { get; set; }
+
+            public DateTime? End { get; set; }
+
+            public List<string> Names { get; set; } = new List<string>();
+
+            public long Distance { get; set; }
+        }
+
+        protected override void Fill(XmlStore store)
+        {
+            if (User != null)
+            {
+                Activities = Activity.LoadActivities(User.ID, ReportTime, StartDate.AddDays(-1), EndDate, false, false, false);
+            }
+            else
+            {
+                VIN vin = VIN.GetByID(VinID);
+                store.Header.Add(Text("Report_Vehicle") + ": " + (vin == null ? VinID.ToString() : vin.VehicleRegistrationNumber.vehicleRegNumber));
+            }
+
+            List<ActivityPeriod> periods = ActivityPeriod.Create(Activities, StartDate, EndDate);
+            List<MovementDay> days = new List<MovementDay>();
+            foreach (DayTimes times in DayTimes.Create(periods, StartDate, EndDate).Where(d => d.Total > TimeSpan.Zero))
+            {
+                List<ActivityPeriod> working = periods.Where(p => p.Start.Date == times.Day && p.Status != ActivityStatus.Rest && p.Status != ActivityStatus.DrivePause).ToList();
+                MovementDay day = new MovementDay { Times = times, Begin = working.FirstOrDefault()?.Start, End = working.LastOrDefault()?.End };
+                if (User != null)
+                {
+                    foreach (Vehicle vehicle in Vehicle.LoadVehicles(User.ID, times.Day, times.Day, ReportTime, null))
+                    {
+                        day.Names.Add(vehicle.VuRegistrationNationShort + " " + vehicle.VuRegistrationNumber);
+                        day.Distance += vehicle.VuDistance;
+                    }
+                }
+                else
+                {
+                    List<Activity> ofDay = Activities.Where(a => a.Zeit.Date == times.Day).ToList();
+                    foreach (long importID in ofDay.Select(a => a.ImportID).Distinct())
+                    {
+                        day.Names.AddRange(VuCardIWData.GetVuCardIWDataByActivityID(importID, VinID, false).Select(r => DriverName(r.getHolderName())));
+                    }
+
+                    Activity next = Activities.FirstOrDefault(a => a.Zeit.Date > times.Day);
+                    long odometer = ofDay.Select(a => a.OdoMeterValueMidnight).FirstOrDefault();
+                    day.Distance = next != null && odometer > 0 && next.OdoMeterValueMidnight > odometer ? next.OdoMeterValueMidnight - odometer : 0;
+                }
+
+                day.Names = day.Names.Distinct().ToList();
+                days.Add(day);
+            }
+
+            AddSections(store, days);
+        }
+
+        /// <summary>
+        /// "Surname, First names" as the driver combo of the movement dialog shows it.
+        /// </summary>
+        public static string DriverName(HolderName holderName)
+        {
+            return (holderName.getHolderSurname()?.name ?? string.Empty).Trim() + ", " + (holderName.getHolderFirstNames()?.name ?? string.Empty).Trim();
+        }
+
+        /// <summary>
+        /// Adds the sections of the days; by default all days in one section.
+        /// </summary>
+        protected virtual void AddSections(XmlStore store, List<MovementDay> days)
+        {
+            AddSection(store, Text("Report_Movement"), days);
+        }
+
+        /// <summary>
+        /// One section per vehicle (driver reports) or driver (vehicle reports) with its days.
+        /// </summary>
+        protected void AddSectionPerName(XmlStore store, List<MovementDay> days)
+        {
+            foreach (string name in days.SelectMany(d => d.Names).Distinct().OrderBy(n => n))
+            {
+                AddSection(store, Text("Report_Movement") + ": " + name, days.Where(d => d.Names.Contains(name)).ToList());
+            }
+        }
+
+        protected void AddSection(XmlStore store, string title, List<MovementDay> days)
+        {
+            XmlSection section = store.AddSection(title, Text("Report_Date"), Text("Report_Begin"), Text("Report_End"), Text("Report_Drive"),
+                                                  Text("Report_Work"), User != null ? Text("Report_Vehicle") : Text("Report_Driver"), Text("Report_Km"));
+            foreach (MovementDay day in days)
+            {
+                section.AddRow(FormatDay(day.Times.Day), day.Begin.HasValue ? FormatTime(day.Begin.Value) : string.Empty,
+                               day.End.HasValue ? (day.End.Value == day.Times.Day.AddDays(1) ? "24:00" : FormatTime(day.End.Value)) : string.Empty,
+                               FormatDuration(day.Times.Drive), FormatDuration(day.Times.Work), string.Join("; ", day.Names), day.Distance.ToString());
+            }
+
+            section.AddRow(Text("Report_Total"), string.Empty, string.Empty, FormatDuration(new TimeSpan(days.Sum(d => d.Times.Drive.Ticks))),
+                           FormatDuration(new TimeSpan(days.Sum(d => d.Times.Work.Ticks))), string.Empty, days.Sum(d => d.Distance).ToString());
+        }
+    }
+}
