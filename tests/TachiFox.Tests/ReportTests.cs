@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using MiniExcelLibs;
+using TachiFox.Builders.Report;
+using TachiFoxLib.Models;
+using TachiFoxLib.Models.Export;
+using TachiFoxLib.Models.Report;
+using TachiFoxLib.Models.Report.ARV;
+using TachiFoxLib.Models.Report.Content;
+using TachiFoxLib.Models.Report.Movement;
+using TachiFoxLib.Models.Report.ReportModel;
+using TachiFoxLib.Models.Report.Week;
+using TachiFoxLib.Models.TachoDrive.InternalData.DataTypes;
+using TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit;
+using Xunit;
+using static TachiFoxLib.Models.Base;
+
+namespace TachiFox.Tests
+{
+    public class ReportTests : TempDataDirectory
+    {
+        private const int EU2006 = 1;
+
+        public ReportTests()
+        {
+            BaseReport.ProgramLanguageID = (int)Language.German;
+        }
+
+        [Fact]
+        public void WeekReportHoldsTheDayTotalsAndMarksTooLongDrivingAndBecomesAPdf()
+        {
+            User driver = SaveDriver("C1", "Aebi");
+            DateTime monday = new DateTime(2024, 3, 4);
+            // Monday: 4 h and 7 h driving (11 h, over the 10 h of a day), 13 h rest; Tuesday: 2 h work, 3 h driving.
+            SaveActivities(driver.ID, monday, (0, ActivityStatus.Rest), (6, ActivityStatus.Drive), (10, ActivityStatus.Rest),
+                           (11, ActivityStatus.Drive), (18, ActivityStatus.Rest), (31, ActivityStatus.Work), (33, ActivityStatus.Drive),
+                           (36, ActivityStatus.Rest));
+
+            WeekReport report = new WeekReport(driver, monday, monday.AddDays(6), EU2006, ReportTime.UTC);
+            BaseReport.ProgramName = "Transporte AG";
+            string xmlPath = Path + "WochenRapport.xml";
+            new ReportBuilder { FilePath = xmlPath }.Write(report.XmlStore);
+
+            XElement root = XDocument.Load(xmlPath).Root;
+            Assert.Equal("Transporte AG", (string)root.Element("ProgramName"));
+            List<string[]> times = Rows(root, "Wochenzeiten");
+            // Date, driving, work, standby, rest, total of the day.
+            Assert.Equal(new[] { "11:00", "0:00", "0:00", "13:00", "11:00" }, times[1].Skip(1));
+            Assert.EndsWith("04.03.2024", times[1][0]);
+            Assert.Equal(new[] { "3:00", "2:00", "0:00", "19:00", "5:00" }, times[2].Skip(1));
+            // The last change lasts until the end of its day; the days after it hold nothing.
+            Assert.Equal(new[] { "0:00", "0:00", "0:00", "0:00", "0:00" }, times[7].Skip(1));
+            Assert.Equal(new[] { "Total", "14:00", "2:00", "0:00", "32:00", "16:00" }, times[8]);
+
+            Dictionary<string, string[]> checks = Rows(root, "Durchgeführte Prüfung").ToDictionary(r => r[0]);
+            Assert.Equal(new[] { "Nicht eingehalten", "04.03.2024" }, checks["Tageslenkzeit max. 10 Std."].Skip(1));
+            Assert.Equal("Eingehalten", checks["Wöchentliche Lenkzeit"][1]);
+
+            string pdfPath = Path + "WochenRapport.pdf";
+            new iTextSharpExpt.Form1().CreatePDF(xmlPath, string.Empty, Path + "PIC" + System.IO.Path.DirectorySeparatorChar, pdfPath);
+            Assert.Equal("%PDF", new string(File.ReadAllBytes(pdfPath).Take(4).Select(b => (char)b).ToArray()));
+        }
+
+        [Fact]
+        public void Arv26CountsTheWorkOfTheTwentySixWeeksAndTheirSpecialDays()
+        {
+            User driver = SaveDriver("C1", "Aebi");
+            // The 26 weeks up to the week of 12.6.2024 begin on Monday 18.12.2023.
+            SaveActivities(driver.ID, new DateTime(2023, 12, 11), (8, ActivityStatus.Work), (18, ActivityStatus.Rest));
+            SaveActivities(driver.ID, new DateTime(2024, 1, 10), (8, ActivityStatus.Drive), (12, ActivityStatus.Work), (16, ActivityStatus.Rest));
+            ARV26Report report = new ARV26Report(driver, new DateTime(2024, 6, 12), new DateTime(2024, 6, 12), EU2006, ReportTime.UTC)
+            {
+                SpecialDays = new List<SpecialDayEntry>
+                {
+                    new SpecialDayEntry { Day = new DateTime(2024, 3, 1), IsFullDay = true, Is26WeekRelevant = true },
+                    new SpecialDayEntry { Day = new DateTime(2024, 3, 4), IsFullDay = true, Is26WeekRelevant = false }
+                }
+            };
+
+            List<string[]> history = Rows(report.XmlStore, "26-Wochen-Verlauf");
+            Assert.Equal(26 + 3, history.Count);
+            Assert.EndsWith("18.12.2023 - 24.12.2023", history[1][1]);
+            // 8 h of the day inside and the full special day (8:30).
+            Assert.Equal("16:30", history.Single(r => r[0] == "Total")[2]);
+        }
+
+        [Fact]
+        public void SpecialDayReportCountsFullDaysAsFullTimeWorkHoursAndPartDaysByDuration()
+        {
+            SpecialDayReport report = new SpecialDayReport(SaveDriver("C1", "Aebi"), new DateTime(2024, 1, 1), new DateTime(2024, 12, 31), EU2006, ReportTime.UTC)
+            {
+                FullTimeWorkHours = new TimeSpan(8, 0, 0),
+                SpecialDays = new List<SpecialDayEntry>
+                {
+                    new SpecialDayEntry { Day = new DateTime(2024, 5, 2), Name = "Ferien", IsFullDay = true },
+                    new SpecialDayEntry { Day = new DateTime(2024, 5, 3), Name = "Arzt", Duration = new TimeSpan(2, 15, 0) },
+                    new SpecialDayEntry { Day = new DateTime(2025, 1, 2), Name = "Ferien", IsFullDay = true }
+                }
+            };
+
+            List<string[]> rows = Rows(report.XmlStore, "Sondertage");
+            Assert.Equal(new[] { "8:00", "2:15", "10:15" }, rows.Skip(1).Select(r => r[3]));
+        }
+
+        [Fact]
+        public void MovementReportOfAVehicleListsTheDriversOfTheCardInsertions()
+        {
+            VIN vin = new VIN { BeginDate = new DateTime(2024, 1, 1), EndDate = new DateTime(2024, 1, 1), State = VIN.StateOfVehicle.Active, IsActive = true };
+            vin.VehicleRegistrationNumber.vehicleRegNumber = "ZH 1234";
+            Assert.True(vin.Save());
+            DateTime day = new DateTime(2024, 4, 9);
+            PRDT_Activities record = new PRDT_Activities { VinID = vin.ID, ActivityDate = day, OdoMeterValueMidnight = 1000 };
+            record.Activities.Add(new Activity { Zeit = day.AddHours(7), TatArt = ActivityStatus.Drive });
+            record.Activities.Add(new Activity { Zeit = day.AddHours(9), TatArt = ActivityStatus.Rest });
+            Assert.True(record.Save());
+            VuCardIWData.Save(record.ID, vin.ID, new VuCardIWRecord(new HolderName("Muster", "Hans"), new FullCardNumber("1000000012345600"),
+                                                                    new TimeReal(day.AddHours(6.5)), new OdometerShort(1000)));
+
+            ActivityCollection activities = PRDT_Activities.LoadActivities((int)vin.ID, day, day, true, false, false);
+            MovementReportBase report = new MovementAllDriverReport((int)vin.ID, activities, day, day, EU2006);
+
+            XmlSection section = report.XmlStore.Sections.Single();
+            Assert.Equal("Bewegungen: Muster, Hans", section.Title);
+            Assert.Equal(new[] { "07:00", "09:00", "2:00", "0:00", "Muster, Hans" }, section.Rows[1].Cells.Skip(1).Take(5));
+        }
+
+        [Fact]
+        public void MonthExportOfADriverWritesOneRowPerActivityToExcel()
+        {
+            User driver = SaveDriver("C1", "Aebi");
+            SaveActivities(driver.ID, new DateTime(2024, 2, 29), (22, ActivityStatus.Rest), (30, ActivityStatus.Drive), (33.5, ActivityStatus.Work),
+                           (36, ActivityStatus.Rest), (31 * 24 + 30, ActivityStatus.Drive));
+
+            MonthExport export = new MonthExport(driver, new DateTime(2024, 3, 15), EU2006, ReportTime.UTC);
+            string path = Path + "export.xlsx";
+            ExportBuilder.Write(export.Table, path);
+
+            List<IDictionary<string, object>> rows = MiniExcel.Query(path, true).Cast<IDictionary<string, object>>().ToList();
+            Assert.Equal(new[] { "01.03.2024 06:00 Lenken 3:30", "01.03.2024 09:30 Arbeit 2:30", "01.03.2024 12:00 Ruhe 12:00" },
+                         rows.Select(r => string.Join(" ", r.Values)));
+        }
+
+        private static User SaveDriver(string cardNumber, string lastName)
+        {
+            User driver = new User { CardNumber = cardNumber, LastName = lastName, FirstName = "Anna" };
+            Assert.True(driver.Save());
+            return driver;
+        }
+
+        private static void SaveActivities(int userID, DateTime day, params (double Hours, ActivityStatus Status)[] changes)
+        {
+            foreach ((double hours, ActivityStatus status) in changes)
+            {
+                Assert.True(new Activity { FK_UserID = userID, Zeit = day.AddHours(hours), TatArt = status, TatArtID = (int)status }.SaveNewActivity());
+            }
+        }
+
+        private static List<string[]> Rows(XElement root, string title)
+        {
+            return root.Elements("Section").Single(s => (string)s.Element("Title") == title).Elements("Row")
+                       .Select(r => r.Elements("Cell").Select(c => (string)c).ToArray()).ToList();
+        }
+
+        private static List<string[]> Rows(XmlStore store, string title)
+        {
+            return store.Sections.Single(s => s.Title == title).Rows.Select(r => r.Cells.ToArray()).ToList();
+        }
+    }
+}
