@@ -23,7 +23,7 @@ namespace TachiFox.GUI.View.UserControls
         /// raises the change only when a different list is assigned, so editing the same list in
         /// place does not redraw.
         /// </summary>
-        private static readonly DependencyProperty BarChartContentProperty = DependencyProperty.Register("BarChartContent",
+        public static readonly DependencyProperty BarChartContentProperty = DependencyProperty.Register("BarChartContent",
             typeof(List<ActivityDetailItem>), typeof(BarChart),
             new FrameworkPropertyMetadata(OnBarChartContentChanged));
 
