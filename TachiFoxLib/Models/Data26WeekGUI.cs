@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using TachiFoxLib.Models.Report;
 using TachiFoxLib.Models.Report.ARV;
+using TachiFoxLib.Models.Report.Content;
 using static TachiFoxLib.Models.Base;
 
 namespace TachiFoxLib.Models
@@ -50,7 +51,7 @@ namespace TachiFoxLib.Models
         {
             int weeks = ARV26Report.Weeks;
             DateTime from = firstWeek.AddDays(-7 * (weeks - 1));
-            List<TimeSpan> work = ARV26Report.WorkPerWeek(userID, from, weeks - 1 + count, ReportTime.UTC, null, new TimeSpan(8, 30, 0));
+            List<TimeSpan> work = ARV26Report.WorkPerWeek(userID, from, weeks - 1 + count, ReportTime.UTC, null, SpecialDayEntry.StoredFullTimeWorkHours());
             Data26WeekGUICollection collection = new Data26WeekGUICollection();
             for (int i = 0; i < count; i++)
             {

@@ -24,7 +24,7 @@ namespace TachiFoxLib.Models.Report.ARV
         {
         }
 
-        public TimeSpan FullTimeWorkHours { get; set; } = new TimeSpan(8, 30, 0);
+        public TimeSpan FullTimeWorkHours { get; set; } = SpecialDayEntry.StoredFullTimeWorkHours();
 
         /// <summary>
         /// The special days counted; loaded from the store when not given.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace TachiFoxLib.Models.Report.Content
 {
@@ -23,6 +24,17 @@ namespace TachiFoxLib.Models.Report.Content
         public TimeSpan Hours(TimeSpan fullTimeWorkHours)
         {
             return IsFullDay ? fullTimeWorkHours : Duration;
+        }
+
+        /// <summary>
+        /// The full-time work hours of a day as set (key FullTimeWorkHours, decimal hours), 8:30
+        /// when not set.
+        /// </summary>
+        public static TimeSpan StoredFullTimeWorkHours()
+        {
+            SettingManager.Instance.Settings.TryGetValue("FullTimeWorkHours", out string value);
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double hours)
+                ? TimeSpan.FromMinutes(Math.Round(hours * 60)) : new TimeSpan(8, 30, 0);
         }
 
         /// <summary>
