@@ -23,7 +23,7 @@ namespace TachiFox.GUI.View.UserControls
         /// raises the change only when a different list is assigned, so editing the same list in
         /// place does not redraw.
         /// </summary>
-        private static readonly DependencyProperty BarChartContentProperty = DependencyProperty.Register("BarChartContent",
+        public static readonly DependencyProperty BarChartContentProperty = DependencyProperty.Register("BarChartContent",
             typeof(List<ActivityDetailItem>), typeof(BarChart),
             new FrameworkPropertyMetadata(OnBarChartContentChanged));
 
@@ -373,7 +373,7 @@ namespace TachiFox.GUI.View.UserControls
 
             if (_ckeckBox != null && _ckeckBox.Tag.ToString() != String.Empty)
             {
-                Canvas _canvas = UserControls.GUIHelper.FindVisualChild<Canvas>(this);
+                Canvas _canvas = GUIHelper.FindVisualChild<Canvas>(this);
 
                 if (_canvas != null)
                 {
@@ -409,7 +409,7 @@ namespace TachiFox.GUI.View.UserControls
 
                 if (_ckeckBox != null && _ckeckBox.Tag.ToString() != String.Empty)
                 {
-                    Canvas _canvas = UserControls.GUIHelper.FindVisualChild<Canvas>(this);
+                    Canvas _canvas = GUIHelper.FindVisualChild<Canvas>(this);
 
                     if (_canvas != null)
                     {

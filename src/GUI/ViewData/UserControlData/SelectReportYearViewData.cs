@@ -81,7 +81,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             var startDate = new DateTime(startYear, 1, 1);
             var endDate = new DateTime(startYear + severalYears, 12, 31);
 
-            List<SpecialDay> specialDays = SpecialDay.Load(_user.ID, startDate, endDate, true);
+            List<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay> specialDays = TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.Load(_user.ID, startDate, endDate, true);
 
             // With no special days, HighlightedDates keeps its previous value instead of being
             // cleared.
@@ -91,7 +91,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             }
 
             // Several special days starting on the same date collapse into one highlight entry.
-            IEnumerable<IGrouping<DateTime, SpecialDay>> grouping = specialDays.GroupBy(day => day.StartDate.Date);
+            IEnumerable<IGrouping<DateTime, TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay>> grouping = specialDays.GroupBy(day => day.StartDate.Date);
 
             foreach (var group in grouping)
             {

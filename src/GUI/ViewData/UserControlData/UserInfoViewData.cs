@@ -156,7 +156,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                                 fullTimeWorkHours = double.Parse(fullTimeWorkHoursSetting, CultureInfo.InvariantCulture);
                             }
 
-                            SpecialDay.SyncHolidayDaysByUserId(user.ID, schemeHolidayDays, fullTimeWorkHours);
+                            TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId(user.ID, schemeHolidayDays, fullTimeWorkHours);
                         }
                     }
                 }
