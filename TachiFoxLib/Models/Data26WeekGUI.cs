@@ -51,7 +51,7 @@ namespace TachiFoxLib.Models
         {
             int weeks = ARV26Report.Weeks;
             DateTime from = firstWeek.AddDays(-7 * (weeks - 1));
-            List<TimeSpan> work = ARV26Report.WorkPerWeek(userID, from, weeks - 1 + count, ReportTime.UTC, null, SpecialDayEntry.StoredFullTimeWorkHours());
+            List<TimeSpan> work = ARV26Report.WorkPerWeek(userID, from, weeks - 1 + count, ReportTime.UTC, SpecialDayEntry.StoredFullTimeWorkHours());
             Data26WeekGUICollection collection = new Data26WeekGUICollection();
             for (int i = 0; i < count; i++)
             {

@@ -6,6 +6,7 @@ using System.Xml.Linq;
 using MiniExcelLibs;
 using TachiFox.Builders.Report;
 using TachiFoxLib.Models;
+using TachiFoxLib.Models.Content.SpecialDayModel;
 using TachiFoxLib.Models.Export;
 using TachiFoxLib.Models.Report;
 using TachiFoxLib.Models.Report.ARV;
@@ -71,14 +72,10 @@ namespace TachiFox.Tests
             // The 26 weeks up to the week of 12.6.2024 begin on Monday 18.12.2023.
             SaveActivities(driver.ID, new DateTime(2023, 12, 11), (8, ActivityStatus.Work), (18, ActivityStatus.Rest));
             SaveActivities(driver.ID, new DateTime(2024, 1, 10), (8, ActivityStatus.Drive), (12, ActivityStatus.Work), (16, ActivityStatus.Rest));
-            ARV26Report report = new ARV26Report(driver, new DateTime(2024, 6, 12), new DateTime(2024, 6, 12), EU2006, ReportTime.UTC)
-            {
-                SpecialDays = new List<SpecialDayEntry>
-                {
-                    new SpecialDayEntry { Day = new DateTime(2024, 3, 1), IsFullDay = true, Is26WeekRelevant = true },
-                    new SpecialDayEntry { Day = new DateTime(2024, 3, 4), IsFullDay = true, Is26WeekRelevant = false }
-                }
-            };
+            // Holidays (type 11) count for the 26 weeks, night-work compensation (type 17) does not.
+            SaveSpecialDay(driver, new DateTime(2024, 3, 1), 11, true, TimeSpan.Zero);
+            SaveSpecialDay(driver, new DateTime(2024, 3, 4), 17, true, TimeSpan.Zero);
+            ARV26Report report = new ARV26Report(driver, new DateTime(2024, 6, 12), new DateTime(2024, 6, 12), EU2006, ReportTime.UTC);
 
             List<string[]> history = Rows(report.XmlStore, "26-Wochen-Verlauf");
             Assert.Equal(26 + 3, history.Count);
@@ -90,15 +87,13 @@ namespace TachiFox.Tests
         [Fact]
         public void SpecialDayReportCountsFullDaysAsFullTimeWorkHoursAndPartDaysByDuration()
         {
-            SpecialDayReport report = new SpecialDayReport(SaveDriver("C1", "Aebi"), new DateTime(2024, 1, 1), new DateTime(2024, 12, 31), EU2006, ReportTime.UTC)
+            User driver = SaveDriver("C1", "Aebi");
+            SaveSpecialDay(driver, new DateTime(2024, 5, 2), 11, true, TimeSpan.Zero);
+            SaveSpecialDay(driver, new DateTime(2024, 5, 3), 12, false, new TimeSpan(2, 15, 0));
+            SaveSpecialDay(driver, new DateTime(2025, 1, 2), 11, true, TimeSpan.Zero);
+            SpecialDayReport report = new SpecialDayReport(driver, new DateTime(2024, 1, 1), new DateTime(2024, 12, 31), EU2006, ReportTime.UTC)
             {
-                FullTimeWorkHours = new TimeSpan(8, 0, 0),
-                SpecialDays = new List<SpecialDayEntry>
-                {
-                    new SpecialDayEntry { Day = new DateTime(2024, 5, 2), Name = "Ferien", IsFullDay = true },
-                    new SpecialDayEntry { Day = new DateTime(2024, 5, 3), Name = "Arzt", Duration = new TimeSpan(2, 15, 0) },
-                    new SpecialDayEntry { Day = new DateTime(2025, 1, 2), Name = "Ferien", IsFullDay = true }
-                }
+                FullTimeWorkHours = new TimeSpan(8, 0, 0)
             };
 
             List<string[]> rows = Rows(report.XmlStore, "Sondertage");
@@ -156,6 +151,11 @@ namespace TachiFox.Tests
             {
                 Assert.True(new Activity { FK_UserID = userID, Zeit = day.AddHours(hours), TatArt = status, TatArtID = (int)status }.SaveNewActivity());
             }
+        }
+
+        private static void SaveSpecialDay(User driver, DateTime day, long typeID, bool isFullDay, TimeSpan duration)
+        {
+            Assert.True(new SpecialDay { UserID = driver.ID, SpecialDayTypeID = typeID, StartDate = day, EndDate = day, IsFullDay = isFullDay, Duration = duration }.Save() > 0);
         }
 
         private static List<string[]> Rows(XElement root, string title)

@@ -26,11 +26,6 @@ namespace TachiFoxLib.Models.Report.ARV
 
         public TimeSpan FullTimeWorkHours { get; set; } = SpecialDayEntry.StoredFullTimeWorkHours();
 
-        /// <summary>
-        /// The special days counted; loaded from the store when not given.
-        /// </summary>
-        internal List<SpecialDayEntry> SpecialDays { get; set; }
-
         protected override string TitleKey => "Report_ARV26Title";
 
         /// <summary>
@@ -44,13 +39,12 @@ namespace TachiFoxLib.Models.Report.ARV
         /// <summary>
         /// The working time of each week from 'firstWeek' (a Monday) on, 'count' weeks.
         /// </summary>
-        public static List<TimeSpan> WorkPerWeek(int userID, DateTime firstWeek, int count, ReportTime reportTime, List<SpecialDayEntry> specialDays,
-                                                 TimeSpan fullTimeWorkHours)
+        public static List<TimeSpan> WorkPerWeek(int userID, DateTime firstWeek, int count, ReportTime reportTime, TimeSpan fullTimeWorkHours)
         {
             DateTime last = firstWeek.AddDays(7 * count - 1);
             ActivityCollection activities = Activity.LoadActivities(userID, reportTime, firstWeek.AddDays(-1), last, false, false, false);
             List<DayTimes> days = DayTimes.Create(ActivityPeriod.Create(activities, firstWeek, last), firstWeek, last);
-            List<SpecialDayEntry> relevant = (specialDays ?? SpecialDayEntry.Load(userID, firstWeek, last)).Where(d => d.Is26WeekRelevant).ToList();
+            List<SpecialDayEntry> relevant = SpecialDayEntry.Load(userID, firstWeek, last).Where(d => d.Is26WeekRelevant).ToList();
             List<TimeSpan> weeks = new List<TimeSpan>();
             for (int i = 0; i < count; i++)
             {
@@ -68,7 +62,7 @@ namespace TachiFoxLib.Models.Report.ARV
         {
             DateTime firstWeek = WeekStart(EndDate).AddDays(-7 * (Weeks - 1));
             List<TimeSpan> weeks = User == null ? Enumerable.Repeat(TimeSpan.Zero, Weeks).ToList()
-                : WorkPerWeek(User.ID, firstWeek, Weeks, ReportTime, SpecialDays, FullTimeWorkHours);
+                : WorkPerWeek(User.ID, firstWeek, Weeks, ReportTime, FullTimeWorkHours);
             XmlSection history = store.AddSection(Text("ARV26WeekHistory"), Text("Report_Week"), Text("Report_Date"), Text("Report_WorkTime"));
             for (int i = 0; i < Weeks; i++)
             {

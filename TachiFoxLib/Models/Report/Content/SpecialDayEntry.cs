@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using TachiFoxLib.Models.Content.SpecialDayModel;
 
 namespace TachiFoxLib.Models.Report.Content
 {
@@ -38,14 +40,24 @@ namespace TachiFoxLib.Models.Report.Content
         }
 
         /// <summary>
-        /// The special days of a driver from the day of 'from' to the day of 'to'.
-        /// JOIN #8: the special days are stored by TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay
-        /// (issue #8); until that is joined here (SpecialDay.Load(userID, from, to, true) mapped to
-        /// entries), no special days are found.
+        /// The special days of a driver from the day of 'from' to the day of 'to', holidays included,
+        /// named by their type in the report's language (2 = French).
         /// </summary>
         public static List<SpecialDayEntry> Load(int userID, DateTime from, DateTime to)
         {
-            return new List<SpecialDayEntry>();
+            Dictionary<long, SpecialDayType> types = SpecialDayType.GetSpecialDayTypes().ToDictionary(type => type.ID);
+            return SpecialDay.Load(userID, from, to, true).Select(day =>
+            {
+                types.TryGetValue(day.SpecialDayTypeID, out SpecialDayType type);
+                return new SpecialDayEntry
+                {
+                    Day = day.StartDate.Date,
+                    Name = type == null ? day.Comment : BaseReport.ProgramLanguageID == 2 ? type.DescriptionFR : type.DescriptionDE,
+                    IsFullDay = day.IsFullDay,
+                    Duration = day.Duration,
+                    Is26WeekRelevant = type != null && type.Is26WeekRelevant
+                };
+            }).ToList();
         }
     }
 }

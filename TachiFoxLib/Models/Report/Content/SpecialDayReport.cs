@@ -19,16 +19,12 @@ namespace TachiFoxLib.Models.Report.Content
 
         public TimeSpan FullTimeWorkHours { get; set; } = new TimeSpan(8, 30, 0);
 
-        /// <summary>
-        /// The special days counted; loaded from the store when not given.
-        /// </summary>
-        internal List<SpecialDayEntry> SpecialDays { get; set; }
 
         protected override string TitleKey => "Report_SpecialDaysTitle";
 
         protected override void Fill(XmlStore store)
         {
-            List<SpecialDayEntry> days = SpecialDays ?? (User == null ? new List<SpecialDayEntry>() : SpecialDayEntry.Load(User.ID, StartDate, EndDate));
+            List<SpecialDayEntry> days = (User == null ? new List<SpecialDayEntry>() : SpecialDayEntry.Load(User.ID, StartDate, EndDate));
             store.Header.Add(Text("Special_Day_Working_Hours_Per_Day") + ": " + FormatDuration(FullTimeWorkHours));
             XmlSection section = store.AddSection(Text("Report_SpecialDays"), Text("Report_Date"), Text("Report_SpecialDay"), Text("Special_Day_Complete_Day"),
                                                   Text("Report_Duration"));
