@@ -62,6 +62,12 @@ namespace TachiFox
 
             LogManager.Configuration.Variables["TracePath"] = paths.TracePath;
 
+            // The download key configurations ship beside the program; the storage folder takes them at its first use.
+            if (!Directory.Exists(paths.DownloadKeyConfigFilesPath))
+            {
+                FileManager.DirectoryCopy(AppDomain.CurrentDomain.BaseDirectory + "Data\\DownloadKeyConfigFiles\\", paths.DownloadKeyConfigFilesPath, false);
+            }
+
             string iniFilePath = userStoragePath + "\\" + Ini.FileName;
             if (!ActivationViewData.IsInstallationAuthorized(iniFilePath))
             {

@@ -3024,6 +3024,14 @@ namespace TachiFox.GUI.ViewData
         #region Additional properties
 
         /// <summary>
+        /// The download key configurations (the .cng files); a click hands the item's index to ConfigurationCommand.
+        /// </summary>
+        public ObservableCollection<DLKeyConfigMenuItem> DownloadKeyConfigMenuItems
+        {
+            get { return _downloadKeyConfigMenuItems ?? (_downloadKeyConfigMenuItems = _mainMenuViewData.DLKeyConfigMenuItems); }
+        }
+
+        /// <summary>
         /// Load the Menuitems with 12h or 24h
         /// </summary>
         public ObservableCollection<TimeModelMenuItem> TimeModelMenuItems

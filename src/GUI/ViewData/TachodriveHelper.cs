@@ -85,7 +85,7 @@ namespace TachiFox.GUI.ViewData
         /// </summary>
         public void ConfigureDLStick(object parameter)
         {
-            var config = (ConfigFile)parameter;
+            var config = (ConfigFile)Convert.ToInt32(parameter);
 
             try
             {
