@@ -204,6 +204,13 @@ namespace TachiFox.GUI.ViewData.Communication
                     }
                 }
 
+                // An unreachable portal is not a refused login (which replaces the ini below): the
+                // run ends as the connection check further down ends it.
+                if (_portal.IsAvailable == false)
+                {
+                    throw new Exception(Properties.Resources.MsgPortalNoConnectionAvailable);
+                }
+
                 // This dereferences ini.Installation and ini.Client without a null check, so an
                 // unreadable ini ends the run here with an error.
                 if (_portal.AuthenticateClient(ini.Installation.InstNumber, ini.Client.Email) == false)
