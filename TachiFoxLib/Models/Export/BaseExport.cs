@@ -25,15 +25,9 @@ namespace TachiFoxLib.Models.Export
 
         protected BaseExport(ActivityCollection activities, DateTime startDate, DateTime endDate, int timeModel, ReportTime reportTime)
         {
-            TimeModel = timeModel;
-            ReportTime = reportTime;
             Table = CreateTable((activities ?? new ActivityCollection()).Where(a => a.Zeit.Date >= startDate.Date && a.Zeit.Date <= endDate.Date)
                                                                         .OrderBy(a => a.Zeit).ToList());
         }
-
-        public int TimeModel { get; }
-
-        public ReportTime ReportTime { get; }
 
         public DataTable Table { get; }
 
@@ -50,29 +44,11 @@ namespace TachiFoxLib.Models.Export
                 DateTime end = i + 1 < activities.Count ? activities[i + 1].Zeit : activity.Zeit.Date.AddDays(1);
                 table.Rows.Add(activity.Zeit.ToString(ShortDatePattern, CultureInfo.InvariantCulture),
                                activity.Zeit.ToString("HH:mm", CultureInfo.InvariantCulture),
-                               StatusText(activity.TatArt),
+                               BaseReport.StatusText(activity.TatArt),
                                BaseReport.FormatDuration(end - activity.Zeit));
             }
 
             return table;
-        }
-
-        private static string StatusText(ActivityStatus status)
-        {
-            switch (status)
-            {
-                case ActivityStatus.Drive:
-                    return Resources.Report_Drive;
-                case ActivityStatus.Work:
-                    return Resources.Report_Work;
-                case ActivityStatus.StandBy:
-                    return Resources.Report_StandBy;
-                case ActivityStatus.Rest:
-                case ActivityStatus.DrivePause:
-                    return Resources.Report_Rest;
-                default:
-                    return status.ToString();
-            }
         }
     }
 }

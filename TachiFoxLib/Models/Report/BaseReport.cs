@@ -162,7 +162,7 @@ namespace TachiFoxLib.Models.Report
             }
         }
 
-        protected static string StatusText(ActivityStatus status)
+        internal static string StatusText(ActivityStatus status)
         {
             switch (status)
             {

@@ -24,8 +24,6 @@ namespace TachiFoxLib.Models.Report.ARV
         {
         }
 
-        public TimeSpan FullTimeWorkHours { get; set; } = SpecialDayEntry.StoredFullTimeWorkHours();
-
         protected override string TitleKey => "Report_ARV26Title";
 
         /// <summary>
@@ -62,7 +60,7 @@ namespace TachiFoxLib.Models.Report.ARV
         {
             DateTime firstWeek = WeekStart(EndDate).AddDays(-7 * (Weeks - 1));
             List<TimeSpan> weeks = User == null ? Enumerable.Repeat(TimeSpan.Zero, Weeks).ToList()
-                : WorkPerWeek(User.ID, firstWeek, Weeks, ReportTime, FullTimeWorkHours);
+                : WorkPerWeek(User.ID, firstWeek, Weeks, ReportTime, SpecialDayEntry.StoredFullTimeWorkHours());
             XmlSection history = store.AddSection(Text("ARV26WeekHistory"), Text("Report_Week"), Text("Report_Date"), Text("Report_WorkTime"));
             for (int i = 0; i < Weeks; i++)
             {

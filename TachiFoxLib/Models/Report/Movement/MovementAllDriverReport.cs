@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using TachiFoxLib.Models.Report.ReportModel;
 
 namespace TachiFoxLib.Models.Report.Movement
 {
@@ -14,9 +12,6 @@ namespace TachiFoxLib.Models.Report.Movement
         {
         }
 
-        protected override void AddSections(XmlStore store, List<MovementDay> days)
-        {
-            AddSectionPerName(store, days);
-        }
+        protected override bool SectionPerName => true;
     }
 }

@@ -29,13 +29,12 @@ namespace TachiFoxLib.Models.Report.Movement
             HashSet<string> drivers = new HashSet<string>(User.LoadCollection().Where(u => !string.IsNullOrEmpty(u.CardNumber))
                                                               .Select(u => new CardNumber(u.CardNumber).GetOwnerDriverIdentification()));
             XmlSection section = store.AddSection(Text("Report_ExternalDriver"), Text("Report_Vehicle"), Text("Report_Date"), Text("Report_Driver"), Text("Report_CardNumber"));
-            foreach (VIN vin in VIN.LoadAll(!_includeInactive))
+            foreach (VIN vin in VIN.LoadAll(!_includeInactive) ?? new List<VIN>())
             {
                 foreach (IGrouping<DateTime, Activity> day in PRDT_Activities.LoadActivities((int)vin.ID, -1, StartDate, EndDate, false, false, false, ActivityStatus.All, ReportTime)
                                                                             .GroupBy(a => a.Zeit.Date))
                 {
-                    IEnumerable<VuCardIWRecord> cards = day.Select(a => a.ImportID).Distinct().SelectMany(id => VuCardIWData.GetVuCardIWDataByActivityID(id, (int)vin.ID, false));
-                    foreach (VuCardIWRecord card in cards.Where(c => !drivers.Contains(c.getFullCardNumber().cardNumber.GetOwnerDriverIdentification()))
+                    foreach (VuCardIWRecord card in MovementReportBase.CardInsertions(day, (int)vin.ID).Where(c => !drivers.Contains(c.getFullCardNumber().cardNumber.GetOwnerDriverIdentification()))
                                                          .GroupBy(c => c.getFullCardNumber().cardNumber.Number).Select(g => g.First()))
                     {
                         section.AddRow(vin.VehicleRegistrationNumber.vehicleRegNumber, FormatDate(day.Key), MovementReportBase.DriverName(card.getHolderName()),

@@ -26,7 +26,7 @@ namespace TachiFoxLib.Models.Report.Movement
 
         protected override void Fill(XmlStore store)
         {
-            HashSet<string> fleet = new HashSet<string>(VIN.LoadAll().Select(v => v.VehicleRegistrationNumber.vehicleRegNumber.Trim()));
+            HashSet<string> fleet = new HashSet<string>((VIN.LoadAll() ?? new List<VIN>()).Select(v => v.VehicleRegistrationNumber.vehicleRegNumber.Trim()));
             XmlSection section = store.AddSection(Text("Report_ExternalRides"), Text("Report_Driver"), Text("Report_Vehicle"), Text("Report_Km"));
             foreach (User user in User.LoadCollection(!_includeInactive))
             {

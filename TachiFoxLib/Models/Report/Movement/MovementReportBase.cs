@@ -80,10 +80,7 @@ namespace TachiFoxLib.Models.Report.Movement
                 else
                 {
                     List<Activity> ofDay = Activities.Where(a => a.Zeit.Date == times.Day).ToList();
-                    foreach (long importID in ofDay.Select(a => a.ImportID).Distinct())
-                    {
-                        day.Names.AddRange(VuCardIWData.GetVuCardIWDataByActivityID(importID, VinID, false).Select(r => DriverName(r.getHolderName())));
-                    }
+                    day.Names.AddRange(CardInsertions(ofDay, VinID).Select(r => DriverName(r.getHolderName())));
 
                     Activity next = Activities.FirstOrDefault(a => a.Zeit.Date > times.Day);
                     long odometer = ofDay.Select(a => a.OdoMeterValueMidnight).FirstOrDefault();
@@ -98,6 +95,14 @@ namespace TachiFoxLib.Models.Report.Movement
         }
 
         /// <summary>
+        /// The card insertions of the vehicle unit downloads the activities come from.
+        /// </summary>
+        internal static IEnumerable<VuCardIWRecord> CardInsertions(IEnumerable<Activity> activities, int vinID)
+        {
+            return activities.Select(a => a.ImportID).Distinct().SelectMany(importID => VuCardIWData.GetVuCardIWDataByActivityID(importID, vinID, false));
+        }
+
+        /// <summary>
         /// "Surname, First names" as the driver combo of the movement dialog shows it.
         /// </summary>
         public static string DriverName(HolderName holderName)
@@ -106,18 +111,21 @@ namespace TachiFoxLib.Models.Report.Movement
         }
 
         /// <summary>
-        /// Adds the sections of the days; by default all days in one section.
+        /// True for one section per vehicle (driver reports) or driver (vehicle reports) with its days.
+        /// </summary>
+        protected virtual bool SectionPerName => false;
+
+        /// <summary>
+        /// Adds the sections of the days; by default all days in one section, or one per name.
         /// </summary>
         protected virtual void AddSections(XmlStore store, List<MovementDay> days)
         {
-            AddSection(store, Text("Report_Movement"), days);
-        }
+            if (!SectionPerName)
+            {
+                AddSection(store, Text("Report_Movement"), days);
+                return;
+            }
 
-        /// <summary>
-        /// One section per vehicle (driver reports) or driver (vehicle reports) with its days.
-        /// </summary>
-        protected void AddSectionPerName(XmlStore store, List<MovementDay> days)
-        {
             foreach (string name in days.SelectMany(d => d.Names).Distinct().OrderBy(n => n))
             {
                 AddSection(store, Text("Report_Movement") + ": " + name, days.Where(d => d.Names.Contains(name)).ToList());
