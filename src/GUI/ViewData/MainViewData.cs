@@ -926,6 +926,8 @@ namespace TachiFox.GUI.ViewData
                 DataFile df = ComapanyDataFile.Create();
 
                 const string xmlFileName = "companydata.xml";
+                // The archive folder is made on its first use (a .ddd import before any key or card read).
+                Directory.CreateDirectory(paths);
 
                 // The XML file is created empty first so the later writer and reader always find
                 // it. Each import overwrites the previous content.
@@ -1200,6 +1202,7 @@ namespace TachiFox.GUI.ViewData
                 DataFile df = DriverCardDataFile.Create();
 
                 const string xmlFileName = "driverdata.xml";
+                Directory.CreateDirectory(paths);
 
                 if (!File.Exists(paths + xmlFileName))
                 {
