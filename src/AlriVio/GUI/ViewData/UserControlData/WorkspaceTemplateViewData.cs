@@ -70,9 +70,6 @@ namespace TachiFox.GUI.ViewData.UserControlData
             PropertyChanged += WorkspaceTemplateViewData_PropertyChanged;
         }
 
-        /// <summary>
-        /// Unlike the other constructors, this one leaves IsDropDownVisbile false.
-        /// </summary>
         public WorkspaceTemplateViewData(ComboBoxItem[] items, object param, BaseViewData.DataContextType ctxType)
         {
             var ppFooterTypeID = -1;
@@ -85,7 +82,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 _items = items;
                 ppFooterTypeID = Convert.ToInt16(items[0].Tag);
             }
-            SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime, param);
+            SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime, param, ctxType);
+
+            IsDropDownVisbile = true;
 
             PropertyChanged += WorkspaceTemplateViewData_PropertyChanged;
         }
