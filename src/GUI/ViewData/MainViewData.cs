@@ -2594,6 +2594,12 @@ namespace TachiFox.GUI.ViewData
         private void RunWorker()
         {
             logger.Info("Start Fahrerkarte einlesen");
+            // The card worker backs up into the backup path: as for the key, it must be known first.
+            if (!RegistryProvider.HasHKLMSubKeyEntryValue("SOFTWARE\\Solmenia\\TachiFox\\Pro", "UserBackupPath") && !VehicleViewDialogs.ShowBackupPathWindow())
+            {
+                return;
+            }
+
             _cardWorker.RunReadCardWorker();
         }
 
