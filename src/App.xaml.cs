@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using NLog;
 using TachiFox.GUI.View;
 using TachiFox.GUI.ViewData;
+using TachiFox.GUI.ViewData.Communication;
 using TachiFox.Models.Communication;
 using TachiFox.Properties;
 using TachiFoxLib;
@@ -69,6 +70,22 @@ namespace TachiFox
             }
 
             string iniFilePath = userStoragePath + "\\" + Ini.FileName;
+            string iniSignFilePath = userStoragePath + "\\" + IniSignature.FileName;
+
+            // An INI file is checked against its signature, as the portal's validateIniSign does.
+            if (File.Exists(iniFilePath) && !ResponseController.IsIniSignatureValid(iniFilePath, iniSignFilePath))
+            {
+                string text = File.Exists(iniSignFilePath) ? TachiFox.Properties.Resources.MsgIniFileSignatureInvalid : TachiFox.Properties.Resources.MsgIniFileSignatureNotExist;
+                _ = WPFMessageBox.Show(
+                    string.Format(TachiFox.Properties.Resources.Window_Title_Program, TachiFox.Properties.Resources.Ini_Title_CheckIni),
+                    string.Format(text, TachiFox.Properties.Resources.ProgramName),
+                    WPFMessageBoxButtons.OK,
+                    WPFMessageBoxImage.Warning);
+                logger.Warn("The INI file does not match its signature: {0}", iniFilePath);
+                Shutdown();
+                return;
+            }
+
             if (!ActivationViewData.IsInstallationAuthorized(iniFilePath))
             {
                 Shutdown();
@@ -103,6 +120,12 @@ namespace TachiFox
                 WPFMessageBoxButtons.OK,
                 WPFMessageBoxImage.Error);
             e.Handled = true;
+
+            // An error before the main window leaves no window that could end the program.
+            if (!(MainWindow is GUI.View.MainWindow))
+            {
+                Shutdown();
+            }
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using TachiFox.Builders.INI;
+using TachiFox.GUI.ViewData.Communication;
 using TachiFox.Models.Communication;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.INI;
@@ -46,19 +47,19 @@ namespace TachiFox.Tests
         }
 
         [Fact]
-        public void TheSignatureFailsOnceALicenceNumberInTheFileIsChanged()
+        public void TheStartsSignatureCheckFailsWithoutTheSignatureFileOrOnceALicenceNumberInTheFileIsChanged()
         {
             string iniFile = WriteIni(DateTime.Today.AddMonths(1), DateTime.Today.AddMonths(12));
             IniSignature signature = IniBuilder.BuildIniSignature("TachiFoxPro", iniFile);
             signature.FilePath = System.IO.Path.Combine(Path, IniSignature.FileName);
-            signature.WriteToFile();
+            Assert.False(ResponseController.IsIniSignatureValid(iniFile, signature.FilePath));
 
-            Ini ini = new Ini(iniFile);
-            Assert.True(ini.IsValid(IniBuilder.BuildIniSignature("TachiFoxPro", iniFile), IniSignature.ReadFromFile(signature.FilePath)));
+            signature.WriteToFile();
+            Assert.True(ResponseController.IsIniSignatureValid(iniFile, signature.FilePath));
 
             File.WriteAllText(iniFile, File.ReadAllText(iniFile).Replace("<MaxUser>1</MaxUser>", "<MaxUser>5</MaxUser>"));
             Assert.Equal(5, Ini.ReadFromFile(iniFile).Installation.MaxUser);
-            Assert.False(ini.IsValid(IniBuilder.BuildIniSignature("TachiFoxPro", iniFile), IniSignature.ReadFromFile(signature.FilePath)));
+            Assert.False(ResponseController.IsIniSignatureValid(iniFile, signature.FilePath));
         }
 
         [Fact]

@@ -81,15 +81,7 @@ namespace TachiFox.GUI.ViewData.Communication
                             break;
                         }
 
-                        // 1.1 TachiFox.exe builds the Signature / core building this.ini signature - builds db check up value
-                        IniSignature buildedSign = TachiFox.Builders.INI.IniBuilder.BuildIniSignature(
-                            "TachiFoxPro", ini.FilePath);
-                        
-                        // 1.2 TachiFox.exe reads core from ini file
-                        IniSignature readSign = IniSignature.ReadFromFile(iniSign.FilePath);
-
-                        // 1.3 TachiFox.exe checks / core validates current Ini / core fetches Ini signature and checks it with this current signature
-                        currentResult = ini.IsValid(buildedSign, readSign);
+                        currentResult = IsIniSignatureValid(ini.FilePath, iniSign.FilePath);
 
                         if (!currentResult)
                         {
@@ -237,6 +229,18 @@ namespace TachiFox.GUI.ViewData.Communication
             }
 
             return true;
+        }
+
+        /// <summary>
+        /// True when the signature file exists and holds the signature built over the INI file.
+        /// </summary>
+        public static bool IsIniSignatureValid(string iniFilePath, string iniSignFilePath)
+        {
+            // 1.1 TachiFox.exe builds the Signature / core building this.ini signature - builds db check up value
+            // 1.2 TachiFox.exe reads core from ini file
+            // 1.3 TachiFox.exe checks / core validates current Ini / core fetches Ini signature and checks it with this current signature
+            return System.IO.File.Exists(iniSignFilePath) && new Ini(iniFilePath).IsValid(
+                TachiFox.Builders.INI.IniBuilder.BuildIniSignature("TachiFoxPro", iniFilePath), IniSignature.ReadFromFile(iniSignFilePath));
         }
     }
 }
