@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 using DataFileReader;
+using TachiFox.GUI.ViewData.UserControlData;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.Directory;
 using TachiFoxLib.Models.Export.Tachodrive;
@@ -54,6 +55,17 @@ namespace TachiFox.Tests
             Assert.Equal(new[] { 0, 6 }, new[] { result.NbrActivityStored, result.NbrActivityNotStored });
             Assert.Equal(6, Activity.LoadActivities(user.ID, ReportTime.UTC).Count());
             Assert.Single(User.LoadCollection());
+        }
+
+        [Fact]
+        public void ADriverCardFileWhoseNewDriverIsNotLetInStoresNothing()
+        {
+            // The import's driver check finds no licence here (no storage folder is registered) and
+            // cannot show its dialogs: the new driver is refused as at the driver limit.
+            UserInfoViewData.ImportDriverDDD(WriteDriverCardFile(Path + "C_card.DDD"), Path);
+
+            Assert.Empty(User.LoadCollection());
+            Assert.Equal(0, Convert.ToInt32(BaseModelData.Database.Scalar("SELECT COUNT(*) FROM DriverActivities")));
         }
 
         [Fact]
@@ -132,7 +144,7 @@ namespace TachiFox.Tests
 
             Card card = Card.CreateCard(Path);
             Assert.False(card.IsCardAvailable);
-            Assert.Null(card.ReadCard());
+            Assert.Equal(TachiFoxLib.Properties.Resources.MsgCardNoCard, Assert.Throws<Exception>(() => card.ReadCard()).Message);
             Assert.Equal(CardRespType.NoCard, card.CardResponse);
         }
 

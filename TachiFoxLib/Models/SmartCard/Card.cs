@@ -102,22 +102,22 @@ namespace TachiFoxLib.Models.SmartCard
 
         /// <summary>
         /// Reads the driver card: its card file goes into FromCard and, named with the reading
-        /// date (yyyyMMdd_HHmmss_card number_DriverCardData.ddd), into CardArchiv. Null when no
-        /// driver card could be read (CardResponse tells why).
+        /// date (yyyyMMdd_HHmmss_card number_DriverCardData.ddd), into CardArchiv. Throws with the
+        /// message of CardResponse when no driver card could be read.
         /// </summary>
         public DriverCardDataType ReadCard()
         {
             string file = ReadCardFile(DriverCardType, "DriverCardData");
             if (file == null)
             {
-                return null;
+                throw new Exception(GetResponseMessage(CardResponse));
             }
 
             DriverCardDataType data = DriverCard.ReadCardFile(file);
             if (data == null)
             {
                 CardResponse = CardRespType.FileConvertError;
-                return null;
+                throw new Exception(GetResponseMessage(CardResponse));
             }
 
             string archive = _dataFolder + "CardArchiv\\";

@@ -1147,13 +1147,13 @@ namespace TachiFox.GUI.ViewData
                     // Process input if the user clicked OK.
                     if (!finalFileName.IsNullOrEmpty())
                     {
-                        ImportDriverDDD(finalFileName, paths);
+                        UserInfoViewData.ImportDriverDDD(finalFileName, paths);
                     }
                     else
                     {
                         foreach (string fileName in openFileDialog1.FileNames.OrderByDescending(x => x))
                         {
-                            ImportDriverDDD(fileName, paths);
+                            UserInfoViewData.ImportDriverDDD(fileName, paths);
                         }
                     }
                 }
@@ -1187,53 +1187,6 @@ namespace TachiFox.GUI.ViewData
                                                                                                  button,
                                                                                                  MessageBoxIcon.Information);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Converts one driver card file to XML through a shared driverdata.xml in the archive
-        /// folder, reads it back, and stores the card data. Errors are logged and not rethrown, so
-        /// a batch carries on with the next file.
-        /// </summary>
-        private static void ImportDriverDDD(string FinalFileName, string paths)
-        {
-            try
-            {
-                DataFile df = DriverCardDataFile.Create();
-
-                const string xmlFileName = "driverdata.xml";
-                Directory.CreateDirectory(paths);
-
-                if (!File.Exists(paths + xmlFileName))
-                {
-                    FileStream stream = File.Create(paths + xmlFileName);
-                    stream.Close();
-                }
-                // Disposing the writer flushes the XML before the same file is reopened for
-                // reading.
-                using (XmlWriter writer = XmlWriter.Create(paths + xmlFileName))
-                {
-                    df.Process(FinalFileName, writer);
-                }
-
-                //deserialize
-                string xmlpath = Convert.ToString(paths) + xmlFileName;
-
-                DriverData driverData = new DriverData();
-                XmlSerializer deserializer = new XmlSerializer(typeof(DriverData));
-                using(StreamReader reader = new StreamReader(xmlpath))
-                {
-                    driverData = (DriverData)deserializer.Deserialize(reader);
-                }
-
-                DriverCardDataType data = DriverCardDataType.ConvertFrom(driverData);
-                Card card = new Card();
-                Base.SaveResult result = card.SaveCardData(data);
-                Debug.Print(result.ToString());
-            }
-            catch (Exception ex)
-            {
-                logger.Error(ex);
             }
         }
 

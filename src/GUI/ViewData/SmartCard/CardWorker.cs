@@ -183,8 +183,8 @@ namespace TachiFox.GUI.ViewData.SmartCard {
                 Card card = Card.CreateCard(pathToData, true);
 
                 DriverCardDataType data = card.ReadCard();
-                // Stays null when nothing was read or the card has no driver info. The completed
-                // handler passes it on as is.
+                // ReadCard throws with the card's message when nothing was read. Stays null when the
+                // card has no driver info; the completed handler passes it on as is.
                 User user = null;
                 if (data != null && data.driverInfo != null) {
                     user = data.driverInfo;

@@ -9,8 +9,15 @@ using TachiFox.GUI.ViewData.List;
 using TachiFox.GUI.ViewData.Drivers;
 using TachiFox.Common;
 using System.Globalization;
+using System.Diagnostics;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using DataFileReader;
 using TachiFoxLib;
 using TachiFoxLib.Models.INI;
+using TachiFoxLib.Models.Export.Tachodrive;
+using TachiFoxLib.Models.SmartCard;
 using TachiFoxLib.Models.Content.HolidayModel;
 using TachiFoxLib.Models.Content.SpecialDayModel;
 
@@ -18,7 +25,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 {
     /// <summary>
     /// Decides whether a driver read from a card is added, refreshed or rejected; only the static
-    /// ProcessUser carries logic.
+    /// ProcessUser and ImportDriverDDD carry logic.
     /// </summary>
     public class UserInfoViewData : WorkspaceViewData
     {
@@ -210,6 +217,60 @@ namespace TachiFox.GUI.ViewData.UserControlData
             // True is also returned when none of the three flags is set, with nothing changed.
             return true;
 
+        }
+
+        /// <summary>
+        /// Converts one driver card file to XML through a shared driverdata.xml in the archive
+        /// folder, reads it back, puts its driver through ProcessUser as a card read does and stores
+        /// the card data; a refused driver stores nothing. Errors are logged and not rethrown, so
+        /// a batch carries on with the next file.
+        /// </summary>
+        public static void ImportDriverDDD(string FinalFileName, string paths)
+        {
+            try
+            {
+                DataFile df = DriverCardDataFile.Create();
+
+                const string xmlFileName = "driverdata.xml";
+                Directory.CreateDirectory(paths);
+
+                if (!File.Exists(paths + xmlFileName))
+                {
+                    FileStream stream = File.Create(paths + xmlFileName);
+                    stream.Close();
+                }
+                // Disposing the writer flushes the XML before the same file is reopened for
+                // reading.
+                using (XmlWriter writer = XmlWriter.Create(paths + xmlFileName))
+                {
+                    df.Process(FinalFileName, writer);
+                }
+
+                //deserialize
+                string xmlpath = Convert.ToString(paths) + xmlFileName;
+
+                DriverData driverData = new DriverData();
+                XmlSerializer deserializer = new XmlSerializer(typeof(DriverData));
+                using(StreamReader reader = new StreamReader(xmlpath))
+                {
+                    driverData = (DriverData)deserializer.Deserialize(reader);
+                }
+
+                DriverCardDataType data = DriverCardDataType.ConvertFrom(driverData);
+                if (!data.driverInfo.IsValid || !ProcessUser(data.driverInfo))
+                {
+                    logger.Info("Not importing {0}", FinalFileName);
+                    return;
+                }
+
+                Card card = new Card();
+                Base.SaveResult result = card.SaveCardData(data);
+                Debug.Print(result.ToString());
+            }
+            catch (Exception ex)
+            {
+                logger.Error(ex);
+            }
         }
 
         private static Logger logger = LogManager.GetCurrentClassLogger();
