@@ -81,25 +81,47 @@ namespace iTextSharpExpt
 
         private void WriteRow(string[] cells, XFont font)
         {
-            if (_y > _page.Height.Point - Margin - LineHeight)
+            double width = (_page.Width.Point - 2 * Margin) / Math.Max(1, cells.Length);
+            // A cell that is too wide for its column wraps onto more lines, except the only cell of a row.
+            List<string>[] lines = cells.Select(c => cells.Length > 1 ? Wrap(c ?? string.Empty, font, width - 4) : new List<string> { c ?? string.Empty }).ToArray();
+            int count = lines.Select(l => l.Count).Concat(new[] { 1 }).Max();
+            if (_y > _page.Height.Point - Margin - count * LineHeight)
             {
                 NewPage();
             }
 
-            double width = (_page.Width.Point - 2 * Margin) / Math.Max(1, cells.Length);
             for (int i = 0; i < cells.Length; i++)
             {
-                string text = cells[i] ?? string.Empty;
-                // A cell that is too wide for its column is cut, except the only cell of a row.
-                while (cells.Length > 1 && text.Length > 1 && _graphics.MeasureString(text, font).Width > width - 4)
+                for (int j = 0; j < lines[i].Count; j++)
                 {
-                    text = text.Substring(0, text.Length - 1);
+                    _graphics.DrawString(lines[i][j], font, XBrushes.Black, Margin + i * width, _y + (j + 1) * LineHeight - 3);
                 }
-
-                _graphics.DrawString(text, font, XBrushes.Black, Margin + i * width, _y + LineHeight - 3);
             }
 
-            _y += LineHeight;
+            _y += count * LineHeight;
+        }
+
+        /// <summary>
+        /// The lines of the text within the width: broken after the last space that fits, else inside the word.
+        /// </summary>
+        private List<string> Wrap(string text, XFont font, double width)
+        {
+            List<string> lines = new List<string>();
+            while (text.Length > 0)
+            {
+                int length = text.Length;
+                while (length > 1 && _graphics.MeasureString(text.Substring(0, length), font).Width > width)
+                {
+                    length--;
+                }
+
+                int space = length < text.Length ? text.LastIndexOf(' ', length) : -1;
+                length = space > 0 ? space : length;
+                lines.Add(text.Substring(0, length).TrimEnd());
+                text = text.Substring(length).TrimStart();
+            }
+
+            return lines;
         }
 
         private void NewPage()
