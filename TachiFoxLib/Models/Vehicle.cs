@@ -23,6 +23,13 @@ namespace TachiFoxLib.Models
         public string VuRegistrationNumber { get; set; }
 
         /// <summary>
+        /// The first and last use (report time); no last use while the vehicle is in use.
+        /// </summary>
+        public DateTime VuFirstUse { get; set; }
+
+        public DateTime? VuLastUse { get; set; }
+
+        /// <summary>
         /// The vehicles the driver used on the day (of the report time).
         /// </summary>
         public static VehicleCollection LoadVehicles(int userID, DateTime day, ReportTime reportTime)
@@ -43,7 +50,7 @@ namespace TachiFoxLib.Models
                 return vehicles;
             }
 
-            string sql = "SELECT VuRegistrationNationShort, VuRegistrationNumber, VuOdometerBegin, VuOdometerEnd FROM DriverVehicles "
+            string sql = "SELECT VuRegistrationNationShort, VuRegistrationNumber, VuOdometerBegin, VuOdometerEnd, VuFirstUse, VuLastUse FROM DriverVehicles "
                          + "WHERE FK_UserID = @userID AND VuFirstUse < @end AND (VuLastUse > @begin OR VuLastUse IS NULL)";
             object[] values = { userID, ToUtc(to.Date.AddDays(1), reportTime), ToUtc(from.Date, reportTime) };
             if (registrationNumber != null)
@@ -60,7 +67,9 @@ namespace TachiFoxLib.Models
                 {
                     VuRegistrationNationShort = row["VuRegistrationNationShort"] as string,
                     VuRegistrationNumber = row["VuRegistrationNumber"] as string,
-                    VuDistance = Math.Max(0, end - begin)
+                    VuDistance = Math.Max(0, end - begin),
+                    VuFirstUse = FromUtc(RowValue.DateOrDefault(row["VuFirstUse"]), reportTime),
+                    VuLastUse = row["VuLastUse"] == DBNull.Value ? (DateTime?)null : FromUtc(RowValue.DateOrDefault(row["VuLastUse"]), reportTime)
                 });
             }
 
@@ -90,6 +99,11 @@ namespace TachiFoxLib.Models
         private static DateTime ToUtc(DateTime time, ReportTime reportTime)
         {
             return reportTime == ReportTime.Local ? time - TimeZoneInfo.Local.GetUtcOffset(DateTime.SpecifyKind(time, DateTimeKind.Unspecified)) : time;
+        }
+
+        private static DateTime FromUtc(DateTime time, ReportTime reportTime)
+        {
+            return reportTime == ReportTime.Local ? time + TimeZoneInfo.Local.GetUtcOffset(DateTime.SpecifyKind(time, DateTimeKind.Utc)) : time;
         }
 
         /// <summary>

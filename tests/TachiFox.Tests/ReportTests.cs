@@ -35,10 +35,10 @@ namespace TachiFox.Tests
         {
             User driver = SaveDriver("C1", "Aebi");
             DateTime monday = new DateTime(2024, 3, 4);
-            // Monday: 4 h and 7 h driving (11 h, over the 10 h of a day), 13 h rest; Tuesday: 2 h work, 3 h driving.
+            // Monday: 4 h and 7 h driving (11 h, over the 10 h of a day), 13 h rest; Tuesday: 2 h work, 3 h driving; the next change the Monday after.
             SaveActivities(driver.ID, monday, (0, ActivityStatus.Rest), (6, ActivityStatus.Drive), (10, ActivityStatus.Rest),
                            (11, ActivityStatus.Drive), (18, ActivityStatus.Rest), (31, ActivityStatus.Work), (33, ActivityStatus.Drive),
-                           (36, ActivityStatus.Rest));
+                           (36, ActivityStatus.Rest), (7 * 24 + 5, ActivityStatus.Drive));
 
             WeekReport report = new WeekReport(driver, monday, monday.AddDays(6), EU2006, ReportTime.UTC);
             BaseReport.ProgramName = "Transporte AG";
@@ -52,17 +52,35 @@ namespace TachiFox.Tests
             Assert.Equal(new[] { "11:00", "0:00", "0:00", "13:00", "11:00" }, times[1].Skip(1));
             Assert.EndsWith("04.03.2024", times[1][0]);
             Assert.Equal(new[] { "3:00", "2:00", "0:00", "19:00", "5:00" }, times[2].Skip(1));
-            // The last change lasts until the end of its day; the days after it hold nothing.
-            Assert.Equal(new[] { "0:00", "0:00", "0:00", "0:00", "0:00" }, times[7].Skip(1));
-            Assert.Equal(new[] { "Total", "14:00", "2:00", "0:00", "32:00", "16:00" }, times[8]);
+            // The last change of the week lasts until the next stored change, past the end of the week.
+            Assert.Equal(new[] { "0:00", "0:00", "0:00", "24:00", "0:00" }, times[7].Skip(1));
+            Assert.Equal(new[] { "Total", "14:00", "2:00", "0:00", "152:00", "16:00" }, times[8]);
 
             Dictionary<string, string[]> checks = Rows(root, "Durchgeführte Prüfung").ToDictionary(r => r[0]);
             Assert.Equal(new[] { "Nicht eingehalten", "04.03.2024" }, checks["Tageslenkzeit max. 10 Std."].Skip(1));
             Assert.Equal("Eingehalten", checks["Wöchentliche Lenkzeit"][1]);
+            Assert.Equal("Eingehalten", checks["Wöchentliche Ruhezeit 45 Std."][1]);
 
             string pdfPath = Path + "WochenRapport.pdf";
             new iTextSharpExpt.Form1().CreatePDF(xmlPath, string.Empty, Path + "PIC" + System.IO.Path.DirectorySeparatorChar, pdfPath);
             Assert.Equal("%PDF", new string(File.ReadAllBytes(pdfPath).Take(4).Select(b => (char)b).ToArray()));
+        }
+
+        [Fact]
+        public void WeekReportCountsARestOverMidnightAsOneRest()
+        {
+            User driver = SaveDriver("C1", "Aebi");
+            DateTime monday = new DateTime(2024, 3, 4);
+            // Work from 5:00 to 16:00, Monday to Thursday: 13 h rest from 16:00 to 5:00, 8 h of it before midnight.
+            for (int day = 0; day < 4; day++)
+            {
+                SaveActivities(driver.ID, monday.AddDays(day), (5, ActivityStatus.Work), (16, ActivityStatus.Rest));
+            }
+
+            Dictionary<string, string[]> checks = Rows(new WeekReport(driver, monday, monday.AddDays(6), EU2006, ReportTime.UTC).XmlStore, "Durchgeführte Prüfung")
+                .ToDictionary(r => r[0]);
+            Assert.Equal("Eingehalten", checks["Verkürzte tägliche Ruhezeit 9 Std."][1]);
+            Assert.Equal("Eingehalten", checks["Tägliche Ruhezeit 11 Std. (max. 3x pro Woche verkürzt)"][1]);
         }
 
         [Fact]
@@ -103,16 +121,9 @@ namespace TachiFox.Tests
         [Fact]
         public void MovementReportOfAVehicleListsTheDriversOfTheCardInsertions()
         {
-            VIN vin = new VIN { BeginDate = new DateTime(2024, 1, 1), EndDate = new DateTime(2024, 1, 1), State = VIN.StateOfVehicle.Active, IsActive = true };
-            vin.VehicleRegistrationNumber.vehicleRegNumber = "ZH 1234";
-            Assert.True(vin.Save());
+            VIN vin = SaveVin();
             DateTime day = new DateTime(2024, 4, 9);
-            PRDT_Activities record = new PRDT_Activities { VinID = vin.ID, ActivityDate = day, OdoMeterValueMidnight = 1000 };
-            record.Activities.Add(new Activity { Zeit = day.AddHours(7), TatArt = ActivityStatus.Drive });
-            record.Activities.Add(new Activity { Zeit = day.AddHours(9), TatArt = ActivityStatus.Rest });
-            Assert.True(record.Save());
-            VuCardIWData.Save(record.ID, vin.ID, new VuCardIWRecord(new HolderName("Muster", "Hans"), new FullCardNumber("1000000012345600"),
-                                                                    new TimeReal(day.AddHours(6.5)), new OdometerShort(1000)));
+            SaveInsertion(vin, SaveVehicleDay(vin, day, 1000, (7, ActivityStatus.Drive, false), (9, ActivityStatus.Rest, false)), "Muster", day.AddHours(6.5), 1000);
 
             ActivityCollection activities = PRDT_Activities.LoadActivities((int)vin.ID, day, day, true, false, false);
             MovementReportBase report = new MovementAllDriverReport((int)vin.ID, activities, day, day, EU2006);
@@ -120,6 +131,64 @@ namespace TachiFox.Tests
             XmlSection section = report.XmlStore.Sections.Single();
             Assert.Equal("Bewegungen: Muster, Hans", section.Title);
             Assert.Equal(new[] { "07:00", "09:00", "2:00", "0:00", "Muster, Hans" }, section.Rows[1].Cells.Skip(1).Take(5));
+        }
+
+        [Fact]
+        public void MovementReportCountsTheKilometresOfAUseOnceAndTheLastDayOfAVehicleUpToTheNextStoredDay()
+        {
+            User driver = SaveDriver("C1", "Aebi");
+            DateTime day = new DateTime(2024, 4, 10);
+            SaveActivities(driver.ID, day, (8, ActivityStatus.Drive), (18, ActivityStatus.Rest), (32, ActivityStatus.Drive), (40, ActivityStatus.Rest));
+            // 500 km from 10.04 8:00 to 11.04 10:00, then 150 km on 11.04.
+            Assert.True(Vehicle.SaveNew(driver.ID, 1, day.AddHours(8), day.AddHours(34), 1000, 1500, "CH", "ZH 1234"));
+            Assert.True(Vehicle.SaveNew(driver.ID, 1, day.AddHours(35), day.AddHours(40), 1500, 1650, "CH", "ZH 1234"));
+            Assert.Equal("650", new MovementDayReport(driver, day, day.AddDays(1), EU2006, ReportTime.UTC).XmlStore.Sections.Single().Rows.Last().Cells.Last());
+
+            VIN vin = SaveVin();
+            SaveVehicleDay(vin, day, 1000, (7, ActivityStatus.Drive, false), (9, ActivityStatus.Rest, false));
+            SaveVehicleDay(vin, day.AddDays(2), 1300, (0, ActivityStatus.Rest, false));
+            ActivityCollection activities = PRDT_Activities.LoadActivities((int)vin.ID, day, day, true, false, false);
+            Assert.Equal("300", new MovementDriverDayReport((int)vin.ID, activities, day, day, EU2006).XmlStore.Sections.Single().Rows.Last().Cells.Last());
+        }
+
+        [Fact]
+        public void MovementReportSectionsPerVehicleOrDriverHoldTheirShareOfTheDay()
+        {
+            User driver = SaveDriver("C1", "Aebi");
+            DateTime day = new DateTime(2024, 4, 10);
+            SaveActivities(driver.ID, day, (7, ActivityStatus.Drive), (11, ActivityStatus.Rest), (12, ActivityStatus.Drive), (16, ActivityStatus.Rest));
+            Assert.True(Vehicle.SaveNew(driver.ID, 1, day.AddHours(6), day.AddHours(11.5), 1000, 1100, "CH", "BE 5678"));
+            Assert.True(Vehicle.SaveNew(driver.ID, 1, day.AddHours(11.5), day.AddHours(17), 5000, 5120, "CH", "AG 4711"));
+            List<XmlSection> sections = new MovementAllVehicleReport(driver, day, day, EU2006, ReportTime.UTC).XmlStore.Sections;
+            // Begin, end, driving, work, vehicle, km.
+            Assert.Equal(new[] { "12:00", "16:00", "4:00", "0:00", "CH AG 4711", "120" }, sections[0].Rows[1].Cells.Skip(1));
+            Assert.Equal(new[] { "07:00", "11:00", "4:00", "0:00", "CH BE 5678", "100" }, sections[1].Rows[1].Cells.Skip(1));
+
+            VIN vin = SaveVin();
+            long record = SaveVehicleDay(vin, day, 1000, (7, ActivityStatus.Drive, false), (9, ActivityStatus.Rest, false), (13, ActivityStatus.Drive, false),
+                                         (15, ActivityStatus.Rest, false));
+            SaveInsertion(vin, record, "Muster", day.AddHours(6.5), 1000);
+            SaveInsertion(vin, record, "Keller", day.AddHours(12), 1100);
+            SaveVehicleDay(vin, day.AddDays(1), 1250, (0, ActivityStatus.Rest, false));
+            ActivityCollection activities = PRDT_Activities.LoadActivities((int)vin.ID, day, day, true, false, false);
+            sections = new MovementAllDriverReport((int)vin.ID, activities, day, day, EU2006).XmlStore.Sections;
+            Assert.Equal(new[] { "13:00", "15:00", "2:00", "0:00", "Keller, Hans", "150" }, sections[0].Rows[1].Cells.Skip(1));
+            Assert.Equal(new[] { "07:00", "09:00", "2:00", "0:00", "Muster, Hans", "100" }, sections[1].Rows[1].Cells.Skip(1));
+        }
+
+        [Fact]
+        public void VehicleReportAndExportLeaveTheCoDriverSlotOut()
+        {
+            VIN vin = SaveVin();
+            DateTime day = new DateTime(2024, 4, 9);
+            SaveVehicleDay(vin, day, 1000, (7, ActivityStatus.Drive, false), (8, ActivityStatus.Work, true), (9, ActivityStatus.Rest, true),
+                           (10.5, ActivityStatus.Rest, false));
+
+            ActivityCollection activities = PRDT_Activities.LoadActivities((int)vin.ID, day, day, true, false, false);
+            Assert.Equal("3:30", new MovementDriverDayReport((int)vin.ID, activities, day, day, EU2006).XmlStore.Sections.Single().Rows.Last().Cells[3]);
+            // As the export handler loads them: by the days of the day records.
+            activities = PRDT_Activities.LoadActivities((int)vin.ID, day, day.AddDays(6), true, true, true);
+            Assert.Equal("09.04.2024 07:00 Lenken 3:30", string.Join(" ", new WeekExport(activities, day, day.AddDays(6), EU2006).Table.Rows[0].ItemArray));
         }
 
         [Fact]
@@ -151,6 +220,28 @@ namespace TachiFox.Tests
             {
                 Assert.True(new Activity { FK_UserID = userID, Zeit = day.AddHours(hours), TatArt = status, TatArtID = (int)status }.SaveNewActivity());
             }
+        }
+
+        private static VIN SaveVin()
+        {
+            VIN vin = new VIN { BeginDate = new DateTime(2024, 1, 1), EndDate = new DateTime(2024, 1, 1), State = VIN.StateOfVehicle.Active, IsActive = true };
+            vin.VehicleRegistrationNumber.vehicleRegNumber = "ZH 1234";
+            Assert.True(vin.Save());
+            return vin;
+        }
+
+        private static long SaveVehicleDay(VIN vin, DateTime day, long odometer, params (double Hours, ActivityStatus Status, bool CoDriver)[] changes)
+        {
+            PRDT_Activities record = new PRDT_Activities { VinID = vin.ID, ActivityDate = day, OdoMeterValueMidnight = odometer };
+            record.Activities.AddRange(changes.Select(c => new Activity { Zeit = day.AddHours(c.Hours), TatArt = c.Status, Platz = c.CoDriver.ToString() }));
+            Assert.True(record.Save());
+            return record.ID;
+        }
+
+        private static void SaveInsertion(VIN vin, long record, string surname, DateTime time, long odometer)
+        {
+            VuCardIWData.Save(record, vin.ID, new VuCardIWRecord(new HolderName(surname, "Hans"), new FullCardNumber("10000000" + surname.PadRight(8, '0')),
+                                                                 new TimeReal(time), new OdometerShort(odometer)));
         }
 
         private static void SaveSpecialDay(User driver, DateTime day, long typeID, bool isFullDay, TimeSpan duration)

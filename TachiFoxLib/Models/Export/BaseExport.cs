@@ -12,21 +12,24 @@ namespace TachiFoxLib.Models.Export
     /// <summary>
     /// Base of the Excel exports: Table holds one row per activity of the period with its date,
     /// time, activity and duration (until the next activity, the last one until the end of its
-    /// day). Driver exports load the driver's activities; vehicle exports take the activities
-    /// the caller has filtered.
+    /// day). Driver exports load the driver's activities (both slots); vehicle exports take the
+    /// activities the caller has filtered, without the co-driver slot.
     /// </summary>
     public abstract class BaseExport
     {
         protected BaseExport(User user, DateTime startDate, DateTime endDate, int timeModel, ReportTime reportTime)
-            : this(user == null ? new ActivityCollection() : Activity.LoadActivities(user.ID, reportTime, startDate, endDate, false, false, false),
-                   startDate, endDate, timeModel, reportTime)
+            : this(user == null ? new ActivityCollection() : Activity.LoadActivities(user.ID, reportTime, startDate, endDate, false, false, false), startDate, endDate)
         {
         }
 
         protected BaseExport(ActivityCollection activities, DateTime startDate, DateTime endDate, int timeModel, ReportTime reportTime)
+            : this((activities ?? new ActivityCollection()).Where(a => !BaseReport.IsCoDriverSlot(a)), startDate, endDate)
         {
-            Table = CreateTable((activities ?? new ActivityCollection()).Where(a => a.Zeit.Date >= startDate.Date && a.Zeit.Date <= endDate.Date)
-                                                                        .OrderBy(a => a.Zeit).ToList());
+        }
+
+        private BaseExport(IEnumerable<Activity> activities, DateTime startDate, DateTime endDate)
+        {
+            Table = CreateTable(activities.Where(a => a.Zeit.Date >= startDate.Date && a.Zeit.Date <= endDate.Date).OrderBy(a => a.Zeit).ToList());
         }
 
         public DataTable Table { get; }

@@ -162,6 +162,14 @@ namespace TachiFoxLib.Models.Report
             }
         }
 
+        /// <summary>
+        /// True for a change of the co-driver slot, which vehicle data leave out of the driver's timeline.
+        /// </summary>
+        internal static bool IsCoDriverSlot(Activity activity)
+        {
+            return string.Equals(activity.Platz, bool.TrueString, StringComparison.OrdinalIgnoreCase);
+        }
+
         internal static string StatusText(ActivityStatus status)
         {
             switch (status)

@@ -7,7 +7,7 @@ namespace TachiFoxLib.Models.Report
 {
     /// <summary>
     /// One continuous period of one activity type within one day: an activity lasts until the
-    /// next change, the last one until the end of the period; periods are cut at midnight.
+    /// next change, the last one until the end of its day; periods are cut at midnight.
     /// </summary>
     public class ActivityPeriod
     {
@@ -21,15 +21,16 @@ namespace TachiFoxLib.Models.Report
 
         /// <summary>
         /// The periods of the activities (sorted by Zeit) from the day of 'from' to the end of the
-        /// day of 'to'; a change of the co-driver slot is taken like one of the driver slot.
+        /// day of 'to'; a change after them (e.g. the next stored one) ends the last of them.
+        /// A change of the co-driver slot is taken like one of the driver slot.
         /// </summary>
         public static List<ActivityPeriod> Create(IEnumerable<Activity> activities, DateTime from, DateTime to)
         {
             DateTime begin = from.Date;
             DateTime end = to.Date.AddDays(1);
-            List<Activity> sorted = activities.Where(a => a.Zeit < end).OrderBy(a => a.Zeit).ToList();
+            List<Activity> sorted = activities.OrderBy(a => a.Zeit).ToList();
             List<ActivityPeriod> periods = new List<ActivityPeriod>();
-            for (int i = 0; i < sorted.Count; i++)
+            for (int i = 0; i < sorted.Count && sorted[i].Zeit < end; i++)
             {
                 DateTime start = sorted[i].Zeit < begin ? begin : sorted[i].Zeit;
                 DateTime stop = i + 1 < sorted.Count ? sorted[i + 1].Zeit : sorted[i].Zeit.Date.AddDays(1);
@@ -66,7 +67,7 @@ namespace TachiFoxLib.Models.Report
         public TimeSpan Rest { get; set; }
 
         /// <summary>
-        /// The longest continuous rest of the day.
+        /// The longest continuous rest the day holds a part of: a rest over midnight counts whole on each of its days.
         /// </summary>
         public TimeSpan LongestRest { get; set; }
 
@@ -87,7 +88,6 @@ namespace TachiFoxLib.Models.Report
             for (DateTime day = from.Date; day <= to.Date; day = day.AddDays(1))
             {
                 DayTimes times = new DayTimes { Day = day };
-                TimeSpan rest = TimeSpan.Zero;
                 foreach (ActivityPeriod period in periods.Where(p => p.Start.Date == day))
                 {
                     switch (period.Status)
@@ -104,15 +104,25 @@ namespace TachiFoxLib.Models.Report
                         case ActivityStatus.Rest:
                         case ActivityStatus.DrivePause:
                             times.Rest += period.Duration;
-                            rest += period.Duration;
-                            times.LongestRest = rest > times.LongestRest ? rest : times.LongestRest;
-                            continue;
+                            break;
                     }
-
-                    rest = TimeSpan.Zero;
                 }
 
                 days.Add(times);
+            }
+
+            bool IsRest(int i) => periods[i].Status == ActivityStatus.Rest || periods[i].Status == ActivityStatus.DrivePause;
+            TimeSpan rest = TimeSpan.Zero;
+            for (int i = 0; i < periods.Count; i++)
+            {
+                rest = IsRest(i) ? rest + periods[i].Duration : TimeSpan.Zero;
+                if (rest > TimeSpan.Zero && (i + 1 == periods.Count || !IsRest(i + 1)))
+                {
+                    foreach (DayTimes times in days.Where(d => d.Day >= (periods[i].End - rest).Date && d.Day <= periods[i].Start.Date && d.LongestRest < rest))
+                    {
+                        times.LongestRest = rest;
+                    }
+                }
             }
 
             return days;

@@ -13,7 +13,8 @@ namespace TachiFoxLib.Models.Report.Movement
     /// working day, driving and work time, the vehicles of a driver or the drivers of a vehicle,
     /// the kilometres), grouped into sections by the subclasses. Driver reports load the
     /// driver's activities and vehicles; vehicle reports take the vehicle unit's activities
-    /// (filtered by the caller) and find the drivers from the card insertions.
+    /// (filtered by the caller) without the co-driver slot and find the drivers from the card
+    /// insertions.
     /// </summary>
     public abstract class MovementReportBase : BaseReport
     {
@@ -26,7 +27,8 @@ namespace TachiFoxLib.Models.Report.Movement
             : base(null, startDate, endDate, timeModel, ReportTime.UTC)
         {
             VinID = vinID;
-            Activities = activities ?? new ActivityCollection();
+            Activities = new ActivityCollection();
+            Activities.AddRange((activities ?? new ActivityCollection()).Where(a => !IsCoDriverSlot(a)));
         }
 
         public int VinID { get; }
@@ -49,6 +51,11 @@ namespace TachiFoxLib.Models.Report.Movement
             public List<string> Names { get; set; } = new List<string>();
 
             public long Distance { get; set; }
+
+            /// <summary>
+            /// The share of the day of each name: its times and kilometres while the driver was in the vehicle.
+            /// </summary>
+            public Dictionary<string, MovementDay> Shares { get; } = new Dictionary<string, MovementDay>();
         }
 
         protected override void Fill(XmlStore store)
@@ -65,33 +72,75 @@ namespace TachiFoxLib.Models.Report.Movement
 
             List<ActivityPeriod> periods = ActivityPeriod.Create(Activities, StartDate, EndDate);
             List<MovementDay> days = new List<MovementDay>();
+            HashSet<(DateTime, string)> counted = new HashSet<(DateTime, string)>();
             foreach (DayTimes times in DayTimes.Create(periods, StartDate, EndDate).Where(d => d.Total > TimeSpan.Zero))
             {
-                List<ActivityPeriod> working = periods.Where(p => p.Start.Date == times.Day && p.Status != ActivityStatus.Rest && p.Status != ActivityStatus.DrivePause).ToList();
-                MovementDay day = new MovementDay { Times = times, Begin = working.FirstOrDefault()?.Start, End = working.LastOrDefault()?.End };
+                DateTime midnight = times.Day.AddDays(1);
+                MovementDay day = Part(periods, times.Day, new[] { (times.Day, midnight) });
+                // The vehicles (driver reports) or drivers (vehicle reports) of the day: from when to when, with their kilometres.
+                List<(string Name, DateTime From, DateTime To, long Distance)> uses = new List<(string Name, DateTime From, DateTime To, long Distance)>();
                 if (User != null)
                 {
                     foreach (Vehicle vehicle in Vehicle.LoadVehicles(User.ID, times.Day, times.Day, ReportTime, null))
                     {
-                        day.Names.Add(vehicle.VuRegistrationNationShort + " " + vehicle.VuRegistrationNumber);
-                        day.Distance += vehicle.VuDistance;
+                        // A use over several days counts its kilometres on the first of them.
+                        uses.Add((vehicle.VuRegistrationNationShort + " " + vehicle.VuRegistrationNumber, vehicle.VuFirstUse, vehicle.VuLastUse ?? DateTime.MaxValue,
+                                  counted.Add((vehicle.VuFirstUse, vehicle.VuRegistrationNumber)) ? vehicle.VuDistance : 0));
                     }
+
+                    day.Distance = uses.Sum(u => u.Distance);
                 }
                 else
                 {
                     List<Activity> ofDay = Activities.Where(a => a.Zeit.Date == times.Day).ToList();
-                    day.Names.AddRange(CardInsertions(ofDay, VinID).Select(r => DriverName(r.getHolderName())));
-
-                    Activity next = Activities.FirstOrDefault(a => a.Zeit.Date > times.Day);
+                    Activity next = Activities.FirstOrDefault(a => a.Zeit.Date > times.Day) ?? PRDT_Activities.GetNextActivityByID(VinID, times.Day);
                     long odometer = ofDay.Select(a => a.OdoMeterValueMidnight).FirstOrDefault();
-                    day.Distance = next != null && odometer > 0 && next.OdoMeterValueMidnight > odometer ? next.OdoMeterValueMidnight - odometer : 0;
+                    long nextOdometer = next?.OdoMeterValueMidnight ?? 0;
+                    day.Distance = Distance(odometer, nextOdometer);
+
+                    // A driver's share runs from the insertion of his card to the next insertion.
+                    List<VuCardIWRecord> cards = CardInsertions(ofDay, VinID).ToList();
+                    for (int i = 0; i < cards.Count; i++)
+                    {
+                        DateTime from = cards[i].getCardInsertionTime().GetTimeReal();
+                        bool last = i + 1 == cards.Count || cards[i + 1].getCardInsertionTime().GetTimeReal() >= midnight;
+                        uses.Add((DriverName(cards[i].getHolderName()), from, last ? DateTime.MaxValue : cards[i + 1].getCardInsertionTime().GetTimeReal(),
+                                  Distance(from < times.Day ? odometer : cards[i].getVehicleOdometerValueAtInsertion().getOdometerShort(),
+                                           last ? nextOdometer : cards[i + 1].getVehicleOdometerValueAtInsertion().getOdometerShort())));
+                    }
                 }
 
-                day.Names = day.Names.Distinct().ToList();
+                foreach (string name in uses.Select(u => u.Name).Distinct())
+                {
+                    MovementDay share = Part(periods, times.Day, uses.Where(u => u.Name == name).Select(u => (u.From, u.To)));
+                    share.Names.Add(name);
+                    share.Distance = uses.Where(u => u.Name == name).Sum(u => u.Distance);
+                    day.Shares[name] = share;
+                    day.Names.Add(name);
+                }
+
                 days.Add(day);
             }
 
             AddSections(store, days);
+        }
+
+        /// <summary>
+        /// The times of the day within the windows, with the begin and end of the work in them.
+        /// </summary>
+        private static MovementDay Part(List<ActivityPeriod> periods, DateTime day, IEnumerable<(DateTime From, DateTime To)> windows)
+        {
+            List<ActivityPeriod> part = periods.Where(p => p.Start.Date == day)
+                                               .SelectMany(p => windows.Where(w => p.Start < w.To && p.End > w.From)
+                                                                       .Select(w => new ActivityPeriod { Start = p.Start > w.From ? p.Start : w.From, End = p.End < w.To ? p.End : w.To, Status = p.Status }))
+                                               .OrderBy(p => p.Start).ToList();
+            List<ActivityPeriod> working = part.Where(p => p.Status != ActivityStatus.Rest && p.Status != ActivityStatus.DrivePause).ToList();
+            return new MovementDay { Times = DayTimes.Create(part, day, day)[0], Begin = working.FirstOrDefault()?.Start, End = working.LastOrDefault()?.End };
+        }
+
+        private static long Distance(long odometer, long nextOdometer)
+        {
+            return odometer > 0 && nextOdometer > odometer ? nextOdometer - odometer : 0;
         }
 
         /// <summary>
@@ -116,7 +165,8 @@ namespace TachiFoxLib.Models.Report.Movement
         protected virtual bool SectionPerName => false;
 
         /// <summary>
-        /// Adds the sections of the days; by default all days in one section, or one per name.
+        /// Adds the sections of the days; by default all days in one section, or one per name with
+        /// its share of the days.
         /// </summary>
         protected virtual void AddSections(XmlStore store, List<MovementDay> days)
         {
@@ -128,7 +178,7 @@ namespace TachiFoxLib.Models.Report.Movement
 
             foreach (string name in days.SelectMany(d => d.Names).Distinct().OrderBy(n => n))
             {
-                AddSection(store, Text("Report_Movement") + ": " + name, days.Where(d => d.Names.Contains(name)).ToList());
+                AddSection(store, Text("Report_Movement") + ": " + name, days.Where(d => d.Shares.ContainsKey(name)).Select(d => d.Shares[name]).ToList());
             }
         }
 

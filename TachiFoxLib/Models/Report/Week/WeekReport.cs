@@ -23,8 +23,8 @@ namespace TachiFoxLib.Models.Report.Week
 
         protected override void Fill(XmlStore store)
         {
-            ActivityCollection activities = User == null ? new ActivityCollection()
-                : Activity.LoadActivities(User.ID, ReportTime, StartDate.AddDays(-1), EndDate, false, false, false);
+            // From the day before on, so the last change of the days lasts until the next stored one.
+            ActivityCollection activities = User == null ? new ActivityCollection() : Activity.LoadActivities(User.ID, ReportTime, StartDate.AddDays(-1), false);
             List<ActivityPeriod> periods = ActivityPeriod.Create(activities, StartDate, EndDate);
             List<DayTimes> days = DayTimes.Create(periods, StartDate, EndDate);
 

@@ -211,6 +211,14 @@ namespace TachiFoxLib.Models.TachoDrive.InternalData.VehicleUnit
         }
 
         /// <summary>
+        /// The vehicle's first day record after the day as an activity (see GetActivityByID), or null.
+        /// </summary>
+        public static Activity GetNextActivityByID(long vinID, DateTime day)
+        {
+            return LoadRecords("VIN_ID = @vinID AND ActivityDate > @day", vinID, day.Date).FirstOrDefault();
+        }
+
+        /// <summary>
         /// The day of the vehicle's newest day record; default(DateTime) when it has none.
         /// </summary>
         public static DateTime GetLastDate(long vinID)
