@@ -67,18 +67,21 @@ namespace TachiFoxLib.Models
 
         /// <summary>
         /// Activity types; the first four are the tachograph's own codes, under their English
-        /// and German names.
+        /// and German names (Ruhe, Bereitschaft, Arbeit, Lenken are the bar chart's words).
         /// </summary>
         public enum ActivityStatus
         {
             Rest = 0,
             Ruhezeit = Rest,
+            Ruhe = Rest,
             StandBy = 1,
             Bereitschaft = StandBy,
             Work = 2,
             Aktiv = Work,
+            Arbeit = Work,
             Drive = 3,
             Fahren = Drive,
+            Lenken = Drive,
             DrivePause = 4,
             Tat = 5,
             PeriodWithUnknownStatus = 6,

@@ -97,10 +97,17 @@ namespace TachiFoxLib.Models.Content.SpecialDayModel
             set => DurationString = value.ToString24TimeFormat();
         }
 
+        /// <summary>
+        /// Raises its change on every set: the edit views recompute the duration on it.
+        /// </summary>
         public bool IsFullDay
         {
             get => _isFullDay;
-            set => Set(ref _isFullDay, value, nameof(IsFullDay));
+            set
+            {
+                _isFullDay = value;
+                OnPropertyChanged(nameof(IsFullDay));
+            }
         }
 
         /// <summary>

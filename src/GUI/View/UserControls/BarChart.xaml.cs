@@ -273,8 +273,9 @@ namespace TachiFox.GUI.View.UserControls
             chkBox.Unchecked += CheckBox_Unchecked;
 
             if (checkBoxToolTip != null) chkBox.ToolTip = checkBoxToolTip;
-            // The tag is stored in lower case. A null or empty tag leaves Tag unset.
-            if (checkBoxTag != null && checkBoxTag != String.Empty) chkBox.Tag = checkBoxTag.ToLower();
+            // The tag is stored as the lower-case name that ToString gives the ActivityStatus it
+            // names, as the bars' tags are. A null or empty tag leaves Tag unset.
+            if (checkBoxTag != null && checkBoxTag != String.Empty) chkBox.Tag = Enum.Parse(typeof(ActivityStatus), checkBoxTag, true).ToString().ToLower();
 
             _grid.Children.Add(chkBox);
             Grid.SetColumn(chkBox, columnNumber);

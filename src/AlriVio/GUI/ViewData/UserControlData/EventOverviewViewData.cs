@@ -214,7 +214,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
 	            Zeit = SelectedNeutralDate.Date,
                 CopyState = 2,
                 TatArtID = 0,
-                FK_UserID = _user.ID
+                FK_UserID = _user.ID,
+                TimeFormat = _reportTime
 	        };
 
             Activities.Add(insertNewActivity);
