@@ -21,8 +21,8 @@ namespace TachiFoxLib
         public const string RegistryDefaultUserStorageKey = "DefaultUserStoragePath";
 
         /// <summary>
-        /// The id of the holiday calendar "none" that the program creates.
+        /// The id of the holiday calendar "none" that the program creates (the first one stored).
         /// </summary>
-        public const long DEFAULT_HOLIDAY_ID = -1;
+        public const long DEFAULT_HOLIDAY_ID = 0;
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TachiFox.GUI.ViewData.UserControlData;
+using TachiFoxLib;
 using TachiFoxLib.Models;
 using TachiFoxLib.Models.Content.HolidayModel;
 using TachiFoxLib.Models.Content.SpecialDayModel;
@@ -105,6 +106,48 @@ namespace TachiFox.Tests
             Assert.Empty(SpecialDay.Load(user.ID));
         }
 
+        [Fact]
+        public void APartDayIsStoredWithItsTimeSpan()
+        {
+            User user = new User { CardNumber = "C1", LastName = "Aebi", FirstName = "Anna" };
+            user.Save();
+            DateTime day = new DateTime(2027, 3, 8);
+            SpecialDay entry = new SpecialDay { UserID = user.ID, SpecialDayTypeID = 11, StartDate = day, EndDate = day, Comment = "Arzt" };
+            SpecialDayEditViewData view = SpecialDayEditViewData.Create("Sondertage", entry);
+
+            entry.StartTimeString = "08:00";
+            entry.EndTimeString = "12:30";
+            view.Save();
+
+            Assert.Equal("04:30", SpecialDay.Load(user.ID).Single().DurationString);
+        }
+
+        [Fact]
+        public void TheDriverListNamesEachDriversOwnCalendarAndANewDriverStartsOnNone()
+        {
+            // The calendar "none" as the program seeds it, then two calendars.
+            HolidaySchemeFlat.CreateInstance(-1, "keiner", "0", "0", "0", "0", "0", "0", "0", DateTime.Now, DateTime.Now, "TF2-Pro", "", "default", null).Save();
+            CreateScheme(CreateYears(2027), "Bern").Save();
+            int zurich = CreateScheme(CreateYears(2027)).Save();
+            new User { CardNumber = "C1", LastName = "Aebi", StateID = User.InactiveStateID, HolidaySchemeID = zurich }.Save();
+
+            // The driver list (of all drivers) and the new-driver dialog take a calendar's ID as
+            // its index among the stored calendars (CbxDriverListItem.HolidayCalenderName).
+            List<string> calendars = HolidaySchemeFlat.LoadScheme(-1, -1, false, false).GetSchemeKeyPairs().Values.ToList();
+            Assert.Equal("Zürich", calendars[(int)User.LoadCollection().Single().HolidaySchemeID]);
+            Assert.Equal("keiner", calendars[(int)AppConstants.DEFAULT_HOLIDAY_ID]);
+        }
+
+        [Fact]
+        public void ASecondCalendarForTheSamePlaceIsRefused()
+        {
+            CreateScheme(CreateYears(2027)).Save();
+
+            // The error code the calendar edit view reads as a duplicate index.
+            Assert.Equal(unchecked((int)0x80004005), CreateScheme(CreateYears(2028)).Save());
+            Assert.Equal(1, HolidaySchemeFlat.GetNbrOfDbItems());
+        }
+
         private static List<HolidayYear> CreateYears(params int[] years)
         {
             return years.Select(year => new HolidayYear
@@ -121,9 +164,9 @@ namespace TachiFox.Tests
         /// <summary>
         /// The tree the calendar views build: one country, region and community with all years.
         /// </summary>
-        private static HolidayScheme CreateScheme(List<HolidayYear> years)
+        private static HolidayScheme CreateScheme(List<HolidayYear> years, string place = "Zürich")
         {
-            HolidayComunity comunity = new HolidayComunity { Description = "Zürich", NameDE = "Zürich", Code = "ZÜRICH" };
+            HolidayComunity comunity = new HolidayComunity { Description = place, NameDE = place, Code = place.ToUpper() };
             years.ForEach(comunity.Years.Add);
             HolidayRegion region = new HolidayRegion { NameDE = "Zürich", Code = "ZÜRIC" };
             region.HolidayComunities.Add(comunity);

@@ -171,7 +171,8 @@ CREATE TABLE HolidaySchemes (
     ChangeDate DATETIME,
     SchemeSource TEXT(255),
     ChangeText TEXT(255),
-    SchemeComment TEXT(255)
+    SchemeComment TEXT(255),
+    CONSTRAINT UQ_HolidaySchemes_Place UNIQUE (CountryName, RegionName, ComunityName)
 );
 
 CREATE TABLE HolidayYears (
@@ -221,7 +222,7 @@ INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelev
 INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (16, 'Weiterbildung', 'Formation continue', 1, 1);
 INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (17, 'Kompensation Nachtarbeit', 'Compensation travail de nuit', 0, 0);
 INSERT INTO SpecialDayTypes (TypeID, DescriptionDE, DescriptionFR, Is26WeekRelevant, IsWork) VALUES (20, 'Feiertag', 'Jour férié', 1, 0);
--- Licence and activation (issue 9): the customer data of the activation, one row
+-- Licence and activation: the customer data of the activation, one row
 CREATE TABLE Activation (
     InstallationNumber TEXT(50),
     SerialNumber TEXT(50),

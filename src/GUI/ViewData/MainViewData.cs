@@ -325,8 +325,8 @@ namespace TachiFox.GUI.ViewData
             _licence = TachiFox.Models.Licence.Create(config.Installation.MaxUser, config.Installation.MaxVehicle,
                                                       config.Installation.VehicleFactor, config.Installation.DriverFactor);
 
-            // The default scheme with ID -1 is written only when no scheme exists, so that drivers
-            // always have a holiday calendar to point at.
+            // The default scheme (stored as the first, ID 0) is written only when no scheme exists,
+            // so that drivers always have a holiday calendar to point at.
             if(HolidaySchemeFlat.GetNbrOfDbItems() <= 0)
             {
                 HolidaySchemeFlat defaultHolidayScheme = HolidaySchemeFlat.CreateInstance(-1, TFProUIStrings.NotAny,
@@ -574,7 +574,7 @@ namespace TachiFox.GUI.ViewData
             switch (cmdParam)
             {
                 case "persons":
-                    HandlePersons(currentDrivers);
+                    HandlePersons(User.LoadCollection());
                     break;
 
                 case "vehicles":

@@ -147,7 +147,8 @@ namespace TachiFoxLib.Models.Content.HolidayModel
 
         /// <summary>
         /// Stores the scheme as a new row with its active years and their days, and gives it its
-        /// ID; 1 when stored, else 0.
+        /// ID; 1 when stored, else 0. IDs count from 0 (the first, the seeded calendar "none"), as
+        /// the driver lists take the ID as the index of the calendar.
         /// </summary>
         public int Save()
         {
@@ -156,7 +157,7 @@ namespace TachiFoxLib.Models.Content.HolidayModel
                 return 0;
             }
 
-            ID = Database.NextId("HolidaySchemes", "SchemeID");
+            ID = GetNbrOfDbItems() > 0 ? Database.NextId("HolidaySchemes", "SchemeID") : AppConstants.DEFAULT_HOLIDAY_ID;
             Database.Execute("INSERT INTO HolidaySchemes (" + Columns + ") VALUES (@id, @description, @version, @countryCode, @countryName, @regionCode, "
                              + "@regionName, @comunityCode, @comunityName, @createDate, @changeDate, @source, @change, @comment)",
                              (int)ID, Description, Version, CountryCode, CountryName, RegionCode, RegionName, ComunityCode, ComunityName,
