@@ -23,6 +23,6 @@ namespace TachiFoxLib
         /// <summary>
         /// The id of the holiday calendar "none" that the program creates (the first one stored).
         /// </summary>
-        public const long DEFAULT_HOLIDAY_ID = 0;
+        public const long DEFAULT_HOLIDAY_ID = 1;
     }
 }

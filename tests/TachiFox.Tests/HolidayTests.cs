@@ -131,11 +131,11 @@ namespace TachiFox.Tests
             int zurich = CreateScheme(CreateYears(2027)).Save();
             new User { CardNumber = "C1", LastName = "Aebi", StateID = User.InactiveStateID, HolidaySchemeID = zurich }.Save();
 
-            // The driver list (of all drivers) and the new-driver dialog take a calendar's ID as
-            // its index among the stored calendars (CbxDriverListItem.HolidayCalenderName).
-            List<string> calendars = HolidaySchemeFlat.LoadScheme(-1, -1, false, false).GetSchemeKeyPairs().Values.ToList();
-            Assert.Equal("Zürich", calendars[(int)User.LoadCollection().Single().HolidaySchemeID]);
-            Assert.Equal("keiner", calendars[(int)AppConstants.DEFAULT_HOLIDAY_ID]);
+            // The driver list (of all drivers) and the new-driver dialog name a calendar by its ID
+            // among the stored calendars.
+            Dictionary<long, string> calendars = HolidaySchemeFlat.LoadScheme(-1, -1, false, false).GetSchemeKeyPairs();
+            Assert.Equal("Zürich", calendars[User.LoadCollection().Single().HolidaySchemeID]);
+            Assert.Equal("keiner", calendars[AppConstants.DEFAULT_HOLIDAY_ID]);
         }
 
         [Fact]

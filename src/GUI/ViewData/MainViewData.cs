@@ -325,7 +325,7 @@ namespace TachiFox.GUI.ViewData
             _licence = TachiFox.Models.Licence.Create(config.Installation.MaxUser, config.Installation.MaxVehicle,
                                                       config.Installation.VehicleFactor, config.Installation.DriverFactor);
 
-            // The default scheme (stored as the first, ID 0) is written only when no scheme exists,
+            // The default scheme (stored as the first, ID 1) is written only when no scheme exists,
             // so that drivers always have a holiday calendar to point at.
             if(HolidaySchemeFlat.GetNbrOfDbItems() <= 0)
             {

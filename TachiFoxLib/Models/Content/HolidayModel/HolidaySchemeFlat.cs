@@ -147,8 +147,7 @@ namespace TachiFoxLib.Models.Content.HolidayModel
 
         /// <summary>
         /// Stores the scheme as a new row with its active years and their days, and gives it its
-        /// ID; 1 when stored, else 0. IDs count from 0 (the first, the seeded calendar "none"), as
-        /// the driver lists take the ID as the index of the calendar.
+        /// ID; 1 when stored, else 0.
         /// </summary>
         public int Save()
         {
@@ -157,7 +156,7 @@ namespace TachiFoxLib.Models.Content.HolidayModel
                 return 0;
             }
 
-            ID = GetNbrOfDbItems() > 0 ? Database.NextId("HolidaySchemes", "SchemeID") : AppConstants.DEFAULT_HOLIDAY_ID;
+            ID = Database.NextId("HolidaySchemes", "SchemeID");
             Database.Execute("INSERT INTO HolidaySchemes (" + Columns + ") VALUES (@id, @description, @version, @countryCode, @countryName, @regionCode, "
                              + "@regionName, @comunityCode, @comunityName, @createDate, @changeDate, @source, @change, @comment)",
                              (int)ID, Description, Version, CountryCode, CountryName, RegionCode, RegionName, ComunityCode, ComunityName,

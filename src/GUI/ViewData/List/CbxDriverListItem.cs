@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace TachiFox.GUI.ViewData.List
 {
@@ -122,12 +123,11 @@ namespace TachiFox.GUI.ViewData.List
         }
 
         /// <summary>
-        /// HolidayCalenderID is used as a list index, so the IDs must be 0 to Count-1 in list order
-        /// and HolidayCalenders must be set.
+        /// The name of the calendar whose ID is HolidayCalenderID; HolidayCalenders must be set.
         /// </summary>
         public string HolidayCalenderName
         {
-            get { return HolidayCalenders[_holidayCalenderID].Name; }
+            get { return HolidayCalenders.First(calendar => calendar.ID == _holidayCalenderID).Name; }
         }
 
         #endregion
