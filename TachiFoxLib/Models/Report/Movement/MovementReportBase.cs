@@ -103,20 +103,21 @@ namespace TachiFoxLib.Models.Report.Movement
                     for (int i = 0; i < cards.Count; i++)
                     {
                         DateTime from = cards[i].getCardInsertionTime().GetTimeReal();
-                        bool last = i + 1 == cards.Count || cards[i + 1].getCardInsertionTime().GetTimeReal() >= midnight;
-                        uses.Add((DriverName(cards[i].getHolderName()), from, last ? DateTime.MaxValue : cards[i + 1].getCardInsertionTime().GetTimeReal(),
+                        DateTime to = i + 1 < cards.Count ? cards[i + 1].getCardInsertionTime().GetTimeReal() : DateTime.MaxValue;
+                        bool last = to >= midnight;
+                        uses.Add((DriverName(cards[i].getHolderName()), from, last ? DateTime.MaxValue : to,
                                   Distance(from < times.Day ? odometer : cards[i].getVehicleOdometerValueAtInsertion().getOdometerShort(),
                                            last ? nextOdometer : cards[i + 1].getVehicleOdometerValueAtInsertion().getOdometerShort())));
                     }
                 }
 
-                foreach (string name in uses.Select(u => u.Name).Distinct())
+                foreach (IGrouping<string, (string Name, DateTime From, DateTime To, long Distance)> use in uses.GroupBy(u => u.Name))
                 {
-                    MovementDay share = Part(periods, times.Day, uses.Where(u => u.Name == name).Select(u => (u.From, u.To)));
-                    share.Names.Add(name);
-                    share.Distance = uses.Where(u => u.Name == name).Sum(u => u.Distance);
-                    day.Shares[name] = share;
-                    day.Names.Add(name);
+                    MovementDay share = Part(periods, times.Day, use.Select(u => (u.From, u.To)));
+                    share.Names.Add(use.Key);
+                    share.Distance = use.Sum(u => u.Distance);
+                    day.Shares[use.Key] = share;
+                    day.Names.Add(use.Key);
                 }
 
                 days.Add(day);
