@@ -11,6 +11,7 @@ using TachiFoxLib.Models.Export;
 using TachiFoxLib.Models.Report;
 using TachiFoxLib.Models.Report.ARV;
 using TachiFoxLib.Models.Report.Content;
+using TachiFoxLib.Models.Report.Month;
 using TachiFoxLib.Models.Report.Movement;
 using TachiFoxLib.Models.Report.ReportModel;
 using TachiFoxLib.Models.Report.Week;
@@ -77,10 +78,28 @@ namespace TachiFox.Tests
                 SaveActivities(driver.ID, monday.AddDays(day), (5, ActivityStatus.Work), (16, ActivityStatus.Rest));
             }
 
+            SaveActivities(driver.ID, monday.AddDays(7), (5, ActivityStatus.Work));
+
             Dictionary<string, string[]> checks = Rows(new WeekReport(driver, monday, monday.AddDays(6), EU2006, ReportTime.UTC).XmlStore, "Durchgeführte Prüfung")
                 .ToDictionary(r => r[0]);
             Assert.Equal("Eingehalten", checks["Verkürzte tägliche Ruhezeit 9 Std."][1]);
             Assert.Equal("Eingehalten", checks["Tägliche Ruhezeit 11 Std. (max. 3x pro Woche verkürzt)"][1]);
+        }
+
+        [Fact]
+        public void WeekAndMonthReportsTakeADaysRestFromTheRestsThatBeginOnIt()
+        {
+            User driver = SaveDriver("C1", "Aebi");
+            DateTime thursday = new DateTime(2024, 2, 29);
+            // 24 h rest from Thursday into Friday 1.3 (the month cuts it at 12 h), Friday's own 8 h; Monday night 13 h, Tuesday night 6 h, Wednesday 22 h.
+            SaveActivities(driver.ID, thursday, (12, ActivityStatus.Rest), (36, ActivityStatus.Work), (47, ActivityStatus.Rest), (55, ActivityStatus.Work),
+                           (58, ActivityStatus.Rest), (103, ActivityStatus.Work), (114, ActivityStatus.Rest), (127, ActivityStatus.Work),
+                           (143, ActivityStatus.Rest), (149, ActivityStatus.Work), (153, ActivityStatus.Rest), (175, ActivityStatus.Work), (177, ActivityStatus.Rest));
+
+            DateTime monday = new DateTime(2024, 3, 4);
+            string Flagged(WeekReport report) => string.Join(" ", Rows(report.XmlStore, "Durchgeführte Prüfung").Single(r => r[0] == "Verkürzte tägliche Ruhezeit 9 Std.").Skip(1));
+            Assert.Equal("Nicht eingehalten 05.03.2024", Flagged(new WeekReport(driver, monday, monday.AddDays(6), EU2006, ReportTime.UTC)));
+            Assert.Equal("Nicht eingehalten 01.03.2024, 05.03.2024", Flagged(new MonthReport(driver, new DateTime(2024, 3, 1), new DateTime(2024, 3, 31), EU2006, ReportTime.UTC)));
         }
 
         [Fact]
@@ -163,6 +182,8 @@ namespace TachiFox.Tests
             // Begin, end, driving, work, vehicle, km.
             Assert.Equal(new[] { "12:00", "16:00", "4:00", "0:00", "CH AG 4711", "120" }, sections[0].Rows[1].Cells.Skip(1));
             Assert.Equal(new[] { "07:00", "11:00", "4:00", "0:00", "CH BE 5678", "100" }, sections[1].Rows[1].Cells.Skip(1));
+            // The report of one vehicle takes the same share.
+            Assert.Equal(sections[1].Rows[1].Cells, new MovementVehicleReport(driver, day, day, EU2006, ReportTime.UTC, "BE 5678").XmlStore.Sections.Single().Rows[1].Cells);
 
             VIN vin = SaveVin();
             long record = SaveVehicleDay(vin, day, 1000, (7, ActivityStatus.Drive, false), (9, ActivityStatus.Rest, false), (13, ActivityStatus.Drive, false),
@@ -174,6 +195,7 @@ namespace TachiFox.Tests
             sections = new MovementAllDriverReport((int)vin.ID, activities, day, day, EU2006).XmlStore.Sections;
             Assert.Equal(new[] { "13:00", "15:00", "2:00", "0:00", "Keller, Hans", "150" }, sections[0].Rows[1].Cells.Skip(1));
             Assert.Equal(new[] { "07:00", "09:00", "2:00", "0:00", "Muster, Hans", "100" }, sections[1].Rows[1].Cells.Skip(1));
+            Assert.Equal(sections[1].Rows[1].Cells, new MovementDriverReport((int)vin.ID, activities, day, day, EU2006, new HolderName("Muster", "Hans")).XmlStore.Sections.Single().Rows[1].Cells);
         }
 
         [Fact]

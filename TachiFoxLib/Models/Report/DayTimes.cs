@@ -67,7 +67,7 @@ namespace TachiFoxLib.Models.Report
         public TimeSpan Rest { get; set; }
 
         /// <summary>
-        /// The longest continuous rest the day holds a part of: a rest over midnight counts whole on each of its days.
+        /// The longest continuous rest that begins on the day: a rest over midnight counts whole on the day it begins.
         /// </summary>
         public TimeSpan LongestRest { get; set; }
 
@@ -118,7 +118,7 @@ namespace TachiFoxLib.Models.Report
                 rest = IsRest(i) ? rest + periods[i].Duration : TimeSpan.Zero;
                 if (rest > TimeSpan.Zero && (i + 1 == periods.Count || !IsRest(i + 1)))
                 {
-                    foreach (DayTimes times in days.Where(d => d.Day >= (periods[i].End - rest).Date && d.Day <= periods[i].Start.Date && d.LongestRest < rest))
+                    foreach (DayTimes times in days.Where(d => d.Day == (periods[i].End - rest).Date && d.LongestRest < rest))
                     {
                         times.LongestRest = rest;
                     }

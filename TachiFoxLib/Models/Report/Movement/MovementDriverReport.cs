@@ -7,7 +7,7 @@ using TachiFoxLib.Models.TachoDrive.InternalData.DataTypes;
 namespace TachiFoxLib.Models.Report.Movement
 {
     /// <summary>
-    /// The movements of one driver (by the holder name of the card) in a vehicle.
+    /// The movements of one driver (by the holder name of the card) in a vehicle: the driver's share of each day.
     /// </summary>
     public class MovementDriverReport : MovementReportBase
     {
@@ -21,7 +21,7 @@ namespace TachiFoxLib.Models.Report.Movement
 
         protected override void AddSections(XmlStore store, List<MovementDay> days)
         {
-            AddSection(store, Text("Report_Movement") + ": " + _driverName, days.Where(d => d.Names.Contains(_driverName)).ToList());
+            AddSection(store, Text("Report_Movement") + ": " + _driverName, days.Where(d => d.Shares.ContainsKey(_driverName)).Select(d => d.Shares[_driverName]).ToList());
         }
     }
 }

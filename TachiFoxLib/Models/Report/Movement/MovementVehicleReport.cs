@@ -7,7 +7,7 @@ using static TachiFoxLib.Models.Base;
 namespace TachiFoxLib.Models.Report.Movement
 {
     /// <summary>
-    /// The movements of a driver in one vehicle (by its registration number).
+    /// The movements of a driver in one vehicle (by its registration number): its share of each day.
     /// </summary>
     public class MovementVehicleReport : MovementReportBase
     {
@@ -22,7 +22,7 @@ namespace TachiFoxLib.Models.Report.Movement
         protected override void AddSections(XmlStore store, List<MovementDay> days)
         {
             string suffix = " " + _registrationNumber.Trim();
-            AddSection(store, Text("Report_Movement") + ":" + suffix, days.Where(d => d.Names.Any(n => n.EndsWith(suffix))).ToList());
+            AddSection(store, Text("Report_Movement") + ":" + suffix, days.SelectMany(d => d.Shares.Where(s => s.Key.EndsWith(suffix)).Select(s => s.Value)).ToList());
         }
     }
 }
