@@ -123,6 +123,28 @@ namespace TachiFox.Tests
         }
 
         [Fact]
+        public void AFullDaySeriesReopenedFromTheListAndExtendedKeepsItsDuration()
+        {
+            User user = new User { CardNumber = "C1", LastName = "Aebi", FirstName = "Anna" };
+            user.Save();
+            DateTime start = new DateTime(2027, 3, 16);
+            SpecialDay entry = new SpecialDay { UserID = user.ID, SpecialDayTypeID = 11, StartDate = start, EndDate = start.AddDays(2), DurationString = "06:00" };
+            entry.IsFullDay = true;
+            SpecialDayEditViewData.Create("Sondertage", entry).Save();
+
+            // As the list shows a series: its first row, ending where the series ends, with the list's handler on it.
+            List<SpecialDay> rows = SpecialDay.Load(user.ID);
+            SpecialDay listed = rows[0];
+            listed.EndDate = rows.Last().EndDate;
+            new GUI.ViewData.UserControlData.SpecialDay.SpecialDayViewData().SpecialDays.Add(listed);
+            SpecialDayEditViewData view = SpecialDayEditViewData.Create("Sondertage", listed);
+            listed.EndDate = start.AddDays(3);
+            view.Save();
+
+            Assert.Equal(new[] { "06:00", "06:00", "06:00", "06:00" }, SpecialDay.Load(user.ID).Select(row => row.DurationString));
+        }
+
+        [Fact]
         public void TheDriverListNamesEachDriversOwnCalendarAndANewDriverStartsOnNone()
         {
             // The calendar "none" as the program seeds it, then two calendars.
