@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using TachiFoxLib.Models.Report.ReportModel;
 using TachiFoxLib.Models.TachoDrive.InternalData.DataTypes;
 
@@ -21,7 +20,7 @@ namespace TachiFoxLib.Models.Report.Movement
 
         protected override void AddSections(XmlStore store, List<MovementDay> days)
         {
-            AddSection(store, Text("Report_Movement") + ": " + _driverName, days.Where(d => d.Shares.ContainsKey(_driverName)).Select(d => d.Shares[_driverName]).ToList());
+            AddSection(store, Text("Report_Movement") + ": " + _driverName, Shares(days, n => n == _driverName));
         }
     }
 }

@@ -179,8 +179,16 @@ namespace TachiFoxLib.Models.Report.Movement
 
             foreach (string name in days.SelectMany(d => d.Names).Distinct().OrderBy(n => n))
             {
-                AddSection(store, Text("Report_Movement") + ": " + name, days.Where(d => d.Shares.ContainsKey(name)).Select(d => d.Shares[name]).ToList());
+                AddSection(store, Text("Report_Movement") + ": " + name, Shares(days, n => n == name));
             }
+        }
+
+        /// <summary>
+        /// The shares of the days of the names that 'of' takes.
+        /// </summary>
+        protected static List<MovementDay> Shares(List<MovementDay> days, Func<string, bool> of)
+        {
+            return days.SelectMany(d => d.Shares.Where(s => of(s.Key)).Select(s => s.Value)).ToList();
         }
 
         protected void AddSection(XmlStore store, string title, List<MovementDay> days)

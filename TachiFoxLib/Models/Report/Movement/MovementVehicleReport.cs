@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using TachiFoxLib.Models.Report.ReportModel;
 using static TachiFoxLib.Models.Base;
 
@@ -22,7 +21,7 @@ namespace TachiFoxLib.Models.Report.Movement
         protected override void AddSections(XmlStore store, List<MovementDay> days)
         {
             string suffix = " " + _registrationNumber.Trim();
-            AddSection(store, Text("Report_Movement") + ":" + suffix, days.SelectMany(d => d.Shares.Where(s => s.Key.EndsWith(suffix)).Select(s => s.Value)).ToList());
+            AddSection(store, Text("Report_Movement") + ":" + suffix, Shares(days, n => n.EndsWith(suffix)));
         }
     }
 }

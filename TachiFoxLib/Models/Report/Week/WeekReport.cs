@@ -25,9 +25,10 @@ namespace TachiFoxLib.Models.Report.Week
         {
             // From the day before on, so the last change of the days lasts until the next stored one.
             ActivityCollection activities = User == null ? new ActivityCollection() : Activity.LoadActivities(User.ID, ReportTime, StartDate.AddDays(-1), false);
-            List<ActivityPeriod> periods = ActivityPeriod.Create(activities, StartDate, EndDate);
             // The days from the periods of the day before on, so a rest begun before the first day is not taken as one of its own.
-            List<DayTimes> days = DayTimes.Create(ActivityPeriod.Create(activities, StartDate.AddDays(-1), EndDate), StartDate, EndDate);
+            List<ActivityPeriod> withDayBefore = ActivityPeriod.Create(activities, StartDate.AddDays(-1), EndDate);
+            List<ActivityPeriod> periods = withDayBefore.Where(p => p.Start >= StartDate.Date).ToList();
+            List<DayTimes> days = DayTimes.Create(withDayBefore, StartDate, EndDate);
 
             store.Header.Add(Text("Report_TimeModel") + ": " + Text("Report_" + TimeModelCheck.ModelPrefix(TimeModel)));
             AddDayTimes(store, Text(TimesKey), days);
