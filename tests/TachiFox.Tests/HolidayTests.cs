@@ -142,6 +142,18 @@ namespace TachiFox.Tests
             view.Save();
 
             Assert.Equal(new[] { "06:00", "06:00", "06:00", "06:00" }, SpecialDay.Load(user.ID).Select(row => row.DurationString));
+
+            // A listed part day ticked full day takes the full working day.
+            SpecialDay partDay = new SpecialDay { UserID = user.ID, SpecialDayTypeID = 11, StartDate = start.AddDays(7), EndDate = start.AddDays(7) };
+            SpecialDayEditViewData partView = SpecialDayEditViewData.Create("Sondertage", partDay);
+            partDay.StartTimeString = "13:00";
+            partDay.EndTimeString = "17:15";
+            partView.Save();
+            listed = SpecialDay.Load(user.ID).Single(row => row.StartDate == partDay.StartDate);
+            new GUI.ViewData.UserControlData.SpecialDay.SpecialDayViewData().SpecialDays.Add(listed);
+            SpecialDayEditViewData.Create("Sondertage", listed);
+            listed.IsFullDay = true;
+            Assert.Equal("08:30", listed.DurationString);
         }
 
         [Fact]

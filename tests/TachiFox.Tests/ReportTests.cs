@@ -78,12 +78,22 @@ namespace TachiFox.Tests
                 SaveActivities(driver.ID, monday.AddDays(day), (5, ActivityStatus.Work), (16, ActivityStatus.Rest));
             }
 
-            SaveActivities(driver.ID, monday.AddDays(7), (5, ActivityStatus.Work));
+            // Sunday from 8:00 to 20:00, then 11 h rest into the next week. The next week: work from 7:00 to 17:00
+            // Monday to Friday, Saturday from 3:00 to 7:00, then 48 h weekly rest to Monday 7:00.
+            SaveActivities(driver.ID, monday.AddDays(6), (8, ActivityStatus.Work), (20, ActivityStatus.Rest));
+            for (int day = 7; day < 12; day++)
+            {
+                SaveActivities(driver.ID, monday.AddDays(day), (7, ActivityStatus.Work), (17, ActivityStatus.Rest));
+            }
 
-            Dictionary<string, string[]> checks = Rows(new WeekReport(driver, monday, monday.AddDays(6), EU2006, ReportTime.UTC).XmlStore, "Durchgeführte Prüfung")
+            SaveActivities(driver.ID, monday.AddDays(12), (3, ActivityStatus.Work), (7, ActivityStatus.Rest), (55, ActivityStatus.Work));
+
+            Dictionary<string, string[]> Checks(DateTime first) => Rows(new WeekReport(driver, first, first.AddDays(6), EU2006, ReportTime.UTC).XmlStore, "Durchgeführte Prüfung")
                 .ToDictionary(r => r[0]);
+            Dictionary<string, string[]> checks = Checks(monday);
             Assert.Equal("Eingehalten", checks["Verkürzte tägliche Ruhezeit 9 Std."][1]);
             Assert.Equal("Eingehalten", checks["Tägliche Ruhezeit 11 Std. (max. 3x pro Woche verkürzt)"][1]);
+            Assert.Equal("Eingehalten", Checks(monday.AddDays(7))["Wöchentliche Ruhezeit 45 Std."][1]);
         }
 
         [Fact]

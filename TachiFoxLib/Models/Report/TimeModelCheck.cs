@@ -63,7 +63,7 @@ namespace TachiFoxLib.Models.Report
                 Weekly("RestTimeDay3x11", wholeWeek, days, days.Count(d => d.Total > TimeSpan.Zero && d.LongestRest < DailyRest) <= 3,
                        d => d.Total > TimeSpan.Zero && d.LongestRest < DailyRest),
                 Without("WorkTimeRest", periods, s => s == ActivityStatus.Drive || s == ActivityStatus.Work, MaxWorkWithoutBreak, WorkBreak),
-                arv1995 ? new TimeModelCheck { Key = "WorkTimeRest45" } : Weekly("WorkTimeRest45", wholeWeek, days, LongestRest(periods) >= WeeklyRest, null),
+                arv1995 ? new TimeModelCheck { Key = "WorkTimeRest45" } : Weekly("WorkTimeRest45", wholeWeek, days, days.Max(d => d.LongestRest) >= WeeklyRest, null),
                 Weekly("WorkTimeWeek", wholeWeek, days, days.Sum(d => d.WorkingTime.Ticks) <= MaxWorkWeek.Ticks, null)
             };
             return checks;
@@ -124,19 +124,6 @@ namespace TachiFoxLib.Models.Report
 
             check.Result = check.Days.Count == 0;
             return check;
-        }
-
-        private static TimeSpan LongestRest(List<ActivityPeriod> periods)
-        {
-            TimeSpan longest = TimeSpan.Zero;
-            TimeSpan rest = TimeSpan.Zero;
-            foreach (ActivityPeriod period in periods)
-            {
-                rest = period.Status == ActivityStatus.Rest || period.Status == ActivityStatus.DrivePause ? rest + period.Duration : TimeSpan.Zero;
-                longest = rest > longest ? rest : longest;
-            }
-
-            return longest;
         }
     }
 }

@@ -98,15 +98,20 @@ namespace TachiFoxLib.Models.Content.SpecialDayModel
         }
 
         /// <summary>
-        /// Raises its change on every set: the edit views recompute the duration on it.
+        /// Raises its change when the value changes, and on every set to false: the edit views
+        /// recompute a part day's duration on it.
         /// </summary>
         public bool IsFullDay
         {
             get => _isFullDay;
             set
             {
+                bool changed = _isFullDay != value;
                 _isFullDay = value;
-                OnPropertyChanged(nameof(IsFullDay));
+                if (changed || !value)
+                {
+                    OnPropertyChanged(nameof(IsFullDay));
+                }
             }
         }
 

@@ -25,10 +25,12 @@ namespace TachiFoxLib.Models.Report.Week
         {
             // From the day before on, so the last change of the days lasts until the next stored one.
             ActivityCollection activities = User == null ? new ActivityCollection() : Activity.LoadActivities(User.ID, ReportTime, StartDate.AddDays(-1), false);
-            // The days from the periods of the day before on, so a rest begun before the first day is not taken as one of its own.
-            List<ActivityPeriod> withDayBefore = ActivityPeriod.Create(activities, StartDate.AddDays(-1), EndDate);
-            List<ActivityPeriod> periods = withDayBefore.Where(p => p.Start >= StartDate.Date).ToList();
-            List<DayTimes> days = DayTimes.Create(withDayBefore, StartDate, EndDate);
+            // The days from the periods of the day before on to the day of the next change after them, so a rest begun
+            // before the first day is not taken as one of its own and one begun on the last day lasts until that change.
+            DateTime after = EndDate.Date.AddDays(1);
+            List<ActivityPeriod> around = ActivityPeriod.Create(activities, StartDate.AddDays(-1), activities.FirstOrDefault(a => a.Zeit >= after)?.Zeit ?? EndDate);
+            List<ActivityPeriod> periods = around.Where(p => p.Start >= StartDate.Date && p.Start < after).ToList();
+            List<DayTimes> days = DayTimes.Create(around, StartDate, EndDate);
 
             store.Header.Add(Text("Report_TimeModel") + ": " + Text("Report_" + TimeModelCheck.ModelPrefix(TimeModel)));
             AddDayTimes(store, Text(TimesKey), days);

@@ -409,11 +409,12 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                     }
                     else if (sd.IsFullDay)
                     {
-                        // A full-day entry resets its times to 00:00 and keeps its duration. These
-                        // writes go through the time cases above, which leave the flag set because
-                        // the time is then the default.
+                        // A full-day entry resets its times and duration to 00:00. These writes go
+                        // through the time cases above, which leave the flag set because the time
+                        // is then the default.
                         sd.StartTimeString = DefaultTime.ToString24TimeFormat();
                         sd.EndTimeString = DefaultTime.ToString24TimeFormat();
+                        sd.DurationString = DefaultTime.ToString24TimeFormat();
                     }
                     break;
                 case "SpecialDayTypeID":
