@@ -89,6 +89,30 @@ namespace TachiFox.Tests
         }
 
         [Fact]
+        public void ANewCompanyCardWhoseValidityBeginsAfterItsExpiryCannotBeSaved()
+        {
+            ManageCompanyCardViewData data = new ManageCompanyCardViewData("12345678");
+            // As the binding engine does, each changed property is validated again.
+            data.PropertyChanged += (sender, e) => _ = data[e.PropertyName];
+            data.CardExpiryDate = new DateTime(2027, 1, 1);
+            data.CardValidityBegin = new DateTime(2026, 1, 1);
+            Assert.True(data.CanSave);
+
+            data.CardValidityBegin = new DateTime(2027, 6, 1);
+            Assert.False(data.CanSave);
+            // A validation attribute without its own message still fails with the default one.
+            Assert.NotEmpty(new Required()[nameof(Required.Name)]);
+        }
+
+        public class Required : System.ComponentModel.IDataErrorInfo
+        {
+            [System.ComponentModel.DataAnnotations.Required]
+            public string Name { get; set; }
+            public string Error => null;
+            public string this[string columnName] => GUI.ViewData.UserControlData.CardNS.InputValidation<Required>.Validate(this, columnName);
+        }
+
+        [Fact]
         public void RestoreBinaryFilesGivesTheArchivedCardsData()
         {
             CardArchiv archive = new CardArchiv(Path + "CardArchiv\\");

@@ -81,7 +81,7 @@ namespace TachiFox.Tests
         private static void AskThePortal()
         {
             // A closed port on this machine: the portal cannot be reached from here.
-            TachiFox.Properties.Settings.Default["TachiFox_ch_tachifox_portal_TachiFoxPortal"] = "http://127.0.0.1:1/TachiFoxPortal.asmx";
+            TachiFox.Properties.Settings.Default["TachiFox_ch_tachifox_portal_TachiFoxPortal"] = "https://127.0.0.1:1/TachiFoxPortal.asmx";
             Activation.Portal = new PortalActivation();
             Activation activation = new Activation
             {
@@ -91,6 +91,8 @@ namespace TachiFox.Tests
 
             Assert.Equal(TachiFox.Properties.Resources.MsgPortalNoConnectionAvailable, activation.ActivationResult);
             Assert.False(activation.IsActivationValid);
+            // The failed check leaves the portal on HTTPS.
+            Assert.StartsWith("https:", new Portal().WebServiceUrl);
         }
 
         [Fact]

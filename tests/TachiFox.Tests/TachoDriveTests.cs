@@ -74,7 +74,10 @@ namespace TachiFox.Tests
 
             // The thorough test asks for the program's configuration, which configuring writes.
             Assert.Throws<FileNotFoundException>(() => TachoDriveHelper.ValidateTachoDrive(drive, RemovableDrive.TACHODRIVE_CMD.TD_TEST_THOUROUGH));
-            string configFolder = AppDomain.CurrentDomain.BaseDirectory + "/Data/DownloadKeyConfigFiles";
+            string configFolder = Directory.CreateDirectory(Path + "config").FullName;
+            File.Copy(AppDomain.CurrentDomain.BaseDirectory + "/Data/DownloadKeyConfigFiles/0_TD_CONFIG.cng", configFolder + "/0_TD_CONFIG.cng");
+            // A file without a numeric prefix in the folder is no configuration.
+            File.WriteAllText(configFolder + "/readme.cng", string.Empty);
             Assert.True(drive.SetConfigFile(configFolder, ConfigFile.TD_CONFIG) && drive.SetConfigSolmeniaFile());
             Assert.Equal(File.ReadAllBytes(configFolder + "/0_TD_CONFIG.cng"), File.ReadAllBytes(Path + "key/" + TachoDrive.ConfigFileName));
             Assert.Equal(Properties.Resx.TFPro.TFProValidationStrings.DownloadKeyIsReady, TachoDriveHelper.ValidateTachoDrive(drive, RemovableDrive.TACHODRIVE_CMD.TD_TEST_THOUROUGH));

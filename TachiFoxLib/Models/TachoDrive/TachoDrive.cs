@@ -73,6 +73,7 @@ namespace TachiFoxLib.Models.TachoDrive
             try
             {
                 string[] files = System.IO.Directory.GetFiles(configFolder, "*.cng", SearchOption.TopDirectoryOnly)
+                                          .Where(f => Path.GetFileName(f).IndexOf('_') > 0 && int.TryParse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_')), out _))
                                           .OrderBy(f => int.Parse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_'))))
                                           .ToArray();
                 SetConfigurationFileOnStick(files[(int)cfg]);

@@ -52,13 +52,19 @@ namespace TachiFox.GUI.ViewData
                                    SocketType.Dgram,                            // Socket type
                                    ProtocolType.Udp);                           // Protocol type
 
-                s.Connect(ntpEndPoint);
-                // The 100 ms timeout is set after Connect but before Receive, so a slow or lost
-                // reply throws and is swallowed below.
-                s.ReceiveTimeout = 100;
-                s.Send(ntpData);
-                s.Receive(ntpData);
-                s.Close();
+                try
+                {
+                    s.Connect(ntpEndPoint);
+                    // The 100 ms timeout is set after Connect but before Receive, so a slow or lost
+                    // reply throws and is swallowed below, after the socket is closed.
+                    s.ReceiveTimeout = 100;
+                    s.Send(ntpData);
+                    s.Receive(ntpData);
+                }
+                finally
+                {
+                    s.Close();
+                }
 
                 //Offset to get to the "Transmit Timestamp" field (time at which the reply departed the server for the client, in 64-bit timestamp format."
                 const byte serverReplyTime = 40;

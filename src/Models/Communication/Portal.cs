@@ -242,12 +242,7 @@ namespace TachiFox.Models.Communication
 				catch (Exception ex)
 				{
 					logger.Error(() => ex.ToString());
-					var webServiceUrl = _tFPortalInstance.Url;
-					if (!webServiceUrl.ToLower().Contains("https")) return false;
-
-					webServiceUrl = webServiceUrl.ToLower().Replace("https", "http");
-					_tFPortalInstance.Url = webServiceUrl;
-					return IsAvailable;
+					return false;
 				}
 
 				return true;

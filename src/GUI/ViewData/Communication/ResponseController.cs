@@ -150,15 +150,21 @@ namespace TachiFox.GUI.ViewData.Communication
 
                         if (!doProceed)
                         {
+                            Mouse.OverrideCursor = null;
                             logger.Trace("Process 'buildDefaultIni' aborted, due to previous action not succeeding.");
                             break;
                         }
 
-                        doProceed = TachiFox.Builders.INI.IniBuilder.WriteDefaultIni(
-                            iniFilePath, 1, 12, portal.WebServiceUrlWithoutExtension);
-
-                        // End wait cursor
-                        Mouse.OverrideCursor = null;
+                        try
+                        {
+                            doProceed = TachiFox.Builders.INI.IniBuilder.WriteDefaultIni(
+                                iniFilePath, 1, 12, portal.WebServiceUrlWithoutExtension);
+                        }
+                        finally
+                        {
+                            // End wait cursor
+                            Mouse.OverrideCursor = null;
+                        }
 
                         logger.Trace("Action buildDefaultIni ended successfully");
                         break;

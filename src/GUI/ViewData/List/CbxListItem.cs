@@ -287,12 +287,11 @@ namespace TachiFox.GUI.ViewData.List
         }
 
         /// <summary>
-        /// StateID is used as a list position, so the default -1 throws here; state IDs must equal
-        /// their positions in the list.
+        /// The name of the state with this StateID; null for the default -1.
         /// </summary>
         public string StateName
         {
-            get { return States[_stateID].Name; }
+            get { return States.Find(s => s.ID == _stateID)?.Name; }
         }
 
         public int StateOrginID

@@ -43,6 +43,7 @@ namespace TachiFox.GUI.ViewData.List
                 {
                     _latestOdoMeterValue = value;
                     OnPropertyChanged("LastOdometerValue");
+                    OnPropertyChanged("LastOdometerString");
                 }
             }
             

@@ -298,6 +298,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			{
 				this._cardValidityBegin = value;
 				base.OnPropertyChanged("CardValidityBegin");
+				// The expiry date is checked against the validity begin.
+				base.OnPropertyChanged("CardExpiryDate");
 			}
 		}
 

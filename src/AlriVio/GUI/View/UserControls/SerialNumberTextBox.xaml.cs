@@ -240,9 +240,9 @@ namespace TachiFox.GUI.View.UserControls
                         keyboardFocus.MoveFocus(tRequest);
                 };
                 TextBox tb = sender as TextBox;
-                // MaxLength 0 means unlimited in a TextBox, but this test is still true at length
-                // 0, so with no max length set, every key up moves focus on.
-                if (tb != null && tb.Text.Length >= tb.MaxLength)
+                // MaxLength 0 means unlimited in a TextBox, so a part without a max length never
+                // jumps.
+                if (tb != null && tb.MaxLength > 0 && tb.Text.Length >= tb.MaxLength)
                 {
                     action(FocusNavigationDirection.Next);
                 }

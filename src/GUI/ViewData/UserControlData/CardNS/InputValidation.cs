@@ -39,8 +39,8 @@ namespace TachiFox.GUI.ViewData.UserControlData.CardNS
             {
                 var value = validatorsForColumn.Key(source);
                 // All failing messages are joined by newlines; a failing attribute without
-                // ErrorMessage contributes an empty line.
-                var errorMessage = validatorsForColumn.Value.Where(v => !v.IsValid(value)).Select(v => (v.ErrorMessage ?? "")).ToArray();
+                // ErrorMessage contributes its default message.
+                var errorMessage = validatorsForColumn.Value.Where(v => !v.IsValid(value)).Select(v => (v.ErrorMessage ?? v.FormatErrorMessage(columnName))).ToArray();
                 return string.Join(Environment.NewLine, errorMessage);
             }
             return string.Empty;
