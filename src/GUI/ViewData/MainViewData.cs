@@ -878,15 +878,17 @@ namespace TachiFox.GUI.ViewData
             catch (Exception ex)
             {
                 logger.Error(ex);
+                message = ex.Message;
+                caption = TachiFoxLib.Properties.Resources.DDDAbortTitle;
+                errorOccurred = true;
             }
             finally
             {
                 Mouse.OverrideCursor = null;
 
                 MessageBoxButtons button = MessageBoxButtons.OK;
-                // With the dialog path, the message reflects only the last file. An exception
-                // caught above still counts as success here, because only a cancelled dialog sets
-                // errorOccurred.
+                // With the dialog path, the message reflects only the last file. A cancelled
+                // dialog or a failed file sets errorOccurred and keeps its own message.
                 if(!errorOccurred)
                 {
                     if (companyFile.IsNullOrEmpty())
@@ -938,10 +940,16 @@ namespace TachiFox.GUI.ViewData
                 }
 				
                 XmlWriter writer = XmlWriter.Create(paths + xmlFileName);
-			    df.Process(FinalFileName, writer);
-			    // The writer has to be closed so its buffered output is on disk before the same
-			    // file is read back.
-			    writer.Close();
+			    try
+			    {
+			        df.Process(FinalFileName, writer);
+			    }
+			    finally
+			    {
+			        // The writer has to be closed so its buffered output is on disk before the same
+			        // file is read back.
+			        writer.Close();
+			    }
 			
 
 				//deserialize
@@ -951,8 +959,14 @@ namespace TachiFox.GUI.ViewData
 				CompanyData cData = new CompanyData();
 				XmlSerializer deserializer = new XmlSerializer(typeof(CompanyData));
                 StreamReader reader = new StreamReader(xmlpath);
-				cData = (CompanyData)deserializer.Deserialize(reader);
-				reader.Close();
+				try
+				{
+					cData = (CompanyData)deserializer.Deserialize(reader);
+				}
+				finally
+				{
+					reader.Close();
+				}
 
                 DBCard dbCard = DBCard.convertFrom(cData);
 

@@ -243,8 +243,8 @@ namespace TachiFox.GUI.ViewData.SmartCard {
         /// Responsible for processing the result of ReadCard()</summary>
         /// <param name="data">DriverCardDataType</param>
         private void ProcessResult(User user, Import import, DriverCardDataType data) {
-            // Check card info
-            if (!user.IsValid) {
+            // Check card info; a card without driver info gives no user
+            if (user == null || !user.IsValid) {
             } else {
                 // Check if this driver already exist in database, otherwise user will be stored before continue
                 if (UserInfoViewData.ProcessUser(user)) {

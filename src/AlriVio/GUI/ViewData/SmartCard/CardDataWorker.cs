@@ -152,8 +152,7 @@ namespace TachiFox.GUI.ViewData.SmartCard
             var dirs = args["Dirs"] as List<BaseDirectory>;
             var filters = args["Filter"] as List<String>;
             var deleteTillDate = Convert.ToDateTime(args["Date"]);
-            // The user id is converted with Convert.ToInt16, so it must fit into the Int16 range.
-            int userID = Convert.ToInt16(args["UserID"]);
+            int userID = Convert.ToInt32(args["UserID"]);
 
             backgroundWorker.ReportProgress(15, Properties.Resources.DeleteOldData_DbRecs);
             Thread.Sleep(500);
