@@ -66,6 +66,9 @@ namespace TachiFox.Tests
             manual.ZeitString = "25:61";
             Assert.False(manual.IsValid);
             Assert.Equal(Day.AddHours(8), manual.Zeit);
+            // A bare number would parse as days; the date stays.
+            manual.ZeitString = "1";
+            Assert.Equal(Day.AddHours(8), manual.Zeit);
 
             // The type number and the type move together.
             manual.TatArtID = 2;

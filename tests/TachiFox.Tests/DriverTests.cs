@@ -30,6 +30,26 @@ namespace TachiFox.Tests
         }
 
         [Fact]
+        public void TheDayDetailOfADriverShiftsLocalTimeByTheUtcOffset()
+        {
+            User user = new User { CardNumber = "C1", LastName = "Aebi", FirstName = "Anna" };
+            Assert.True(user.Save());
+            // 23:30 UTC is 00:30 of the next day in local (winter) time.
+            DateTime day = new DateTime(2024, 3, 5);
+            Assert.True(new Activity { FK_UserID = user.ID, Zeit = day.AddMinutes(-30), TatArt = ActivityStatus.Drive, TatArtID = 3 }.SaveNewActivity());
+            Assert.True(new Activity { FK_UserID = user.ID, Zeit = day.AddHours(5), TatArt = ActivityStatus.Rest, TatArtID = 0 }.SaveNewActivity());
+
+            var detail = new GUI.ViewData.UserControlData.DriverAccordionDetailViewData(user, ReportTime.Local);
+            var changed = new System.Collections.Generic.List<string>();
+            detail.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+            detail.SelectedActivityDateTime = day;
+
+            Assert.Contains("ActivityDetailList", changed);
+            Assert.Equal(new[] { "00:30", "06:00" }, detail.ActivityDetailList.Select(a => a.StartDate));
+            Assert.All(detail.ActivityDetailList, a => Assert.Equal(1, a.ReportTimeValue));
+        }
+
+        [Fact]
         public void ActiveOnlyLeavesOutInactiveDrivers()
         {
             Assert.True(new User { CardNumber = "C1", LastName = "Aebi", FirstName = "Anna", StateID = 0 }.Save());

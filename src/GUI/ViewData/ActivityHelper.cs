@@ -212,9 +212,10 @@ namespace TachiFox.GUI.ViewData {
                 if (_zeitString != value) {
                     _zeitString = value;
                     TimeSpan ts;
-                    // Text that does not parse leaves Zeit unchanged, while ZeitString keeps the
-                    // invalid text for validation to report.
-                    if (TimeSpan.TryParse(value, out ts)) {
+                    // Text that does not parse as a time of day (a bare number parses as days)
+                    // leaves Zeit unchanged, while ZeitString keeps the text for validation to
+                    // report.
+                    if (TimeSpan.TryParse(value, out ts) && ts >= TimeSpan.Zero && ts < TimeSpan.FromDays(1)) {
                         DateTime dtNew = this.Zeit;
                         // The date part is kept and only the time of day is replaced, e.g. 12.03.
                         // 08:15 with "14:30" becomes 12.03. 14:30.
@@ -257,9 +258,8 @@ namespace TachiFox.GUI.ViewData {
         }
 
         private string ValidateHoursMinutesString(string value) {
-            // The pattern has no anchors, so it also matches when extra text surrounds a valid
-            // time; TimeSpan parsing in ZeitString is a separate check.
-            string patternHoursMinutes = @"([0-1]\d|2[0-3]):([0-5]\d)";
+            // The whole text must be the time.
+            string patternHoursMinutes = @"^([0-1]\d|2[0-3]):([0-5]\d)$";
             if (string.IsNullOrEmpty(value)
                 || !Regex.IsMatch(value, patternHoursMinutes, RegexOptions.IgnoreCase)) {
                 return "Zeit ist nicht korrekt";

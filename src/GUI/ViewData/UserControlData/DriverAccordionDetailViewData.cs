@@ -162,9 +162,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 lastElement = false;
                 if (reportTime == ReportTime.Local)
                 {
-                    // The shift is the hour difference between local and UTC for this activity and
-                    // is stored on each row.
-                    reportTimeShift = activityFirst.Zeit.Hour - activityFirst.Zeit.ToUniversalTime().Hour;
+                    // The shift is the difference between local and UTC for this activity, in whole
+                    // hours, and is stored on each row.
+                    reportTimeShift = (int)(activityFirst.Zeit - activityFirst.Zeit.ToUniversalTime()).TotalHours;
                 }
                 for (i = FirstForCount + 1; i < activityColl.Count(); i++)
                 {
@@ -283,6 +283,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     // Both loads use a fixed argument of 9.
                     _date26WeekPrev = Data26WeekGUI.LoadCollectionPrev(_user.ID, self.SelectedActivityDateTime, 9);
                     _date26WeekTrend = Data26WeekGUI.LoadCollectionTrend(_user.ID, self.SelectedActivityDateTime, 9);
+                    OnPropertyChanged("ActivityDetailList");
+                    OnPropertyChanged("Date26WeekPrev");
+                    OnPropertyChanged("Date26WeekTrend");
                 }
             }
         }

@@ -188,9 +188,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 _months = new ObservableCollection<AccordionMonthItem>();
             }
 
-            // One shared collection is cleared and refilled, so every year item that received it
-            // sees its months replaced by those of the latest selection.
-            _months.Clear();
+            // Each year item gets its own collection of months.
+            _months = new ObservableCollection<AccordionMonthItem>();
 
             string monthName = string.Empty;
             foreach (var month in months)
@@ -227,9 +226,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 _days = new ObservableCollection<AccordionDayItem>();
             }
 
-            // As with months, one shared collection is reused, so opening a month replaces the
-            // days shown under any previously opened month.
-            _days.Clear();
+            // As with months, each month item gets its own collection of days.
+            _days = new ObservableCollection<AccordionDayItem>();
 
             var date = default(DateTime);
 
@@ -498,10 +496,10 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             try
             {
-                // Throws if no year with the selected header exists; a handler is added on every
-                // selection, so re-selecting a year subscribes again and months load more than
-                // once.
+                // Throws if no year with the selected header exists. The handler is taken off
+                // before it is added, so re-selecting a year subscribes it once.
                 AccordionYearItem yitem = Years.First(x => x.Header == SelectedYear.Header);
+                yitem.PropertyChanged -= AccordionYearItem_PropertyChanged;
                 yitem.PropertyChanged += AccordionYearItem_PropertyChanged;
 
                 var star = new DateTime(Convert.ToInt16(yitem.Header), 1, 1);
@@ -531,9 +529,10 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     return;
                 }
 
-                // Throws if the selected month is not in the list; each selection adds another day
-                // handler to the month item.
+                // Throws if the selected month is not in the list. The day handler is added to the
+                // month item once.
                 AccordionMonthItem mitem = year.Months.First(x => x.Header == year.SelectedMonth.Header);
+                mitem.PropertyChanged -= AccordionMonthItem_PropertyChanged;
                 mitem.PropertyChanged += AccordionMonthItem_PropertyChanged;
 
                 int month = Convert.ToInt16(mitem.Header);

@@ -544,19 +544,18 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			this.Activities = PrepareList(this.Activities);
 			// Entries with TatArtID 3 become locked ranges from their start to start plus Delta.
 			// Validate flags any entry of another type that starts inside one of these ranges.
-			// PrepareList must run first so that Delta is set.
+			// PrepareList must run first so that Delta is set. The ranges of an earlier load go.
+			LockList.Clear();
 			foreach(var actH in Activities.Where(act => act.TatArtID == 3))
 			{
 				var LockRange = new TimeLock();
 				LockRange.FromTime = actH.Zeit;
 				LockRange.ToTime = actH.Zeit.Add(actH.Delta);
-				// LockList is never cleared, so every reload adds its ranges to those already
-				// stored.
 				LockList.Add(LockRange);
 			}
 
-			// This throws when no activities are loaded for the day, because the list is empty.
-			SelectedActivity = Activities[0];
+			// Nothing is selected when no activities are loaded for the day.
+			SelectedActivity = Activities.FirstOrDefault();
 		}
 
 		private bool HasNoErrors()

@@ -232,7 +232,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 insertNewActivity.ImportID = Activities[index + 1].ImportID;
             }
-            else if (index + 1 >= Activities.Count)
+            else if (index + 1 >= Activities.Count && index > 0)
             {
                 insertNewActivity.ImportID = Activities[index - 1].ImportID;
             }

@@ -162,8 +162,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
 
         /// <summary>
-        /// Always returns the single shared _months collection, so every year item holding it shows
-        /// the year that was filled last.
+        /// Returns a new _months collection, so each year item keeps its own months.
         /// </summary>
         private ObservableCollection<AccordionMonthItem> GetMonthsFromYear(int id, int year)
         {
@@ -176,7 +175,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 _months = new ObservableCollection<AccordionMonthItem>();
             }
 
-            _months.Clear();
+            _months = new ObservableCollection<AccordionMonthItem>();
 
             //prüfe Monat, ob inaktiv
             var collection = months.Where(m=> (!VIN_History.IsActivityDateTimeOnInactiveState(VinHistoryList, new DateTime(year, m, 1), new DateTime(year, m, DateTime.DaysInMonth(year, m))))).Where(m => !Licence.IsDateTimeOnReplVehicleLimitDays(_replVehicleLimitDays, new DateTime(year, m, 1), new DateTime(year, m, DateTime.DaysInMonth(year, m))));
@@ -205,13 +204,12 @@ namespace TachiFox.GUI.ViewData.UserControlData
             var activities = PRDT_Activities.LoadActivities(id, -1, firstDay, latestDay, true, false, true, ActivityStatus.All, _reportTime);
             //prüfe Aktivitäten, ob Fahrzeug im Berichtszeitraum bewegt wurde
             //alle Aktivitäten wurden schon vorher geladen
-            if (activities == null) return _days;
+            if (activities == null) return new ObservableCollection<AccordionDayItem>();
             // Records whose Platz reads "true" in any letter case are left out of the durations,
-            // and a null Platz throws here. If no record is left, the days are not rebuilt and
-            // _days is returned as it stands.
+            // and a null Platz throws here. If no record is left, the month has no days.
             List<Activity> befWegLst = activities.Where(a => (a.Platz.ToLower() != @"true")).ToList();
             if (befWegLst.Count == 0)
-            return _days;
+            return new ObservableCollection<AccordionDayItem>();
 
             //von neuem beginnen
             var days = PRDT_Activities.GetDaysByMonthAndYear(id, year, month);
@@ -226,7 +224,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 _days = new ObservableCollection<AccordionDayItem>();
             }
 
-            _days.Clear();
+            // Each month keeps its own days.
+            _days = new ObservableCollection<AccordionDayItem>();
             foreach (var dayNo in days)
             {
                 var date = new DateTime(year, month, dayNo);
@@ -305,10 +304,10 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 var difference = 0;
                 if (activityFirst != null && _reportTime == ReportTime.UTC)
                 {
-                    // In UTC mode the offset is the local hour minus the UTC hour of the first
-                    // record. For example, 08:15 at UTC+2 becomes 06:15 UTC, giving difference 2.
-                    // First records at hour 0 or 1 keep 0.
-                    if (activityFirst.Zeit.Hour > 1) difference = activityFirst.Zeit.Hour - activityFirst.Zeit.ToUniversalTime().Hour;
+                    // In UTC mode the offset is the local time minus the UTC time of the first
+                    // record, in whole hours. For example, 08:15 at UTC+2 becomes 06:15 UTC, giving
+                    // difference 2. First records at hour 0 or 1 keep 0.
+                    if (activityFirst.Zeit.Hour > 1) difference = (int)(activityFirst.Zeit - activityFirst.Zeit.ToUniversalTime()).TotalHours;
                     shift = shift.Add(new TimeSpan(difference, 0, 0));
                 }
                 // If the day's first record starts after the report-day start (00:00, or hour
@@ -321,7 +320,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     {
                         ImportID = activityFirst.ImportID,
                         TatArt = ActivityStatus.Rest,
-                        Zeit = new DateTime(date.Year, date.Month, date.Day, difference, 0, 0),
+                        Zeit = date.Date.AddHours(difference),
                         KStat = activityFirst.KStat,
                         Platz = activityFirst.Platz,
                         TatArtID = Convert.ToInt16(ActivityStatus.Rest),
@@ -414,6 +413,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             try
             {
                 var year = Years.First(x => x.Header == SelectedYear.Header);
+                year.PropertyChanged -= AccordionYearItem_PropertyChanged;
                 year.PropertyChanged += AccordionYearItem_PropertyChanged;
                 // Months are built only when a year is selected.
                 year.Months = GetMonthsFromYear((int)CurrentVIN.ID, Convert.ToInt16(year.Header));
@@ -433,6 +433,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 if (year == null) return;
                 var month = year.Months.First(x => x.Header == year.SelectedMonth.Header);
 
+                month.PropertyChanged -= AccordionMonthItem_PropertyChanged;
                 month.PropertyChanged += AccordionMonthItem_PropertyChanged;
                 var monthNo = Convert.ToInt16(month.Header);
                 var yearNo = Convert.ToInt16(year.Header);
