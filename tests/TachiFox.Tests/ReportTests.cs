@@ -221,6 +221,9 @@ namespace TachiFox.Tests
             // As the export handler loads them: by the days of the day records.
             activities = PRDT_Activities.LoadActivities((int)vin.ID, day, day.AddDays(6), true, true, true);
             Assert.Equal("09.04.2024 07:00 Lenken 3:30", string.Join(" ", new WeekExport(activities, day, day.AddDays(6), EU2006).Table.Rows[0].ItemArray));
+            // The month export takes the whole month of the day picked.
+            var month = new GUI.ViewData.UserControlData.SelectExportMonthViewData((int)vin.ID, ReportTime.UTC, GUI.ViewData.BaseViewData.DataContextType.Vehicles, null) { SelectedDate = day };
+            Assert.Equal(new[] { new DateTime(2024, 4, 1), new DateTime(2024, 4, 30) }, new[] { month.StartDate, month.EndDate });
         }
 
         [Fact]

@@ -158,8 +158,8 @@ namespace TachiFox.GUI.ViewData
 
                 File.Copy(files[i].SourceFilePath, files[i].DestionationFilePath, true);
 
-                int progress = 98 - ((count - i) * 98 / count);
-                worker.ReportProgress(progress, string.Format(Resources.File_CopiedItems, i, count));
+                int progress = 98 - ((count - i - 1) * 98 / count);
+                worker.ReportProgress(progress, string.Format(Resources.File_CopiedItems, i + 1, count));
                 // Sleep a bit
                 Thread.Sleep(250);
             }

@@ -184,6 +184,8 @@ namespace TachiFox.GUI.ViewData
                 try
                 {
                     worker.ReportProgress(20);
+                    // A folder left by an earlier import is removed first, as the export does.
+                    if (Directory.Exists(tempPath)) Directory.Delete(tempPath, true);
                     ZipManager.UnZipFilesPass(_importPath, tempPath, zipPass, false);
                     logger.Trace("Unzip the Zip-Container");
                     worker.ReportProgress(40);

@@ -73,8 +73,10 @@ namespace TachiFox.GUI.ViewData
 
                 objDownloadKey.SetConfigurationFileOnStick(fileName);
             }
-            catch (Exception)
+            catch (Exception exc)
             {
+                WPFMessageBox.Show(String.Format(Resources.Window_Title_Program, TFProUIStrings.WinTitleTestDownloadKey),
+                                   exc.Message, WPFMessageBoxButtons.OK, WPFMessageBoxImage.Error);
             }
         }
 
@@ -204,11 +206,16 @@ namespace TachiFox.GUI.ViewData
 
         /// <summary>
         /// A fresh worker is created on each call, so handlers from earlier runs are not on it.
-        /// Calling this while an import is still running replaces the worker field before the busy
-        /// check in RunWorker.
+        /// While an import is still running, RunWorker only tells the user so.
         /// </summary>
         public void ReadAllDriverData(ref TachiFoxLib.Models.TachoDrive.TachoDrive drive)
         {
+            if (worker != null && worker.IsBusy)
+            {
+                RunWorker(null);
+                return;
+            }
+
             worker = new BackgroundWorker();
             worker.WorkerReportsProgress = true;
             worker.WorkerSupportsCancellation = true;
@@ -413,8 +420,9 @@ namespace TachiFox.GUI.ViewData
                 }
 
                 // Raised from finally, so listeners hear about every outcome, including errors and
-                // exceptions thrown while showing the message.
-                OnRunWorkerCompleted(e.Result, e.Error, e.Cancelled);
+                // exceptions thrown while showing the message. Result throws after an error or a
+                // cancel, so it is passed on only after a run that ended normally.
+                OnRunWorkerCompleted(e.Error == null && !e.Cancelled ? e.Result : null, e.Error, e.Cancelled);
             }
         }
 

@@ -238,10 +238,9 @@ namespace TachiFox.GUI.ViewData.TachoDrive
             
                 // BackUp/Archivpfad dateien nachparsen....
 
-                if (items.Count > 0) 
+                if (items.Count > 0 && items[0].DDDFilenames.Count > 0) 
                 { 
-                    // Only the folder of the first vehicle's first file is swept, so every
-                    // selected item must have at least one file name or this throws.
+                    // Only the folder of the first vehicle's first file is swept.
                     string activeUnitPath = Path.GetDirectoryName(items[0].DDDFilenames[0]);           // Die letzte Datei ist ggf. gerade gelesen worden
 
                     if (Directory.Exists(activeUnitPath))
@@ -254,7 +253,8 @@ namespace TachiFox.GUI.ViewData.TachoDrive
                             {
                                 string Bkp = BackupPath + Path.GetFileName(item);
                                 string Archiv = ArchivPath + Path.GetFileName(item);
-                                if (!File.Exists(Bkp))
+                                // As above, a backup copy needs the backup folder.
+                                if (Directory.Exists(BackupPath) && !File.Exists(Bkp))
                                 {
                                     File.Copy(item, Bkp, true);
                                 }
@@ -280,7 +280,7 @@ namespace TachiFox.GUI.ViewData.TachoDrive
                     {
                         string Bkp = BackupPath + Path.GetFileName(item);
                         string Archiv = ArchivPath + Path.GetFileName(item);
-                        if (!File.Exists(Bkp))
+                        if (Directory.Exists(BackupPath) && !File.Exists(Bkp))
                         {
                             File.Copy(item, Bkp, true);
                         }
@@ -299,6 +299,8 @@ namespace TachiFox.GUI.ViewData.TachoDrive
             catch (Exception ex)
             {
                 Debug.Print(ex.ToString());
+                // Handed on to the completed handler as e.Error.
+                throw;
             }
           }
 
@@ -322,7 +324,7 @@ namespace TachiFox.GUI.ViewData.TachoDrive
                         _progressBar = null;
                     }
 
-                    // Errors from DoRead never reach here because DoRead catches them itself.
+                    // An error of DoRead is shown instead of the success message.
                     if (e.Error != null)
                     {
                         WPFMessageBox.Show(string.Format(Properties.Resources.Window_Title_Program, _winTitle), e.Error.Message, WPFMessageBoxButtons.Ok, WPFMessageBoxImage.Error);
@@ -349,7 +351,8 @@ namespace TachiFox.GUI.ViewData.TachoDrive
                 {
                     _progressBar = null;
                 }
-                OnRunWorkerCompleted(e.Result, e.Error, e.Cancelled);
+                // Result throws after an error or a cancel.
+                OnRunWorkerCompleted(e.Error == null && !e.Cancelled ? e.Result : null, e.Error, e.Cancelled);
             }
         }
 

@@ -219,8 +219,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
         public void Save()
         {
-            // This appends to the first directory's Path, so each Save call on the same object
-            // adds another "Temp\" segment; Save requires at least one card archive.
+            // The ZIP is made in a "Temp\" folder of the first card archive, whose Path is set
+            // back afterwards; Save requires at least one card archive.
+            string archivePath = _dirs[0].Path;
             _dirs[0].Path += "Temp\\";
             string fileName = _dirs[0].Path + "TempZip.zip";
 
@@ -248,6 +249,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             finally
             {
                 Mouse.OverrideCursor = null;
+                _dirs[0].Path = archivePath;
                 // Clearing here happens even if zipping throws.
                 SupportFiles = null;
             }

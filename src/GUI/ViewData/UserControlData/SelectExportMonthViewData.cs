@@ -119,12 +119,12 @@ namespace TachiFox.GUI.ViewData.UserControlData
         }
 
         /// <summary>
-        /// StartDate is the selected date itself, not the first of the month; EndDate is the
-        /// month's last day, e.g. 14 Feb 2024 gives 14 Feb to 29 Feb.
+        /// StartDate is the first and EndDate the last day of the selected date's month, e.g.
+        /// 14 Feb 2024 gives 1 Feb to 29 Feb.
         /// </summary>
         public override void SetSelectedDate()
         {
-            this.StartDate = this.SelectedDate;
+            this.StartDate = new DateTime(this.SelectedDate.Year, this.SelectedDate.Month, 1);
             this.EndDate = new DateTime(this.SelectedDate.Year,
                                         this.SelectedDate.Month,
                                         DateTime.DaysInMonth(this.SelectedDate.Year, this.SelectedDate.Month));

@@ -205,9 +205,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
                         // Copy data folder
                         DirectoryInfo di = new DirectoryInfo(defaultUserStorage);
 
-                        // Only the default folder's existence is checked; a missing Data subfolder
-                        // makes GetFiles throw, and the catch below shows that error.
-                        if (di.Exists)
+                        // Only a default folder that holds a Data subfolder is copied.
+                        if (di.Exists && Directory.Exists(defaultUserStorage + "\\Data"))
                         {
                             CopyAll(new DirectoryInfo(defaultUserStorage + "\\Data"), new DirectoryInfo(UserStoragePath + "\\Data"));
                         }
