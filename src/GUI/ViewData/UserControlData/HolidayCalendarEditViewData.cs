@@ -284,9 +284,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
 				region.Code = region.Code.ToUpper();
 				if(region.NameDE.Length > 5)
 				{
-					// Substring is taken from NameDE, so for names over 5 characters the
-					// upper-casing above is lost; "Bayern" gives "Bayer".
-					region.Code = region.NameDE.Substring(0, 5);
+					// "Bayern" gives "BAYER".
+					region.Code = region.Code.Substring(0, 5);
 				}
 			}
 

@@ -351,15 +351,16 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
                 if (resultMessageBox == WPFMessageBoxResult.OK)
                 {
-                    SaveSpecialDay(result);
-                    goBack();
+                    // A failed save keeps the screen open with the edits.
+                    if (SaveSpecialDay(result))
+                        goBack();
                 }
                 
             }
             else
             {
-                SaveSpecialDay(result);
-                goBack();
+                if (SaveSpecialDay(result))
+                    goBack();
             }
         }
 
@@ -409,7 +410,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             }
         }
 
-        private void SaveSpecialDay(TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day)
+        private bool SaveSpecialDay(TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day)
         {
             if (day != null && day.IsValid)
             {
@@ -507,7 +508,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     Resources.Process_Error + " " + TFProUIStrings.TryAgain,
                     WPFMessageBoxButtons.OK, WPFMessageBoxImage.Warning);
                 }
+                return ErrorCode > 0;
             }
+            return false;
         }
 
         private void DeleteSpecialDay(TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day)

@@ -218,8 +218,8 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                     if (_selectedRegion != _newRegion)
                     {
                         _selectedRegion = _newRegion;
-                        // A null value throws here when a region was previously selected.
-                        _holidaySchemeFlat.RegionName  = _selectedRegion.Title;
+                        // A cleared selection clears the region name.
+                        _holidaySchemeFlat.RegionName  = _selectedRegion?.Title;
                         OnPropertyChanged("SelectedRegion");
                     }
                 }

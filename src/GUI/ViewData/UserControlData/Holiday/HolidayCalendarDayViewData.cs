@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using TachiFox.Properties.Resx.TFPro;
@@ -154,12 +155,11 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                 WPFMessageBoxImage.Question);
             if (result == WPFMessageBoxResult.OK)
             {
-                // The day leaves the list when it was never stored or the database delete succeeds,
-                // and a year is selected; otherwise the error box is shown even if the delete itself
-                // succeeded.
-                if ((day.ID <= 0 || HolidayDay.Delete(day.ID)) && SelectedHolidayYear != null)
+                // The day leaves its year's list when it was never stored or the database delete
+                // succeeds; otherwise the error box is shown.
+                if (day.ID <= 0 || HolidayDay.Delete(day.ID))
                 {
-                    HolidayYear year = SelectedHolidayYear;
+                    HolidayYear year = SelectedHolidayYear ?? HolidayComunities.SelectMany(c => c.Years).FirstOrDefault(y => y.HolidayDays != null && y.HolidayDays.Contains(day));
                     if (year != null && year.HolidayDays != null)
                     {
                         year.HolidayDays.Remove(day);
@@ -209,9 +209,10 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
 
             if (!String.IsNullOrEmpty(day.DisplayName))
             {
-                day.NameDE = day.DisplayName;
-                // NameDE always takes the display name; NameFR takes it only when the program runs
-                // in French.
+                // NameFR takes the display name when the program runs in French; NameDE takes it in
+                // German, and in French only while it is still empty.
+                if (ProgramLanguage != Base.Language.French || String.IsNullOrEmpty(day.NameDE))
+                    day.NameDE = day.DisplayName;
                 if (ProgramLanguage == Base.Language.French)
                 {
                     day.NameFR = day.DisplayName;
@@ -230,7 +231,8 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                 //UPDATE SPECIALDAY
                 long idHolidayScheme = HolidayYear.GetSchemeIdById(day.ID_FeiertagJahr);
 
-                if (idHolidayScheme > 0)
+                // Special days are made only for a day that was stored.
+                if (res > 0 && idHolidayScheme > 0)
                 {
                     List<User> users = User.GetUsersByHolidaySchemeId(idHolidayScheme);
                     if (users != null)

@@ -103,6 +103,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                 for (int i = 0; i < specialDays.Count; i++)
                 {
                     TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day = specialDays[i];
+                    // Later rows of a series already listed are merged into its first row.
+                    if (day.SeriesIndex > 0 && s.Any(d => d.SeriesIndex == day.SeriesIndex))
+                        continue;
                     // A fresh GUID per loaded row gives each entry an identity in the view,
                     // because it is not taken from the stored ID.
                     day.ID_GUID = Guid.NewGuid();
@@ -137,10 +140,6 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                         {
                             var count = overlaySeries.Count();
                             day.EndDate = overlaySeries.ElementAt(count - 1).EndDate;
-                            // Skips the rows just merged, counting on them to follow this one
-                            // directly in the loaded list; if they are not adjacent, other rows
-                            // get skipped instead and merged rows can still appear on their own.
-                            i = i + count;
                         }
                     }
 

@@ -288,11 +288,10 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                 holidayRegion.Code = holidayRegion.Code.ToUpper();
 
                 // The region code is the upper-cased name, cut to its first five characters when
-                // longer. "Bavaria" gives "BAVAR". The substring is taken from NameDE, so it keeps
-                // the original case.
+                // longer. "Bavaria" gives "BAVAR".
                 if (holidayRegion.NameDE.Length > 5)
                 {
-                    holidayRegion.Code = holidayRegion.NameDE.Substring(0, 5);
+                    holidayRegion.Code = holidayRegion.Code.Substring(0, 5);
                 }
             }
 
@@ -396,7 +395,8 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
 
                          // The current selection becomes the new baseline, so the next save
                          // compares against what was just stored.
-                         scheme.SelectedYearsOrgin = scheme.SelectedYears;
+                         scheme.SelectedYearsOrgin = new HolidayYearList();
+                         scheme.SelectedYearsOrgin.AddRange(scheme.SelectedYears);
                          WPFMessageBox.Show(string.Format(Properties.Resources.Window_Title_Program, TFProUIStrings.HolidayCalendarMenuUpdateScheme),
                                           Properties.Resources.Process_Sucessful,
                                           WPFMessageBoxButtons.Ok, WPFMessageBoxImage.Information);
@@ -520,9 +520,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
             foreach (var calendar in this.HolidayCalendarSchemes)
             {
                 // Swiss schemes compare the selected region titles, and ids above 1 compare the
-                // typed Region text. For ids below 1 both strings stay empty, so region does not
-                // affect the match. The values are carried over from the previous loop pass when a
-                // SelectedRegion is null.
+                // typed Region text. For ids below 1, or a SelectedRegion that is null, the string
+                // stays empty, so region does not affect the match.
+                itemRegion = calendarRegion = "";
                 if(item.SelectedCountry.ID == 1) // Schweiz
                 {
                     if (item.SelectedRegion != null)
