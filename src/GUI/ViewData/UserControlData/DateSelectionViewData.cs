@@ -172,9 +172,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 this._selectedItem = items[0];
                 this.ComboBoxItems = items;
 
-                // The Tag must convert to a 16-bit integer; a value such as 40000 throws
-                // OverflowException here.
-                id = Convert.ToInt16(items[0].Tag);
+                id = Convert.ToInt32(items[0].Tag);
             }
             // Hosting has to happen before the handler is attached, so building the first instance
             // does not trigger a second rebuild.
@@ -297,7 +295,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
             var currItem = this.SelectedItem;
             if (currItem != null)
             {
-                this.SetDataContext(this.CreateInstance(Convert.ToInt16(currItem.Tag), (ReportTime)this._settings.RapportTime, 
+                // The new instance needs its own date chosen before Show.
+                _isDateSelected = false;
+                this.SetDataContext(this.CreateInstance(Convert.ToInt32(currItem.Tag), (ReportTime)this._settings.RapportTime, 
                     this.DataCtxType, this._data));           
             }
         }
@@ -309,8 +309,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             if (e.PropertyName != "SelectedDate")
                 return;
 
-            // The flag is never cleared, so CanShow stays true even after the hosted instance is
-            // replaced.
+            // The flag is cleared again when the hosted instance is replaced.
             _isDateSelected = true;
         }
 

@@ -38,9 +38,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 _selectedItem = items[0];
                 _items = items;
-                // Tag must convert to a 16-bit integer; any other value throws here and the
+                // Tag must convert to an integer; any other value throws here and the
                 // constructor fails.
-                ppFooterTypeID = Convert.ToInt16(items[0].Tag);
+                ppFooterTypeID = Convert.ToInt32(items[0].Tag);
             }
 
             SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime);
@@ -61,7 +61,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 _selectedItem = items[0];
                 _items = items;
-                ppFooterTypeID = Convert.ToInt16(items[0].Tag);
+                ppFooterTypeID = Convert.ToInt32(items[0].Tag);
             }
             SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime, param);
 
@@ -80,7 +80,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 _selectedItem = items[0];
                 _items = items;
-                ppFooterTypeID = Convert.ToInt16(items[0].Tag);
+                ppFooterTypeID = Convert.ToInt32(items[0].Tag);
             }
             SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime, param, ctxType);
 
@@ -140,17 +140,17 @@ namespace TachiFox.GUI.ViewData.UserControlData
             var item = SelectedItem;
             if (item != null && _param == null && _ctxType == BaseViewData.DataContextType.None)
             {
-                SetDataContext(Convert.ToInt16(item.Tag), (ReportTime)_settings.RapportTime);
+                SetDataContext(Convert.ToInt32(item.Tag), (ReportTime)_settings.RapportTime);
             }
 
             if (item != null && _param != null && _ctxType == BaseViewData.DataContextType.None)
             {
-                SetDataContext(Convert.ToInt16(item.Tag), (ReportTime)_settings.RapportTime, _param);
+                SetDataContext(Convert.ToInt32(item.Tag), (ReportTime)_settings.RapportTime, _param);
             }
 
             if (item != null && _param != null && _ctxType != BaseViewData.DataContextType.None)
             {
-                SetDataContext(Convert.ToInt16(item.Tag), (ReportTime)_settings.RapportTime, _param, _ctxType);
+                SetDataContext(Convert.ToInt32(item.Tag), (ReportTime)_settings.RapportTime, _param, _ctxType);
             }
         }
 

@@ -248,14 +248,14 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
                 // A missing selection or tag gives -1. The vehicle path rejects negative ids in
                 // ProcessReportViewData. The driver path loads user -1 and stops there only if
-                // that load returns null. Convert.ToInt16 limits ids to the Int16 range.
-                int id = (viewData.SelectedItem == null || viewData.SelectedItem.Tag == null) ? -1 : Convert.ToInt16(viewData.SelectedItem.Tag);
+                // that load returns null.
+                int id = (viewData.SelectedItem == null || viewData.SelectedItem.Tag == null) ? -1 : Convert.ToInt32(viewData.SelectedItem.Tag);
                 _user = TachiFoxLib.Models.User.LoadUserById(id);
                 ProcessReportViewData((ReportMovementViewData)viewData.UserControlDataContext);
             } else if (sender is WorkspaceTemplateViewData<ReportMovementVehicleViewData>) {
                 WorkspaceTemplateViewData<ReportMovementVehicleViewData> viewData = (WorkspaceTemplateViewData<ReportMovementVehicleViewData>)sender;
                 
-                int id = (viewData.SelectedItem == null || viewData.SelectedItem.Tag == null) ? -1 : Convert.ToInt16(viewData.SelectedItem.Tag);
+                int id = (viewData.SelectedItem == null || viewData.SelectedItem.Tag == null) ? -1 : Convert.ToInt32(viewData.SelectedItem.Tag);
                 ProcessReportViewData(id, (ReportMovementVehicleViewData)viewData.UserControlDataContext);
             }
         }

@@ -263,6 +263,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
                 // get the current data by selected year
                 DateTime startDate = new DateTime(firstYear, 1, 1);
                 DateTime endDate = new DateTime(firstYear + endYear, 12, 31);
+                // Earlier activities of the vehicle are loaded too.
+                List<int> years = TVU.PRDT_Activities.GetYearsByID(_currentID);
+                if (years.Count > 0 && years[0] < firstYear) startDate = new DateTime(years[0], 1, 1);
 
                 ActivityCollection activities = TVU.PRDT_Activities.LoadActivitiesCompact(_currentID,
                                                                                           startDate, endDate,
@@ -456,7 +459,8 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
                 Items.Clear();
                 Items = items;
 
-                this.HasItems = items != null && items.Count > 0;
+                // Drivers are found only with an entry besides "All".
+                this.HasItems = items != null && items.Count > 1;
             }
             finally
             {

@@ -336,15 +336,16 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
             // that list sees it empty.
             this.Items.Clear();
             this.Items = items;
-            // This is never false, because the "All" entry is always added.
-            this.HasItems = items != null && items.Count > 0;
+            // The "All" entry is always added, so vehicles are found only with a second entry.
+            this.HasItems = items != null && items.Count > 1;
         }
 
         #endregion override methods
 
         private void ReportMovementViewData_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "SelectedRadioButton")
+            // A list rebuilt after a date change clears the selection to null.
+            if (e.PropertyName == "SelectedRadioButton" && this.SelectedRadioButton != null)
             {
                 // The tag is read as a byte and cast to the enum, which relies on the tags being
                 // numeric strings.
