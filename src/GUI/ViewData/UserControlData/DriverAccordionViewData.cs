@@ -183,11 +183,6 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 return null;
             }
 
-            if (_months == null)
-            {
-                _months = new ObservableCollection<AccordionMonthItem>();
-            }
-
             // Each year item gets its own collection of months.
             _months = new ObservableCollection<AccordionMonthItem>();
 
@@ -219,11 +214,6 @@ namespace TachiFox.GUI.ViewData.UserControlData
             if (daysOfMonth == null)
             {
                 return null;
-            }
-
-            if (_days == null)
-            {
-                _days = new ObservableCollection<AccordionDayItem>();
             }
 
             // As with months, each month item gets its own collection of days.

@@ -170,11 +170,6 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             if (months == null) return null;
 
-            if (_months == null)
-            {
-                _months = new ObservableCollection<AccordionMonthItem>();
-            }
-
             _months = new ObservableCollection<AccordionMonthItem>();
 
             //prüfe Monat, ob inaktiv
@@ -218,11 +213,6 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             var collection = days.Where(d => (!VIN_History.IsActivityDateTimeOnInactiveState(VinHistoryList, new DateTime(year, month, d), new DateTime(year, month, d)))).Where(d => !Licence.IsDateTimeOnReplVehicleLimitDays(_replVehicleLimitDays, new DateTime(year, month, d), new DateTime(year, month, d)));
             days = collection.OrderByDescending(d => d).ToList();
-
-            if (_days == null)
-            {
-                _days = new ObservableCollection<AccordionDayItem>();
-            }
 
             // Each month keeps its own days.
             _days = new ObservableCollection<AccordionDayItem>();
