@@ -72,10 +72,7 @@ namespace TachiFoxLib.Models.TachoDrive
         {
             try
             {
-                string[] files = System.IO.Directory.GetFiles(configFolder, "*.cng", SearchOption.TopDirectoryOnly)
-                                          .Where(f => Path.GetFileName(f).IndexOf('_') > 0 && int.TryParse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_')), out _))
-                                          .OrderBy(f => int.Parse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_'))))
-                                          .ToArray();
+                string[] files = OrderConfigFiles(System.IO.Directory.GetFiles(configFolder, "*.cng", SearchOption.TopDirectoryOnly)).ToArray();
                 SetConfigurationFileOnStick(files[(int)cfg]);
                 return true;
             }
@@ -84,6 +81,16 @@ namespace TachiFoxLib.Models.TachoDrive
                 logger.Error(ex);
                 return false;
             }
+        }
+
+        /// <summary>
+        /// The configuration files (&lt;n&gt;_&lt;name&gt;.cng) among the files, ordered by n; a file
+        /// without a numeric prefix is no configuration.
+        /// </summary>
+        public static IEnumerable<string> OrderConfigFiles(IEnumerable<string> files)
+        {
+            return files.Where(f => Path.GetFileName(f).IndexOf('_') > 0 && int.TryParse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_')), out _))
+                        .OrderBy(f => int.Parse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_'))));
         }
 
         /// <summary>

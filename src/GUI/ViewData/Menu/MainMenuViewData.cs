@@ -69,9 +69,8 @@ namespace TachiFox.GUI.ViewData.Menu {
                     return null;
                 }
 
-                // Order by the numeric prefix of the file name; a file without one is no configuration
-                keyFilePaths = keyFilePaths.Select(p => System.IO.Path.GetFileNameWithoutExtension(p)).Where(f => f.IndexOf('_') > 0 && int.TryParse(f.Substring(0, f.IndexOf('_')), out _))
-                                           .OrderBy(f => int.Parse(f.Substring(0, f.IndexOf('_')))).ToArray();
+                // Order by the numeric prefix of the file name, as the key's configuration is chosen
+                keyFilePaths = TachiFoxLib.Models.TachoDrive.TachoDrive.OrderConfigFiles(keyFilePaths).Select(p => System.IO.Path.GetFileNameWithoutExtension(p)).ToArray();
 
                 ObservableCollection<DLKeyConfigMenuItem> items = new ObservableCollection<DLKeyConfigMenuItem>();
                 string displayHeader = string.Empty;
