@@ -39,7 +39,7 @@ namespace TachiFox
         {
             logger.Info("{0} starts", TachiFox.Properties.Resources.ProgramName);
 
-            if (TachiFox.Common.Settings.Language == 2)
+            if (TachiFox.Common.Settings.Language == (int)TachiFox.Common.ProgramLanguage.FR)
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }

@@ -109,7 +109,7 @@ namespace TachiFox.GUIBehaviors
         {
             get
             {
-                return (object)GetValue(CommandParameterProperty);
+                return GetValue(CommandParameterProperty);
             }
             set
             {

@@ -87,8 +87,7 @@ namespace TachiFox.Helpers
 			trimLength += 1; //remove '\'
 			FileStream ostream;
 			byte[] obuffer;
-			string outPath = outputPathAndFile;
-			ZipOutputStream oZipStream = new ZipOutputStream(File.Create(outPath));
+			ZipOutputStream oZipStream = new ZipOutputStream(File.Create(outputPathAndFile));
 			if (password != null && password != String.Empty)
 				oZipStream.Password = password;
 			oZipStream.SetLevel(compressionLevel);

@@ -84,7 +84,7 @@ namespace TachiFox.GUI
 
             for (int i = 0; i < numVisuals; i++)
             {
-                DependencyObject v = (DependencyObject)VisualTreeHelper.GetChild(parent, i);
+                DependencyObject v = VisualTreeHelper.GetChild(parent, i);
 
                 // A null child ends the whole scan, and later siblings are skipped.
                 if (v == null)
