@@ -1,5 +1,5 @@
 // Stand-in for the outside WPFControls assembly (no registry serves it): the enums of WPFMessageBox.
-// The tree spells some members two ways (OK/Ok, OKCancel/OkCancel, NONE/None, Info/Information);
+// The program spells some members two ways (OK/Ok, OKCancel/OkCancel, NONE/None, Info/Information);
 // each pair is one value.
 
 namespace WPFControls
