@@ -79,7 +79,7 @@ namespace TachiFox.Helpers
 		// ZipFilesPass() - compresses all files of inputFolderPath (including subdirectories) into the zip file outputPathAndFile, optionally protected by a password.
 		public static void ZipFilesPass(string inputFolderPath, string outputPathAndFile, string password, int compressionLevel)
 		{
-			ArrayList ar = GenerateFileList(inputFolderPath); // generate file list
+			ArrayList files = GenerateFileList(inputFolderPath); // generate file list
 
 			int trimLength = (Directory.GetParent(inputFolderPath)).ToString().Length;
 			// find number of chars to remove     
@@ -91,15 +91,15 @@ namespace TachiFox.Helpers
 			if (password != null && password != String.Empty)
 				oZipStream.Password = password;
 			oZipStream.SetLevel(compressionLevel);
-			for (int i = 0; i < ar.Count; i++)
+			for (int i = 0; i < files.Count; i++)
 			{
-				ZipEntry oZipEntry = new ZipEntry(((string)ar[i]).Remove(0, trimLength));
+				ZipEntry oZipEntry = new ZipEntry(((string)files[i]).Remove(0, trimLength));
 
 				oZipStream.PutNextEntry(oZipEntry);
 
-				if (!((string)ar[i]).EndsWith(@"/"))
+				if (!((string)files[i]).EndsWith(@"/"))
 				{
-					ostream = File.OpenRead((string)ar[i]);
+					ostream = File.OpenRead((string)files[i]);
 					obuffer = new byte[ostream.Length];
 					ostream.Read(obuffer, 0, obuffer.Length);
 					oZipStream.Write(obuffer, 0, obuffer.Length);
@@ -113,11 +113,11 @@ namespace TachiFox.Helpers
 		// GenerateFileList() - this function helps to generate lists for each and every file that are in sub directory and in the directory inwhich the user provided.
 		private static ArrayList GenerateFileList(string Dir)
 		{
-			ArrayList fils = new ArrayList();
+			ArrayList files = new ArrayList();
 			bool Empty = true;
 			foreach (string file in Directory.GetFiles(Dir)) // add each file in directory
 			{
-				fils.Add(file);
+				files.Add(file);
 				Empty = false;
 			}
 
@@ -126,7 +126,7 @@ namespace TachiFox.Helpers
 				if (Directory.GetDirectories(Dir).Length == 0)
 					// if directory is completely empty, add it
 				{
-					fils.Add(Dir + @"/");
+					files.Add(Dir + @"/");
 				}
 			}
 
@@ -134,10 +134,10 @@ namespace TachiFox.Helpers
 			{
 				foreach (object obj in GenerateFileList(dirs))
 				{
-					fils.Add(obj);
+					files.Add(obj);
 				}
 			}
-			return fils; // return file list
+			return files; // return file list
 		}
 
 		// UnZipFilesPass() - extracts the zip file zipPathAndFile into outputFolder, using the password if given and skipping '.ini' entries; deletes the zip file afterwards if deleteZipFile is true.
