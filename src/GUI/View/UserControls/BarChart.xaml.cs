@@ -242,9 +242,9 @@ namespace TachiFox.GUI.View.UserControls
         /// <summary>
         /// Create a Checkbox with tag and text
         /// </summary>
-        private Grid CreateCheckBoxItem(string checkBoxText, string checkBoxTag)
+        private Grid CreateCheckBoxItem(string checkBoxTag, string checkBoxToolTip)
         {
-            return CreateCheckBoxItem(checkBoxText, checkBoxTag, null, null);
+            return CreateCheckBoxItem(checkBoxTag, checkBoxToolTip, null, null);
         }
 
         /// <summary>
@@ -368,11 +368,11 @@ namespace TachiFox.GUI.View.UserControls
         /// </summary>
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
-            CheckBox _ckeckBox;
+            CheckBox _checkBox;
 
-            _ckeckBox = sender as CheckBox;
+            _checkBox = sender as CheckBox;
 
-            if (_ckeckBox != null && _ckeckBox.Tag.ToString() != String.Empty)
+            if (_checkBox != null && _checkBox.Tag.ToString() != String.Empty)
             {
                 Canvas _canvas = GUIHelper.FindVisualChild<Canvas>(this);
 
@@ -386,12 +386,12 @@ namespace TachiFox.GUI.View.UserControls
                         {
                             // The comparison ignores case because the checkbox tag was lower-cased
                             // and the bar tag is not.
-                            if (_rectangle.Tag.ToString().ToLower() == _ckeckBox.Tag.ToString().ToLower())
+                            if (_rectangle.Tag.ToString().ToLower() == _checkBox.Tag.ToString().ToLower())
                             {
                                 _rectangle.Visibility = Visibility.Visible;
                                 // The tooltip is replaced with one built from the bar's activity
                                 // state.
-                                _ckeckBox.ToolTip = String.Format(Properties.Resources.InfoBarChartPartHide, _rectangle.Tag.ToString());
+                                _checkBox.ToolTip = String.Format(Properties.Resources.InfoBarChartPartHide, _rectangle.Tag.ToString());
                             }
                         }
                     }
@@ -406,9 +406,9 @@ namespace TachiFox.GUI.View.UserControls
         {
             if (sender is CheckBox)
             {
-                CheckBox _ckeckBox = sender as CheckBox;
+                CheckBox _checkBox = sender as CheckBox;
 
-                if (_ckeckBox != null && _ckeckBox.Tag.ToString() != String.Empty)
+                if (_checkBox != null && _checkBox.Tag.ToString() != String.Empty)
                 {
                     Canvas _canvas = GUIHelper.FindVisualChild<Canvas>(this);
 
@@ -420,12 +420,12 @@ namespace TachiFox.GUI.View.UserControls
                         {
                             foreach (Rectangle _rectangle in _rectangleList)
                             {
-                                if (_rectangle.Tag.ToString().ToLower() == _ckeckBox.Tag.ToString().ToLower())
+                                if (_rectangle.Tag.ToString().ToLower() == _checkBox.Tag.ToString().ToLower())
                                 {
                                     // Bars are placed by Canvas.Left, so hiding one never shifts
                                     // the others away from their times.
                                     _rectangle.Visibility = Visibility.Hidden;
-                                    _ckeckBox.ToolTip = String.Format(Properties.Resources.InfoBarChartPartShow, _rectangle.Tag.ToString());
+                                    _checkBox.ToolTip = String.Format(Properties.Resources.InfoBarChartPartShow, _rectangle.Tag.ToString());
                                 }
                             }
                         }

@@ -16,19 +16,19 @@ namespace TachiFox.GUI.View.UserControls
         private void Dpk_Start_Loaded(object sender, RoutedEventArgs e)
         {
             // Both pickers take this view's Language, so their dates follow the view's culture.
-            vhDatePicker.DatePicker t = (vhDatePicker.DatePicker)sender;
-            t.FooterVisibility = Visibility.Visible;
+            vhDatePicker.DatePicker dpk = (vhDatePicker.DatePicker)sender;
+            dpk.FooterVisibility = Visibility.Visible;
             // For this picker the week column is set on its inner Calendar.
-            t.Calendar.WeekColumnVisibility = Visibility.Visible;
-            t.Language = this.Language;
+            dpk.Calendar.WeekColumnVisibility = Visibility.Visible;
+            dpk.Language = this.Language;
         }
 
         private void Dpk_End_Loaded(object sender, RoutedEventArgs e)
         {
-            vhDatePicker.DatePicker t = (vhDatePicker.DatePicker)sender;
-            t.FooterVisibility = Visibility.Visible;
-            t.WeekColumnVisibility = Visibility.Visible;
-            t.Language = this.Language;
+            vhDatePicker.DatePicker dpk = (vhDatePicker.DatePicker)sender;
+            dpk.FooterVisibility = Visibility.Visible;
+            dpk.WeekColumnVisibility = Visibility.Visible;
+            dpk.Language = this.Language;
         }
     }
 }
