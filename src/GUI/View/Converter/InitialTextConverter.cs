@@ -28,13 +28,11 @@ namespace TachiFox.GUI.View.Converter {
             string s = value as string;
             // Null or empty text gives an empty list rather than null.
             if (!string.IsNullOrEmpty(s)) {
-                int i = 0;
                 HolidayYear item = null;
                 foreach (string y in s.Split(',')) {
                     item = new HolidayYear();
                     item.IsActive = true;
                     ret.Add(item);
-                    i++;
                 }
             }
 

@@ -240,7 +240,7 @@ namespace TachiFox.GUI.View.UserControls
         }
 
         /// <summary>
-        /// Create a Checkbox with tag and text
+        /// Create a Checkbox with tag and tooltip
         /// </summary>
         private Grid CreateCheckBoxItem(string checkBoxTag, string checkBoxToolTip)
         {
@@ -248,7 +248,7 @@ namespace TachiFox.GUI.View.UserControls
         }
 
         /// <summary>
-        /// Create a Checkbox with Image, tag and text
+        /// Create a Checkbox with Image, tag and tooltip
         /// </summary>
         private Grid CreateCheckBoxItem(string checkBoxTag, string checkBoxToolTip, Image icon, string imageToolTip)
         {
