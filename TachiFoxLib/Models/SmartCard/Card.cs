@@ -192,7 +192,7 @@ namespace TachiFoxLib.Models.SmartCard
                 {
                     // A period without the card whose activity was not entered by hand (rest, the
                     // default) has an unknown status; the user qualifies it later.
-                    ActivityStatus status = change.CardStatus == 1 && change.Activity == 0 ? ActivityStatus.PeriodWithUnknownStatus : (ActivityStatus)change.Activity;
+                    ActivityStatus status = change.CardStatus == 1 && change.Activity == (int)ActivityStatus.Rest ? ActivityStatus.PeriodWithUnknownStatus : (ActivityStatus)change.Activity;
                     new Activity
                     {
                         FK_UserID = user.ID,

@@ -41,7 +41,7 @@ namespace TachiFoxLib.Models.Report.Content
 
         /// <summary>
         /// The special days of a driver from the day of 'from' to the day of 'to', holidays included,
-        /// named by their type in the report's language (2 = French).
+        /// named by their type in the report's language.
         /// </summary>
         public static List<SpecialDayEntry> Load(int userID, DateTime from, DateTime to)
         {
@@ -52,7 +52,7 @@ namespace TachiFoxLib.Models.Report.Content
                 return new SpecialDayEntry
                 {
                     Day = day.StartDate.Date,
-                    Name = type == null ? day.Comment : BaseReport.ProgramLanguageID == 2 ? type.DescriptionFR : type.DescriptionDE,
+                    Name = type == null ? day.Comment : BaseReport.ProgramLanguageID == (int)Base.Language.French ? type.DescriptionFR : type.DescriptionDE,
                     IsFullDay = day.IsFullDay,
                     Duration = day.Duration,
                     Is26WeekRelevant = type != null && type.Is26WeekRelevant
