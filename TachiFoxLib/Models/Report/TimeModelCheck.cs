@@ -53,7 +53,7 @@ namespace TachiFoxLib.Models.Report
         public static List<TimeModelCheck> Check(int timeModel, List<DayTimes> days, List<ActivityPeriod> periods, bool wholeWeek)
         {
             bool arv1995 = timeModel == 2;
-            List<TimeModelCheck> checks = new List<TimeModelCheck>
+            return new List<TimeModelCheck>
             {
                 Daily("DriveTimeDay10", days, d => d.Drive <= MaxDriveDay),
                 Weekly("DriveTimeDay2x9", wholeWeek, days, days.Count(d => d.Drive > DriveDayExtended) <= 2, d => d.Drive > DriveDayExtended),
@@ -66,7 +66,6 @@ namespace TachiFoxLib.Models.Report
                 arv1995 ? new TimeModelCheck { Key = "WorkTimeRest45" } : Weekly("WorkTimeRest45", wholeWeek, days, days.Max(d => d.LongestRest) >= WeeklyRest, null),
                 Weekly("WorkTimeWeek", wholeWeek, days, days.Sum(d => d.WorkingTime.Ticks) <= MaxWorkWeek.Ticks, null)
             };
-            return checks;
         }
 
         private static TimeModelCheck Daily(string key, List<DayTimes> days, Func<DayTimes, bool> kept)
