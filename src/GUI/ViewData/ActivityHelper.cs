@@ -40,7 +40,7 @@ namespace TachiFox.GUI.ViewData {
         public ActivityHelper(TachiFoxLib.Models.Activity act) {
             // Drive-time activities get a drive validation state added to the wrapped activity
             // itself, so constructing a helper changes the model.
-            if (act.TatArtID == 3) { //Fahrtzeit
+            if (act.TatArtID == (int)TachiFoxLib.Models.Base.ActivityStatus.Drive) { //Fahrtzeit
                 act.ValidationStates.Add(new TachiFoxLib.Models.ValidationState() { ID = (int)3, Name = TachiFox.Properties.Resources.CaptionDrive});
             }
             _currentActivity = act;
@@ -173,7 +173,7 @@ namespace TachiFox.GUI.ViewData {
         public bool IsNotDriveTime { //Spezielle Property für andere Farbdarstellung
             get {
                 if (this.CurrentActivity != null) {
-                    if (this.CurrentActivity.TatArtID != 3) {
+                    if (this.CurrentActivity.TatArtID != (int)TachiFoxLib.Models.Base.ActivityStatus.Drive) {
                         return true;
                     }
                 }

@@ -133,7 +133,7 @@ namespace TachiFox.GUI.ViewData
                 return;
             }
 
-            if (TachiFox.Common.Settings.Language == 2)
+            if (TachiFox.Common.Settings.Language == (int)ProgramLanguage.FR)
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }

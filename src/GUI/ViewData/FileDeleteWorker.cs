@@ -101,7 +101,7 @@ namespace TachiFox.GUI.ViewData {
 
             // A worker thread does not inherit the UI culture, so the French setting is applied
             // here so that the resource texts come out in French.
-            if (TachiFox.Common.Settings.Language == 2) {
+            if (TachiFox.Common.Settings.Language == (int)TachiFox.Common.ProgramLanguage.FR) {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }
 

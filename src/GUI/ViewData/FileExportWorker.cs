@@ -105,7 +105,7 @@ namespace TachiFox.GUI.ViewData {
                 return;
             }
 
-            if (TachiFox.Common.Settings.Language == 2) {
+            if (TachiFox.Common.Settings.Language == (int)TachiFox.Common.ProgramLanguage.FR) {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
             }
 

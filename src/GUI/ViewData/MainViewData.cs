@@ -3073,10 +3073,10 @@ namespace TachiFox.GUI.ViewData
             switch(e.CommandParameter)
             {
                 case "1":
-					Settings.Language = 1;
+					Settings.Language = (int)ProgramLanguage.DE;
                     break;
                 case "2":
-					Settings.Language = 2;
+					Settings.Language = (int)ProgramLanguage.FR;
                     break;
             }
         }

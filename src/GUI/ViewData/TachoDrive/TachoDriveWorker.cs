@@ -128,7 +128,7 @@ namespace TachiFox.GUI.ViewData.TachoDrive
 
                 // The worker thread does not take the UI culture, so French resources are chosen
                 // here again for the progress texts.
-                if (Common.Settings.Language == 2)
+                if (Common.Settings.Language == (int)Common.ProgramLanguage.FR)
                 {
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
                 }
