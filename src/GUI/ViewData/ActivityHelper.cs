@@ -41,7 +41,7 @@ namespace TachiFox.GUI.ViewData {
             // Drive-time activities get a drive validation state added to the wrapped activity
             // itself, so constructing a helper changes the model.
             if (act.TatArtID == (int)TachiFoxLib.Models.Base.ActivityStatus.Drive) { //Fahrtzeit
-                act.ValidationStates.Add(new TachiFoxLib.Models.ValidationState() { ID = (int)3, Name = TachiFox.Properties.Resources.CaptionDrive});
+                act.ValidationStates.Add(new TachiFoxLib.Models.ValidationState() { ID = 3, Name = TachiFox.Properties.Resources.CaptionDrive});
             }
             _currentActivity = act;
             this._zeitString = act.Zeit.ToString("HH:mm");

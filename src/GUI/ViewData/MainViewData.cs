@@ -954,7 +954,7 @@ namespace TachiFox.GUI.ViewData
 
 				//deserialize
 
-                string xmlpath = Convert.ToString(paths) + xmlFileName;
+                string xmlpath = paths + xmlFileName;
 
 				CompanyData cData = new CompanyData();
 				XmlSerializer deserializer = new XmlSerializer(typeof(CompanyData));

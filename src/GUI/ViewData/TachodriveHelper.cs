@@ -260,7 +260,7 @@ namespace TachiFox.GUI.ViewData
 
                 // The TACHODRIVE4 model keeps its files under the card download path. The other
                 // models keep them under DownloadPathOne. A missing folder gives an empty list.
-                if (((RemovableDrive)drive).DriveName != "TACHODRIVE4") {
+                if (drive.DriveName != "TACHODRIVE4") {
                     
                     if (Directory.Exists(drive.DownloadPathOne))
                         collFileList.AddRange(Directory.GetFiles(drive.DownloadPathOne, "*.DDD", SearchOption.AllDirectories).ToList());
@@ -276,7 +276,7 @@ namespace TachiFox.GUI.ViewData
 
                 // The percentage step per file, for example 4 files gives 25 per file. With no
                 // files the loop never runs, so the infinite step is never used.
-                var oneHundredProcent = (double)100 / ((double)marksMax * (double)1);
+                var oneHundredProcent = (double)100 / marksMax;
 
                 // This sorts the driveFiles before importing into database. This is needed because there were errors when importing the files into the database.
                 // Bringing them in the correct order prevent this errors.

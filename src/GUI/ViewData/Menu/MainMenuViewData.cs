@@ -150,9 +150,9 @@ namespace TachiFox.GUI.ViewData.Menu {
         /// Create Language menu items</summary>
         private static ObservableCollection<LanguageModelMenuItem> CreateLanguageModelMenuItems() {
             // The header is the enum name, not a localized text.
-            LanguageModelMenuItem itemDE = new LanguageModelMenuItem(((ProgramLanguage) (int) ProgramLanguage.DE).ToString(),
+            LanguageModelMenuItem itemDE = new LanguageModelMenuItem(ProgramLanguage.DE.ToString(),
                                                                              ((int) ProgramLanguage.DE).ToString());
-            LanguageModelMenuItem itemFR = new LanguageModelMenuItem(((ProgramLanguage) (int) ProgramLanguage.FR).ToString(),
+            LanguageModelMenuItem itemFR = new LanguageModelMenuItem(ProgramLanguage.FR.ToString(),
                                                                              ((int) ProgramLanguage.FR).ToString());
 
             // Only DE or FR can be marked. Any other stored language leaves both unselected.
