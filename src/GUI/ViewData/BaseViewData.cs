@@ -253,7 +253,7 @@ namespace TachiFox.GUI.ViewData
         /// </summary>
         public static void ShowSupportInfo()
         {
-            string tile = Resources.Support;
+            string title = Resources.Support;
 
                 string textPart1 = Resources.Support_Text_Intro + Environment.NewLine +
                     Environment.NewLine + String.Format(Resources.Support_Text_Part1, Common.Common.PROG_Name);
@@ -274,7 +274,7 @@ namespace TachiFox.GUI.ViewData
                    Visibility.Visible,
                    Visibility.Collapsed);
 
-            BaseViewData.ShowHelpDialog(tile, viewData);
+            BaseViewData.ShowHelpDialog(title, viewData);
         }
 
         /// <summary>
@@ -283,11 +283,11 @@ namespace TachiFox.GUI.ViewData
         /// </summary>
         public static void ShowNewCompanyCard(string chipIcNumber)
         {
-            string tile = "Neue Unternehmenskarte";
+            string title = "Neue Unternehmenskarte";
 
             ManageCompanyCardViewData companyCardViewData = new ManageCompanyCardViewData(chipIcNumber);
 
-            BaseViewData.ShowNewCompanyCardDialog(tile, companyCardViewData);            
+            BaseViewData.ShowNewCompanyCardDialog(title, companyCardViewData);            
 
         }
         

@@ -119,9 +119,9 @@ namespace TachiFox.GUI.ViewData {
                 //Datei löschen
                 File.Delete(files[i]);
                 //Fortschritt
-                int fromTenTenTo90 = 98 - ((allCount - i) * 98 / allCount);
+                int progress = 98 - ((allCount - i) * 98 / allCount);
 
-                worker.ReportProgress(fromTenTenTo90, string.Format(TachiFox.Properties.Resources.DeleteOldData_Text_DeleteFiles, i, allCount));
+                worker.ReportProgress(progress, string.Format(TachiFox.Properties.Resources.DeleteOldData_Text_DeleteFiles, i, allCount));
                 // The pauses slow the loop so that each step stays visible in the window.
                 Thread.Sleep(250);
             }

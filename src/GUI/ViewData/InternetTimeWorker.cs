@@ -12,7 +12,7 @@ namespace TachiFox.GUI.ViewData
     class InternetTimeWorker
     {
         BackgroundWorker _worker = null;
-        InternetTimeProvider ITimeProvider = InternetTimeProvider.Instance;
+        InternetTimeProvider _timeProvider = InternetTimeProvider.Instance;
 
         public InternetTimeWorker()
         {
@@ -31,7 +31,7 @@ namespace TachiFox.GUI.ViewData
 
             // Reset first, so any failure leaves DateTime.MinValue as a marker meaning no network
             // time is available.
-            ITimeProvider.InternetDateTime = DateTime.MinValue;
+            _timeProvider.InternetDateTime = DateTime.MinValue;
 
             try
             {
@@ -87,7 +87,7 @@ namespace TachiFox.GUI.ViewData
                 var networkDateTime = (new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)).AddMilliseconds((long)milliseconds);
 
                 // Store Time in InternetTimeProvider
-                ITimeProvider.InternetDateTime = networkDateTime.ToLocalTime();
+                _timeProvider.InternetDateTime = networkDateTime.ToLocalTime();
             }
             catch(Exception) { }
         }

@@ -391,7 +391,7 @@ namespace TachiFox.GUI.ViewData
 	    /// overwrites the tooltip, so a card never read in shows that reason even if it also
 	    /// expires soon.
 	    /// </summary>
-	    private List<VehicleDriverItem> CreateCopmanyCardsList()
+	    private List<VehicleDriverItem> CreateCompanyCardsList()
 	    {
 	        CardDBManager cardMgr = new CardDBManager();
 	        IEnumerable<DBCard> cards = cardMgr.LoadCards();
@@ -2545,14 +2545,14 @@ namespace TachiFox.GUI.ViewData
         {
             if (reportTimeID == null) return;
 
-            TachiFox.Common.Settings timeModelOnly = new TachiFox.Common.Settings
+            TachiFox.Common.Settings reportTimeOnly = new TachiFox.Common.Settings
             {
                 RapportTime = Convert.ToInt16(reportTimeID)
             };
 
-            timeModelOnly.Save();
+            reportTimeOnly.Save();
 
-            _settings.RapportTime = timeModelOnly.RapportTime;
+            _settings.RapportTime = reportTimeOnly.RapportTime;
         }
 
         /// <summary>
@@ -2858,7 +2858,7 @@ namespace TachiFox.GUI.ViewData
 
                 List<VehicleDriverItem> drivers = CreateDriverList();
                 List<VehicleDriverItem> vehicles = CreateVehicleList();
-				List<VehicleDriverItem> companyCards = CreateCopmanyCardsList();
+				List<VehicleDriverItem> companyCards = CreateCompanyCardsList();
 
                 homeViewData = HomeViewData.Create(Resources.Home, vehicles, drivers, companyCards);
 

@@ -276,13 +276,13 @@ namespace TachiFox.GUI.ViewData
 
                 // The percentage step per file, for example 4 files gives 25 per file. With no
                 // files the loop never runs, so the infinite step is never used.
-                var oneHundredProcent = (double)100 / marksMax;
+                var percentPerFile = (double)100 / marksMax;
 
                 // This sorts the driveFiles before importing into database. This is needed because there were errors when importing the files into the database.
                 // Bringing them in the correct order prevent this errors.
                 foreach (string file in collFileList.OrderByDescending(x => x))
                 {
-                    var progressBarpercentage = Convert.ToInt32(Math.Round(oneHundredProcent * counter));
+                    var progressBarpercentage = Convert.ToInt32(Math.Round(percentPerFile * counter));
                     worker.ReportProgress(progressBarpercentage, file);
 
                     // Slows each step by 300 ms so the file name stays readable in the progress

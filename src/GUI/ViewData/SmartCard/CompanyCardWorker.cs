@@ -305,11 +305,11 @@ namespace TachiFox.GUI.ViewData.SmartCard
                     return;
                 }
 
-                var u = result[0] as User;
-                var i = result[1] as Import;
-                var c = result[2] as CompanyCardDataType;
+                var user = result[0] as User;
+                var import = result[1] as Import;
+                var cardData = result[2] as CompanyCardDataType;
 
-                ProcessResult(u, i, c);
+                ProcessResult(user, import, cardData);
 
             }
             catch (Exception ex)
@@ -620,14 +620,14 @@ namespace TachiFox.GUI.ViewData.SmartCard
             else
                 title = Resources.Card_DataInfo_EntryExist;
             
-            var cardDataWiewData = ImportResultViewData.CreateImportResultInfo(Resources.Card_StoreResult_TopInfo, values, null, Visibility.Hidden, Visibility.Hidden, Visibility.Visible, WPFMessageBoxImage.Information);
+            var cardDataViewData = ImportResultViewData.CreateImportResultInfo(Resources.Card_StoreResult_TopInfo, values, null, Visibility.Hidden, Visibility.Hidden, Visibility.Visible, WPFMessageBoxImage.Information);
 
             var window = new StandardWindow();
             var control = new CardDataView();
 
-            cardDataWiewData.RequestClose += window.Close;
+            cardDataViewData.RequestClose += window.Close;
 
-            control.DataContext = cardDataWiewData;
+            control.DataContext = cardDataViewData;
 
             window.Title = title;
             window.MainGrid.Children.Clear();

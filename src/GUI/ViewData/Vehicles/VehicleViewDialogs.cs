@@ -63,13 +63,13 @@ namespace TachiFox.GUI.ViewData.Vehicles
             }
 
             StandardWindow standardWindow = new StandardWindow();
-            CardDataView carDataView = new CardDataView();
+            CardDataView cardDataView = new CardDataView();
 
             content.RequestClose += standardWindow.Close;
-            carDataView.DataContext = content;
+            cardDataView.DataContext = content;
             standardWindow.Title = dialogTitle;
             standardWindow.MainGrid.Children.Clear();
-            standardWindow.MainGrid.Children.Add(carDataView);
+            standardWindow.MainGrid.Children.Add(cardDataView);
 
             standardWindow.ShowDialog();
 
