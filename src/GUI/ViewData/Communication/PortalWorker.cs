@@ -276,8 +276,8 @@ namespace TachiFox.GUI.ViewData.Communication
 
                 #region Language (ResourceManager loading)
                 // The UI culture is set here because the resource strings read on this thread
-                // should come out in French when the language setting is 2.
-                if (Common.Settings.Language == 2)
+                // should come out in French when the language setting is French.
+                if (Common.Settings.Language == (int)Common.ProgramLanguage.FR)
                 {
                     Thread.CurrentThread.CurrentUICulture = new CultureInfo("fr");
                 }
