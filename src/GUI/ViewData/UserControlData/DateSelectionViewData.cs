@@ -243,8 +243,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             if (this._instance != null)
             {
-                tmpTopText = ((SelectBaseViewData)this._instance).InfoTextTop;
-                tmpTitle = ((SelectBaseViewData)this._instance).Title;
+                tmpTopText = this._instance.InfoTextTop;
+                tmpTitle = this._instance.Title;
 
                 this._instance = null;
             }
@@ -272,13 +272,13 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             if( !string.IsNullOrEmpty(tmpTopText))
             {
-                ((SelectBaseViewData)this._instance).InfoTextTop = tmpTopText;
+                this._instance.InfoTextTop = tmpTopText;
                 
             }
 
             if(!string.IsNullOrEmpty(tmpTitle))
             {
-                ((SelectBaseViewData)this._instance).Title = tmpTitle;
+                this._instance.Title = tmpTitle;
             }
 
             return this._instance;

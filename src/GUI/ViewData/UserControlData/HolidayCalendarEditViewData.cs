@@ -381,7 +381,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 							{
 								foreach(User user in users)
 								{
-									TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId((long)user.ID, collection, max);
+									TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId(user.ID, collection, max);
 								}
 							}
 						}

@@ -46,7 +46,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         /// Starts in the "nothing found" state so the text is sensible before SetRestoreFiles first
         /// runs.
         /// </summary>
-        private string _foundItemsText = String.Concat(String.Format(Resources.RestoreActivities_FoundItems, (object)0), Environment.NewLine, Environment.NewLine, Resources.RestoreActivities_NoFoundItems);
+        private string _foundItemsText = String.Concat(String.Format(Resources.RestoreActivities_FoundItems, 0), Environment.NewLine, Environment.NewLine, Resources.RestoreActivities_NoFoundItems);
         private string _cancelText = Resources.Btn_Cancel;
         private BinaryFileWorker _fileWorker;
         private static Logger logger = LogManager.GetCurrentClassLogger();

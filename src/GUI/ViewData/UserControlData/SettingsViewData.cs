@@ -275,7 +275,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			{
 				foreach(Setting item in e.NewItems)
 				{
-					((INotifyPropertyChanged)item).PropertyChanged += new PropertyChangedEventHandler(OnSpecialDayPropertyChanged);
+					item.PropertyChanged += new PropertyChangedEventHandler(OnSpecialDayPropertyChanged);
 				}
 			}
 
@@ -283,7 +283,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			{
 				foreach(Setting item in e.OldItems)
 				{
-					((INotifyPropertyChanged)item).PropertyChanged -= new PropertyChangedEventHandler(OnSpecialDayPropertyChanged);
+					item.PropertyChanged -= new PropertyChangedEventHandler(OnSpecialDayPropertyChanged);
 				}
 			}
 		}

@@ -290,7 +290,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 {
                     _deleteCommand = new RelayCommand(param => DeleteItem(), param => CanDelete);
                 }
-                return (ICommand)_deleteCommand;
+                return _deleteCommand;
             }
         }
         private void DeleteItem()

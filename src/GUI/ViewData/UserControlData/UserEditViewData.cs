@@ -73,7 +73,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     fullWorkTimeHours = double.Parse(fullDayTimer, CultureInfo.InvariantCulture);
                 }
 
-                TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId((long)_originalUser.ID , collection , fullWorkTimeHours);
+                TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId(_originalUser.ID , collection , fullWorkTimeHours);
             }
 
             OnRequestClose();

@@ -389,9 +389,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
                         _act.TatArt = activity.TatArt;
                         // KStat is flipped: 0 becomes 1, and any other value becomes 0.
                         if (activity.KStat == 0)
-                            _act.KStat = (Byte)1;
+                            _act.KStat = 1;
                         else
-                            _act.KStat = (Byte)0;
+                            _act.KStat = 0;
                         _validateColl.Add(_act);
                     }
                 }

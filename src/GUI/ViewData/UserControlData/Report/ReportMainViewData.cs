@@ -346,7 +346,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
         public void CreateMovementVehicleReport(ComboBoxItem[] items, DateTime selectedDate)
         {
-            CreateMovementVehicleReport(items, selectedDate, (object)null);
+            CreateMovementVehicleReport(items, selectedDate, null);
         }
 
         public void CreateMovementVehicleReport(ComboBoxItem[] items, DateTime selectedDate, object data)
@@ -655,7 +655,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
                             TachiFoxLib.Models.Report.BaseReport.ProgramName = !string.IsNullOrEmpty(CompanyName) ? CompanyName : TachiFox.Properties.Resources.ProgramName;
 
-                            appWrapper.Write(((TachiFoxLib.Models.Report.Movement.MovementReportBase)oAllDrivers).XmlStore);
+                            appWrapper.Write(oAllDrivers.XmlStore);
                             break;
                         }
 
@@ -664,7 +664,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
                                     new TachiFoxLib.Models.Report.Movement.MovementDriverDayReport(vinID, activityCollection, startDate, endDate, _timeModelID);
                             TachiFoxLib.Models.Report.BaseReport.ProgramName = !string.IsNullOrEmpty(CompanyName) ? CompanyName : TachiFox.Properties.Resources.ProgramName;
 
-                            appWrapper.Write(((TachiFoxLib.Models.Report.Movement.MovementReportBase)oAlldays).XmlStore);
+                            appWrapper.Write(oAlldays.XmlStore);
                             break;
                         }
 
@@ -690,7 +690,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
                             TachiFoxLib.Models.Report.BaseReport.ProgramName = !string.IsNullOrEmpty(CompanyName) ? CompanyName : TachiFox.Properties.Resources.ProgramName;
 
-                            appWrapper.Write(((TachiFoxLib.Models.Report.Movement.MovementReportBase)oVehicle).XmlStore);
+                            appWrapper.Write(oVehicle.XmlStore);
                             break;
                         }
                 }
