@@ -546,7 +546,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			// Validate flags any entry of another type that starts inside one of these ranges.
 			// PrepareList must run first so that Delta is set. The ranges of an earlier load go.
 			LockList.Clear();
-			foreach(var actH in Activities.Where(act => act.TatArtID == 3))
+			foreach(var actH in Activities.Where(act => act.TatArtID == (int)ActivityStatus.Drive))
 			{
 				var LockRange = new TimeLock();
 				LockRange.FromTime = actH.Zeit;
@@ -632,7 +632,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 				}
 
 				//   Invalid - Time interferes with drive time
-				if (TimeInterferesWithDriveTime(actH.Zeit) && actH.TatArtID != 3)
+				if (TimeInterferesWithDriveTime(actH.Zeit) && actH.TatArtID != (int)ActivityStatus.Drive)
 				{
 					actH.SaveStatus = 2;
 					actH.SaveMessage = Properties.Resources.InterfereWithDriveTime;

@@ -150,7 +150,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
                 foreach (var actItem in itemsToRemove)
                 {
-                    if (actItem.CopyState == 2)
+                    if (actItem.CopyState == RecordState.HasDeleted)
                     {
                         Activities.Remove(actItem);
                         actItem.Delete();
@@ -212,8 +212,8 @@ namespace TachiFox.GUI.ViewData.UserControlData
 	        var insertNewActivity = new Activity
 	        {
 	            Zeit = SelectedNeutralDate.Date,
-                CopyState = 2,
-                TatArtID = 0,
+                CopyState = RecordState.HasDeleted,
+                TatArtID = (int)ActivityStatus.Rest,
                 FK_UserID = _user.ID,
                 TimeFormat = _reportTime
 	        };
@@ -498,7 +498,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 DateNotExistsAlready = CheckIfDateNotExists();
 
                 var bScheduledActsInSelectedDayOnlyResult = Activities.Where(act => act.Zeit.Date == SelectedNeutralDate);
-                var scheduledActsElement = bScheduledActsInSelectedDayOnlyResult.Where(act2 => act2.CopyState == 0 || act2.CopyState == 1);
+                var scheduledActsElement = bScheduledActsInSelectedDayOnlyResult.Where(act2 => act2.CopyState == RecordState.IsSafed || act2.CopyState == RecordState.NeedSave);
 
                 // A day can be deleted only if it has entries and none of them has CopyState 0 or
                 // 1. Those states mark entries that are not manual, so an empty day or a day with
@@ -669,7 +669,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                                 Delta = firstActivityItem.Zeit - firstActivityItem.Zeit.Date,
                                 TatArt = firstActivityItem.TatArt,
                                 TatArtID = firstActivityItem.TatArtID,
-                                CopyState = -1,
+                                CopyState = RecordState.UnSaveable,
                                 Comment = Resources.LocalTimeOffset
                             });
                         }
@@ -678,13 +678,13 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
                 foreach (Activity activity in collection)
                 {
-                    if (activity.TatArtID == 0)
+                    if (activity.TatArtID == (int)ActivityStatus.Rest)
                         actOverview.RelaxTime += activity.Delta;
-                    if (activity.TatArtID == 1)
+                    if (activity.TatArtID == (int)ActivityStatus.StandBy)
                         actOverview.StandByTime += activity.Delta;
-                    if (activity.TatArtID == 2)
+                    if (activity.TatArtID == (int)ActivityStatus.Work)
                         actOverview.WorkTime += activity.Delta;
-                    if (activity.TatArtID == 3)
+                    if (activity.TatArtID == (int)ActivityStatus.Drive)
                         actOverview.DriveTime += activity.Delta;
                 }
 

@@ -241,9 +241,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
                     foreach (var item in specialTypes)
                     {
-                        // Type 20 is offered only while the entry is inactive; choosing it makes
-                        // the entry inactive, see the SpecialDayTypeID branch below.
-                        if(item.ID == 20 && ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).IsActive)
+                        // The holiday type is offered only while the entry is inactive; choosing it
+                        // makes the entry inactive, see the SpecialDayTypeID branch below.
+                        if(item.ID == (long)SpecialDayTypes.Holiday && ((TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay)UserControlDataContext).IsActive)
                             continue;
 
                         // Work types are hidden unless the entry already has that type, so they
@@ -273,7 +273,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                         _specialDayTypeList.Add(new SelectionItem<long, string>()
                                                     {
                                                         ID = item.ID,
-                                                        Title = _languageID == 1 ? item.DescriptionDE : item.DescriptionFR,
+                                                        Title = _languageID == (int)Base.Language.German ? item.DescriptionDE : item.DescriptionFR,
                                                         Background = labelColor , ToolTip = toolTip , IsSelected = false
                                                     });
                     }
@@ -600,10 +600,10 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 }
                 else if (e.PropertyName == "SpecialDayTypeID")
                 {
-                    // Selecting type 20 makes the entry inactive, which disables times, duration,
-                    // saving and deletion.
+                    // Selecting the holiday type makes the entry inactive, which disables times,
+                    // duration, saving and deletion.
                     obj.IsActive = true;
-                    if (obj.SpecialDayTypeID == 20)
+                    if (obj.SpecialDayTypeID == (long)SpecialDayTypes.Holiday)
                     {
                         obj.IsActive = false;
                     }

@@ -118,13 +118,13 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                         // Language 2 shows the French description, any other value the German one.
                         // This reads the global setting, while SpecialDayTypeList uses the
                         // _languageID passed to the constructor.
-                        if (Common.Settings.Language == 2)
+                        if (Common.Settings.Language == (int)Base.Language.French)
                             day.SpecialDayTypeName = specialType.DescriptionFR;
                     }
 
-                    // Type 20 is shown inactive; OnSpecialDayPropertyChanged applies the same rule
-                    // when the type changes, so both places must stay in step.
-                    if (day.SpecialDayTypeID == 20)
+                    // The holiday type is shown inactive; OnSpecialDayPropertyChanged applies the
+                    // same rule when the type changes, so both places must stay in step.
+                    if (day.SpecialDayTypeID == (long)SpecialDayTypes.Holiday)
                     {
                         day.IsActive = false;
                     }
@@ -197,7 +197,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                     _specialDayTypeList.Add(new SelectionItem<long, string>()
                     {
                         ID = specialType.ID,
-                        Title = _languageID == 1 ? specialType.DescriptionDE : specialType.DescriptionFR,
+                        Title = _languageID == (int)Base.Language.German ? specialType.DescriptionDE : specialType.DescriptionFR,
                         Background = b,
                         ToolTip = tooltip,
                         IsSelected = false,
@@ -417,9 +417,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                     }
                     break;
                 case "SpecialDayTypeID":
-                    // A type change re-enables the entry unless the new type is 20.
+                    // A type change re-enables the entry unless the new type is the holiday type.
                     sd.IsActive = true;
-                    if (sd.SpecialDayTypeID == 20)
+                    if (sd.SpecialDayTypeID == (long)SpecialDayTypes.Holiday)
                     {
                         sd.IsActive = false;
                     }
