@@ -188,8 +188,7 @@ namespace TachiFox.GUI.ViewData.UserControlData {
 
             // Pack URIs load the images embedded in the WPFControls assembly; a missing resource
             // fails when the bitmap is created.
-            var image_ = new Uri(imgSrcAbsRelPath, UriKind.RelativeOrAbsolute);
-            MessageImageSource = new BitmapImage(image_);
+            MessageImageSource = new BitmapImage(new Uri(imgSrcAbsRelPath, UriKind.RelativeOrAbsolute));
         }
         #endregion
     }

@@ -71,7 +71,6 @@ namespace TachiFox.GUI.ViewData.UserControlData {
             // Cutoff is the first of the month five years back, with the time removed; e.g.
             // 2024-03-15 gives 2019-03-01.
             DateTime datum = DateTime.Now;
-            String dayStr = String.Empty; // Tag des Monats von dem Ab gelöscht werden soll
             // immer tagesgenau = Zeit entfernen
             datum = new DateTime(datum.Year, datum.Month, datum.Day);
             // 5 Jahre zurückgehen

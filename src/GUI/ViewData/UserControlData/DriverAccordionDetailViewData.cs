@@ -76,13 +76,11 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 Common.Settings settings = new Common.Settings();
                 Activation activation = Activation.Load();
 
-                Report.ReportMainViewData v = new Report.ReportMainViewData(_user, settings, SelectedActivityDateTime)
+                return new Report.ReportMainViewData(_user, settings, SelectedActivityDateTime)
                 {
                     IsVehicleReportIconsVisible = false,
                     CompanyName = activation.CompanyName
                 };
-
-                return v;
             }
         }
 
@@ -243,9 +241,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         private static VehicleCollection CreateVehicleDetails(int userID, DateTime startDate,
                                                                     ReportTime reportTime)
         {
-            VehicleCollection vehicleCol = null;
-            vehicleCol = Vehicle.LoadVehicles(userID, startDate, reportTime);
-            return vehicleCol;
+            return Vehicle.LoadVehicles(userID, startDate, reportTime);
         }
 
         private static string GetTextFromActivityStatus(ActivityStatus status)

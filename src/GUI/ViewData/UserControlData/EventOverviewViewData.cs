@@ -479,9 +479,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 		    if (Activities.Count <= 0)
 			    return false;
 
-            var test = Activities.Where(act => act.Zeit.Date == SelectedNeutralDate);
-		    
-		    if (test.Any())
+		    if (Activities.Where(act => act.Zeit.Date == SelectedNeutralDate).Any())
 			    return false;
 
 		    return true;

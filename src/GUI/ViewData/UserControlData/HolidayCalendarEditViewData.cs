@@ -214,7 +214,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 					sMessage = Resx.TFProUIStrings.MsgValidationIndexAlreadyExist;
 				}
 
-				WPFMessageBoxResult resultMessageBox = WPFMessageBox.Show(String.Format(Properties.Resources.Window_Title_Program, Properties.Resources.Portal_Connect_Update_Data_Validate), sMessage, WPFMessageBoxButtons.OK, WPFMessageBoxImage.Warning);
+				WPFMessageBox.Show(String.Format(Properties.Resources.Window_Title_Program, Properties.Resources.Portal_Connect_Update_Data_Validate), sMessage, WPFMessageBoxButtons.OK, WPFMessageBoxImage.Warning);
 			}
 			else if(nResult > 0)
 			{

@@ -126,9 +126,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             // in this view.
             get
             {
-                var highlightedDates = new ObservableCollection<DateRangeHelper>();
-
-                return highlightedDates;
+                return new ObservableCollection<DateRangeHelper>();
             }
         }
         #endregion Properties

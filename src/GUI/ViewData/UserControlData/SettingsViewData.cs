@@ -44,8 +44,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 				// restores it.
 				System.Windows.Input.Mouse.OverrideCursor = Cursors.Wait;
 
-				List<Setting> settings = new List<Setting>();
-				settings = Settings.LoadSetting();
+				List<Setting> settings = Settings.LoadSetting();
 				if(settings == null) 
 				{
 					return;

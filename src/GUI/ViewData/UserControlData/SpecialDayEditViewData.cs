@@ -295,8 +295,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         }
         private void DeleteItem()
         {
-            WPFMessageBoxResult result = WPFMessageBoxResult.Cancel;
-            result = WPFMessageBox.Show(
+            WPFMessageBoxResult result = WPFMessageBox.Show(
                 string.Format(Resources.Window_Title_Program, Resources.Delete),
                 TFProUIStrings.SpecialDayMenuDeleteDayQuestion,
                 WPFMessageBoxButtons.OKCancel, WPFMessageBoxImage.Question);

@@ -398,7 +398,7 @@ namespace TachiFox.GUI.ViewData.UserControlData {
 
             window.MainGrid.Children.Add(dataView);
 
-            bool? dialogResult = window.ShowDialog();
+            window.ShowDialog();
         }
 
         private void FileCopyWorker_WorkerCompleted(object sender, EventArgs args) {

@@ -182,8 +182,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
         string IDataErrorInfo.this[string propertyName] {
             get {
-                string dataError = null;
-                dataError = ((IDataErrorInfo)_paths)[propertyName];
+                string dataError = ((IDataErrorInfo)_paths)[propertyName];
                 // invoke CommandManager for to revalidate
                 CommandManager.InvalidateRequerySuggested();
                 return dataError;

@@ -280,8 +280,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         {
             get
             {
-                string error = null;
-                error = ((IDataErrorInfo)_paths)[propertyName];
+                string error = ((IDataErrorInfo)_paths)[propertyName];
                 // Each validation query asks WPF to re-evaluate CanExecute, so the Save button
                 // follows the path's validity.
                 CommandManager.InvalidateRequerySuggested();

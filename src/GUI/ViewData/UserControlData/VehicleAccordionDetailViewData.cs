@@ -353,15 +353,11 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 var settings = new Settings();
                 var activation = Activation.Load();
 
-                var main = new ReportMainViewData(_vinID, settings, SelectedActivityDateTime, DataContextType.Vehicles)
+                return new ReportMainViewData(_vinID, settings, SelectedActivityDateTime, DataContextType.Vehicles)
                                {
                                    IsDriverReportIconsVisible = false,
                                    CompanyName = activation.CompanyName
                 };
-
-
-
-                return main;
             }
 
         }

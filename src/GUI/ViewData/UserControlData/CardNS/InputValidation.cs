@@ -60,8 +60,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.CardNS
                                 from vdator in validatorsForColumn.Value
                                 where !vdator.IsValid(value)
                                 select vdator.ErrorMessage ?? "";
-            ICollection<string> invalids = dicValidators.ToList();
-            return invalids;
+            return dicValidators.ToList();
         }
 
         private static ValidationAttribute[] GetValidations(PropertyInfo property)

@@ -126,10 +126,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
                     // When the country changes, CountryName is written to the flat model only if
                     // the new value is not null. Reading RegionList here fills the region list if
                     // it is still empty.
-                    var newCountry = value;
-                    if (_selectedCountry != newCountry)
+                    if (_selectedCountry != value)
                     {
-                        _selectedCountry = newCountry;
+                        _selectedCountry = value;
                         if (_selectedCountry != null)
                         {
                             _holidaySchemeFlat.CountryName = _selectedCountry.Title;
@@ -213,11 +212,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
 
                 set
                 {
-                    var _newRegion = value;
-
-                    if (_selectedRegion != _newRegion)
+                    if (_selectedRegion != value)
                     {
-                        _selectedRegion = _newRegion;
+                        _selectedRegion = value;
                         // A cleared selection clears the region name.
                         _holidaySchemeFlat.RegionName  = _selectedRegion?.Title;
                         OnPropertyChanged("SelectedRegion");

@@ -468,8 +468,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
             string doubleValueFullTimeWorkHours = TachiFoxLib.SettingManager.Instance.Settings["FullTimeWorkHours"];
             if (!string.IsNullOrEmpty(doubleValueFullTimeWorkHours)) {
-                double doubleValue = 0;
-                doubleValue = double.Parse(doubleValueFullTimeWorkHours, NumberFormatInfo.InvariantInfo);
+                double doubleValue = double.Parse(doubleValueFullTimeWorkHours, NumberFormatInfo.InvariantInfo);
                 // FullTimeWorkHours is a decimal hour count read with the invariant culture, so
                 // "8.5" always means eight and a half hours whatever the UI language. The whole
                 // part gives the hours and the fraction gives the minutes: 8.5 gives Floor 8 and
