@@ -99,11 +99,11 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 activityDetailList = new List<ActivityDetailItem>(CreateActivityDetails(userID, currentActivityDate, reportTime));
                 VehicleCollection vehicleCol = CreateVehicleDetails(userID, currentActivityDate, reportTime);
 
-                int h = 0;
+                int vehicleIndex = 0;
                 foreach (Vehicle vehicle in vehicleCol)
                 {
                     ActivityDetailItem v = new ActivityDetailItem();
-                    if (h == 0)
+                    if (vehicleIndex == 0)
                     {
                         v.Distance = vehicle.VuDistance.ToString();
                     }
@@ -114,7 +114,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     v.EndDate = string.Empty;
                     v.Duration = string.Empty;
                     activityDetailList.Add(v);
-                    h++;
+                    vehicleIndex++;
                 }
             }
             return activityDetailList;
@@ -154,9 +154,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 }
             }
 
-            for (int FirstForCount = 0; FirstForCount < activityColl.Count(); FirstForCount++)
+            for (int firstIndex = 0; firstIndex < activityColl.Count(); firstIndex++)
             {
-                Activity activityFirst = activityColl.ElementAt(FirstForCount);
+                Activity activityFirst = activityColl.ElementAt(firstIndex);
                 lastElement = false;
                 if (reportTime == ReportTime.Local)
                 {
@@ -164,7 +164,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     // hours, and is stored on each row.
                     reportTimeShift = (int)(activityFirst.Zeit - activityFirst.Zeit.ToUniversalTime()).TotalHours;
                 }
-                for (i = FirstForCount + 1; i < activityColl.Count(); i++)
+                for (i = firstIndex + 1; i < activityColl.Count(); i++)
                 {
                     Activity activitySecond = activityColl.ElementAt(i);
 
@@ -198,7 +198,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
                         // The outer loop then resumes at i, because the loop's increment follows
                         // this assignment; runs of the same status merge into one row.
-                        FirstForCount = i - 1;
+                        firstIndex = i - 1;
                         lastElement = true;
                         break;
                     }

@@ -492,10 +492,10 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 yitem.PropertyChanged -= AccordionYearItem_PropertyChanged;
                 yitem.PropertyChanged += AccordionYearItem_PropertyChanged;
 
-                var star = new DateTime(Convert.ToInt16(yitem.Header), 1, 1);
-                var endd = new DateTime(Convert.ToInt16(yitem.Header), 12, 31);
+                var start = new DateTime(Convert.ToInt16(yitem.Header), 1, 1);
+                var end = new DateTime(Convert.ToInt16(yitem.Header), 12, 31);
 
-                ActivityCollection act = GetRangeFromCollection(star, endd, _activityCollection);
+                ActivityCollection act = GetRangeFromCollection(start, end, _activityCollection);
                 // Months can be null when the range is empty.
                 yitem.Months = GetMonthsFromActivitiesOfYear(_userID, Convert.ToInt16(yitem.Header), act);
             }
@@ -526,18 +526,18 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 mitem.PropertyChanged += AccordionMonthItem_PropertyChanged;
 
                 int month = Convert.ToInt16(mitem.Header);
-                int yearr = Convert.ToInt16(year.Header);
+                int yearNo = Convert.ToInt16(year.Header);
 
-                var star = new DateTime(yearr, month, 1);
+                var start = new DateTime(yearNo, month, 1);
 
                 // DaysInMonth gives the true last day, for example 29 for February in a leap year.
-                var endd = new DateTime(yearr, month, DateTime.DaysInMonth(yearr, month));
+                var end = new DateTime(yearNo, month, DateTime.DaysInMonth(yearNo, month));
                 
-                ActivityCollection act = GetRangeFromCollection(star, endd, year.Activities);
+                ActivityCollection act = GetRangeFromCollection(start, end, year.Activities);
                 // The wait cursor is set only after the range query, and the finally block always
                 // resets it, even when an earlier step throws.
                 Mouse.OverrideCursor = Cursors.Wait;
-                mitem.Days = GetDaysFromActivitiesOfMonth(yearr, month, act);
+                mitem.Days = GetDaysFromActivitiesOfMonth(yearNo, month, act);
             }
             finally
             {

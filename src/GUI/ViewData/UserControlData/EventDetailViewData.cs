@@ -548,10 +548,10 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			LockList.Clear();
 			foreach(var actH in Activities.Where(act => act.TatArtID == (int)ActivityStatus.Drive))
 			{
-				var LockRange = new TimeLock();
-				LockRange.FromTime = actH.Zeit;
-				LockRange.ToTime = actH.Zeit.Add(actH.Delta);
-				LockList.Add(LockRange);
+				var lockRange = new TimeLock();
+				lockRange.FromTime = actH.Zeit;
+				lockRange.ToTime = actH.Zeit.Add(actH.Delta);
+				LockList.Add(lockRange);
 			}
 
 			// Nothing is selected when no activities are loaded for the day.
@@ -575,13 +575,13 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			// they were until the errors are fixed.
 			if (HasNoErrors())
 			{
-				int Index = 0;
-				Index = Activities.IndexOf(SelectedActivity);
+				int index = 0;
+				index = Activities.IndexOf(SelectedActivity);
 				Activities = PrepareList(Activities);
 				// Index can equal Count, and Activities[Count] would throw. An entry at position 0
 				// always falls back to the first item.
-				if (0 < Index && Index <= Activities.Count)
-					SelectedActivity = Activities[Index];
+				if (0 < index && index <= Activities.Count)
+					SelectedActivity = Activities[index];
 				else
 					SelectedActivity = Activities[0];
 			}
@@ -643,9 +643,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
 		private bool TimeInterferesWithDriveTime(DateTime timeToCheck)
 		{
-			foreach (TimeLock lock_ in LockList)
+			foreach (TimeLock timeLock in LockList)
 			{
-				if (InRange(lock_.FromTime, lock_.ToTime, timeToCheck))
+				if (InRange(timeLock.FromTime, timeLock.ToTime, timeToCheck))
 				{
 					return true;
 				}
@@ -667,10 +667,10 @@ namespace TachiFox.GUI.ViewData.UserControlData
 		private bool CanInsert(ActivityHelper actH)
 		{
 			List<ActivityHelper> obsColl = new List<ActivityHelper>();
-			foreach (var actH_ in Activities)
+			foreach (var other in Activities)
 			{
-				if(actH != actH_)
-					obsColl.Add(actH_);
+				if(actH != other)
+					obsColl.Add(other);
 			}
 
 			for(int i = 0; i < obsColl.Count; i++)

@@ -495,14 +495,14 @@ namespace TachiFox.GUI.ViewData.UserControlData
 		    {
                 DateNotExistsAlready = CheckIfDateNotExists();
 
-                var bScheduledActsInSelectedDayOnlyResult = Activities.Where(act => act.Zeit.Date == SelectedNeutralDate);
-                var scheduledActsElement = bScheduledActsInSelectedDayOnlyResult.Where(act2 => act2.CopyState == RecordState.IsSafed || act2.CopyState == RecordState.NeedSave);
+                var activitiesOfDay = Activities.Where(act => act.Zeit.Date == SelectedNeutralDate);
+                var importedActivitiesOfDay = activitiesOfDay.Where(act2 => act2.CopyState == RecordState.IsSafed || act2.CopyState == RecordState.NeedSave);
 
                 // A day can be deleted only if it has entries and none of them has CopyState 0 or
                 // 1. Those states mark entries that are not manual, so an empty day or a day with
                 // any such entry stays locked.
-                CanDelete = scheduledActsElement.ToList().IsNullOrEmpty() &&
-                               bScheduledActsInSelectedDayOnlyResult.ToList().IsNullOrEmpty() == false;
+                CanDelete = importedActivitiesOfDay.ToList().IsNullOrEmpty() &&
+                               activitiesOfDay.ToList().IsNullOrEmpty() == false;
             }
 
             // Picking a row in the list also moves SelectedNeutralDate to that row's date, so the

@@ -367,13 +367,13 @@ namespace TachiFox.GUI.ViewData.UserControlData
 						if(collection != null)
 						{
 							//now must all the active personal (with this calendar) sync with the new changes
-							double max = 8.5; //default
+							double fullTimeWorkHours = 8.5; //default
 							// The setting is parsed with the invariant culture, so "8.5" is
 							// required, not "8,5". A value that cannot be parsed throws here.
-							String maxTmp = TachiFoxLib.SettingManager.Instance.Settings["FullTimeWorkHours"];
-							if (!String.IsNullOrEmpty(maxTmp))
+							String fullTimeWorkHoursSetting = TachiFoxLib.SettingManager.Instance.Settings["FullTimeWorkHours"];
+							if (!String.IsNullOrEmpty(fullTimeWorkHoursSetting))
 							{
-								max = Double.Parse(maxTmp, System.Globalization.CultureInfo.InvariantCulture);
+								fullTimeWorkHours = Double.Parse(fullTimeWorkHoursSetting, System.Globalization.CultureInfo.InvariantCulture);
 							}
 
 							List<User> users = User.GetUsersByHolidaySchemeId(editHolidayScheme.ID);
@@ -381,7 +381,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 							{
 								foreach(User user in users)
 								{
-									TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId(user.ID, collection, max);
+									TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId(user.ID, collection, fullTimeWorkHours);
 								}
 							}
 						}

@@ -339,11 +339,11 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 if (data != null && data.driverInfo != null)
                 {
-                    var Path = RegistryProvider.GetValueFromHKLMSubKeyEntry("SOFTWARE\\Solmenia\\TachiFox\\Pro", "UserStoragePath");
+                    var storagePath = RegistryProvider.GetValueFromHKLMSubKeyEntry("SOFTWARE\\Solmenia\\TachiFox\\Pro", "UserStoragePath");
                     // The storage path from the registry is joined by plain string concatenation,
                     // so it must already end with a separator.
-                    var SmartCardPath = Path + "Data\\";
-                    var card = TachiFoxLib.Models.SmartCard.Card.CreateCard(SmartCardPath);
+                    var smartCardPath = storagePath + "Data\\";
+                    var card = TachiFoxLib.Models.SmartCard.Card.CreateCard(smartCardPath);
                     saveResult = card.SaveCardData(data);
                     logger.Info("Result: {0}, Total Days: {1}, New Days: {2}, Total Activites: {3}, New Activities: {4}."
                         , saveResult.ImportDate, saveResult.NbrWorkingDayStored + saveResult.NbrWorkingDayNotStored, saveResult.NbrWorkingDayStored

@@ -80,13 +80,13 @@ namespace TachiFox.GUI.ViewData.UserControlData
             DateTime endDate;
             ActivityCollection activities = null;
             int year = this.StartDate.Year;
-            int YearSpan = 9;
+            int yearSpan = 9;
             // Rounds the year down to its decade and spans ten years, e.g. 2024 loads 1 Jan 2020
             // to 31 Dec 2029.
             int i = year % 10;
             year -= i;
             startDate = new DateTime(year, 1, 1);
-            endDate = new DateTime(year + YearSpan, 12, 31);
+            endDate = new DateTime(year + yearSpan, 12, 31);
 
             if (ctxType == BaseViewData.DataContextType.Drivers)
             {

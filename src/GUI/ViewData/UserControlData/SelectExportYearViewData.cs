@@ -75,11 +75,11 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             // Loads the whole decade around the start year: 2017 gives 1 Jan 2010 to 31 Dec 2019.
             var currentYear = StartDate.Year;
-            var div = 9;
+            var yearSpan = 9;
             var rest = currentYear % 10;
             currentYear = currentYear + (-1 * rest);
             dtFrom = new DateTime(currentYear, 1, 1);
-            dtTill = new DateTime(currentYear + div, 12, 31);
+            dtTill = new DateTime(currentYear + yearSpan, 12, 31);
             if (ctxType == DataContextType.Drivers)
             {
                 activities = Activity.LoadActivities(_currentID, _reportTime, dtFrom, dtTill, true, false, false);

@@ -74,9 +74,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             // The highlight range covers the whole decade containing the selected year, e.g. 2023
             // gives 2020-01-01 to 2029-12-31, so the calendar's decade view can mark every year.
-            var intVal = StartDate.Year;
+            var year = StartDate.Year;
             const int severalYears = 9;
-            var startYear = intVal - (intVal % 10);
+            var startYear = year - (year % 10);
 
             var startDate = new DateTime(startYear, 1, 1);
             var endDate = new DateTime(startYear + severalYears, 12, 31);

@@ -413,7 +413,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         {
             if (day != null && day.IsValid)
             {
-                int ErrorCode = 0;
+                int saveResult = 0;
                 // A full day spanning several dates is stored as one row per date sharing a new
                 // series index. Example: 3rd to 5th gives three rows.
                 if (day.IsFullDay && day.StartDate.Date != day.EndDate.Date)
@@ -423,7 +423,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     {
                         // Next free series number: one more than the current maximum.
                         long maxSerieID = TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.GetMaxSerieID() + 1;
-                        bool isFirst = false;
+                        bool isDeleted = false;
                         // The end date is inclusive, so nbOfDays + 1 rows are written.
                         for (int i = 0; i <= nbOfDays; i++)
                         {
@@ -446,7 +446,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                             // object takes the new series index and the last row's ID.
                             if (day.ID <= 0 && day.SeriesIndex <= 0)
                             {
-                                ErrorCode = newDay.Save();
+                                saveResult = newDay.Save();
 
                                 if (i == nbOfDays)
                                 {
@@ -456,19 +456,19 @@ namespace TachiFox.GUI.ViewData.UserControlData
                             }
                             else if (day.ID > 0)
                             {
-                                if (!isFirst)
+                                if (!isDeleted)
                                 {
                                     // An existing entry: its old row or series is deleted once,
                                     // before the first new row is written. The delete result is
                                     // overwritten, so the rows are written whether or not the
                                     // delete succeeded.
-                                    isFirst = day.SeriesIndex > 0 ? TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.DeleteBySerieId(day.SeriesIndex) : TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.Delete(day.ID);
-                                    isFirst = true;
+                                    isDeleted = day.SeriesIndex > 0 ? TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.DeleteBySerieId(day.SeriesIndex) : TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.Delete(day.ID);
+                                    isDeleted = true;
                                 }
-                                if(!isFirst)
+                                if(!isDeleted)
                                     continue;
 
-                                ErrorCode = newDay.Save();
+                                saveResult = newDay.Save();
                                 day.SeriesIndex = maxSerieID;
                                 day.ID = newDay.ID;
                             }
@@ -479,7 +479,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 {
                     if (day.ID <= 0)
                     {
-                        ErrorCode = day.Save();
+                        saveResult = day.Save();
                     }
                     else
                     {
@@ -489,25 +489,25 @@ namespace TachiFox.GUI.ViewData.UserControlData
                         {
                             TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.DeleteBySerieId(day.SeriesIndex);
                             day.SeriesIndex = 0;
-                            ErrorCode = day.Save();
+                            saveResult = day.Save();
                         }
                         else
                         {
-                            ErrorCode = day.Update();
+                            saveResult = day.Update();
                         }
                     }
                 }
 
                 // The Save and Update return codes are success only when greater than zero; on a
                 // failed multi-day save, only the last row's code is checked here.
-                if (ErrorCode <= 0)
+                if (saveResult <= 0)
                 {
                     WPFMessageBox.Show(
                     string.Format(Resources.Window_Title_Program, TFProUIStrings.SpecialDayMenuCreateDay),
                     Resources.Process_Error + " " + TFProUIStrings.TryAgain,
                     WPFMessageBoxButtons.OK, WPFMessageBoxImage.Warning);
                 }
-                return ErrorCode > 0;
+                return saveResult > 0;
             }
             return false;
         }

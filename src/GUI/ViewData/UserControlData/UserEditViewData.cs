@@ -66,11 +66,11 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 // The default is 8.5 hours when the FullTimeWorkHours setting is empty.
                 double fullWorkTimeHours = 8.5;
-                string fullDayTimer = SettingManager.Instance.Settings["FullTimeWorkHours"];
+                string fullTimeWorkHoursSetting = SettingManager.Instance.Settings["FullTimeWorkHours"];
 
-                if (!string.IsNullOrEmpty(fullDayTimer))
+                if (!string.IsNullOrEmpty(fullTimeWorkHoursSetting))
                 {
-                    fullWorkTimeHours = double.Parse(fullDayTimer, CultureInfo.InvariantCulture);
+                    fullWorkTimeHours = double.Parse(fullTimeWorkHoursSetting, CultureInfo.InvariantCulture);
                 }
 
                 TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay.SyncHolidayDaysByUserId(_originalUser.ID , collection , fullWorkTimeHours);

@@ -162,29 +162,29 @@ namespace TachiFox.GUI.ViewData.UserControlData
         /// </summary>
         private void OnActivityPropertyChanged(Object sender, PropertyChangedEventArgs e)
         {
-            Activity actiivity = (Activity)sender;
-            if (actiivity == null)
+            Activity activity = (Activity)sender;
+            if (activity == null)
                 return;
-            if (_changedActivities.Contains(actiivity))
+            if (_changedActivities.Contains(activity))
             {
-                _changedActivities.Remove(actiivity);
+                _changedActivities.Remove(activity);
             }
             // Setting the status fields here raises further PropertyChanged events that re-enter
             // this handler; the remove-then-add keeps the item listed only once.
-            if (actiivity.TatArtID == (Int32)ActivityStatus.AvailableWithoutActivity)
+            if (activity.TatArtID == (Int32)ActivityStatus.AvailableWithoutActivity)
             {
                 // CopyState is 1 for available without activity and 0 for available with activity.
-                actiivity.CopyState = 1;
-                actiivity.TatArtID = (Int32)ActivityStatus.AvailableWithoutActivity;
-                actiivity.TatArt = ActivityStatus.AvailableWithoutActivity;
-                _changedActivities.Add(actiivity);
+                activity.CopyState = 1;
+                activity.TatArtID = (Int32)ActivityStatus.AvailableWithoutActivity;
+                activity.TatArt = ActivityStatus.AvailableWithoutActivity;
+                _changedActivities.Add(activity);
             }
-            else if (actiivity.TatArtID == (Int32)ActivityStatus.AvailableWithActivity)
+            else if (activity.TatArtID == (Int32)ActivityStatus.AvailableWithActivity)
             {
-                actiivity.CopyState = 0;
-                actiivity.TatArtID = (Int32)ActivityStatus.AvailableWithActivity;
-                actiivity.TatArt = ActivityStatus.AvailableWithActivity;
-                _changedActivities.Add(actiivity);
+                activity.CopyState = 0;
+                activity.TatArtID = (Int32)ActivityStatus.AvailableWithActivity;
+                activity.TatArt = ActivityStatus.AvailableWithActivity;
+                _changedActivities.Add(activity);
             }
         }
         #endregion Eventhandling
@@ -244,7 +244,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         /// </summary>
         private void SetHighlightedDates()
         {
-            var thisDataEntities = new ObservableCollection<DateRangeHelper>();
+            var highlightedDates = new ObservableCollection<DateRangeHelper>();
             // Returns without setting HighlightedDates when there is no user, so the property
             // stays null.
             if (_user == null)
@@ -252,19 +252,19 @@ namespace TachiFox.GUI.ViewData.UserControlData
             ActivityCollection activities = Activity.LoadActivities(_user.ID, _reportTime);
             if (activities == null || activities.Count() == 0)
             {
-                HighlightedDates = thisDataEntities;
+                HighlightedDates = highlightedDates;
                 return;
             }
-            var thislist = from Activity activity in activities
+            var dayGroups = from Activity activity in activities
                       where (activity.TatArtID == (Int32)ActivityStatus.AvailableWithActivity || activity.TatArtID == (Int32)ActivityStatus.AvailableWithoutActivity)
                       group activity by activity.Zeit.Date into grp
                       select grp;
-            foreach (var item in thislist)
+            foreach (var item in dayGroups)
             {
-                thisDataEntities.Add(new DateRangeHelper(item.Key.Date));
+                highlightedDates.Add(new DateRangeHelper(item.Key.Date));
             }
             // Ein Abrugpunkt um einen Trigger zu wecken.
-            HighlightedDates = thisDataEntities;
+            HighlightedDates = highlightedDates;
         }
 
         #endregion Private Methods
@@ -320,12 +320,12 @@ namespace TachiFox.GUI.ViewData.UserControlData
         /// </summary>
         private static ActivityCollection BuildValidateActivities(ActivityCollection activities)
         {
-            var _validateColl = new ActivityCollection();
+            var validateColl = new ActivityCollection();
             try
             {
                 if (activities == null)
                     return null;
-                var _sortActivitiesColl = new ActivityCollection();
+                var sortActivitiesColl = new ActivityCollection();
                 for (int i = 0; i < activities.Count(); i++)
                 {
                     var activity = activities.ElementAt(i);
@@ -334,7 +334,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     // the Delta.
                     if (activity.TatArtOrgin == ActivityStatus.PeriodWithUnknownStatus && activity.Zeit != default(DateTime))
                     {
-                        _sortActivitiesColl.Add(activity);
+                        sortActivitiesColl.Add(activity);
 
                         // Falls das letzte Element in der Sammlung ist wird die Schleife beendet
                         if ((i + 1) >= activities.Count())
@@ -343,7 +343,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                         var activityNext = activities.ElementAt(i + 1);
                         if (activityNext.TatArt == ActivityStatus.PeriodWithUnknownStatus && activityNext.Zeit != default(DateTime))
                         {
-                            _sortActivitiesColl.Add(activityNext);
+                            sortActivitiesColl.Add(activityNext);
                             // Wenn dies beiden Einträge schon untersucht worden
                             // dann kann weiter gemacht werden, ansonst nicht.
                             i++;
@@ -355,44 +355,44 @@ namespace TachiFox.GUI.ViewData.UserControlData
                         activityNext = activities.ElementAt(i + 1);
                         if (activityNext.TatArtOrgin != ActivityStatus.PeriodWithUnknownStatus && activityNext.Zeit != default(DateTime) && (i + 1) < activities.Count())
                         {
-                            _sortActivitiesColl.Add(activityNext);
+                            sortActivitiesColl.Add(activityNext);
                         }
                     }
                 }
 
                 // Alte Methode, löscht alles bis auf PeriodWithUnknownStatus.
-                for (int i = 0; i < _sortActivitiesColl.Count(); i++)
+                for (int i = 0; i < sortActivitiesColl.Count(); i++)
                 {
-                    var activity = _sortActivitiesColl.ElementAt(i);
+                    var activity = sortActivitiesColl.ElementAt(i);
                     if (activity.TatArtOrgin == ActivityStatus.PeriodWithUnknownStatus && activity.Zeit != default(DateTime))
                     {
-                        var _act = new Activity();
-                        _act.TatArtID = activity.TatArtID;
-                        _act.RecID = activity.RecID;
-                        _act.Zeit = activity.Zeit;
+                        var act = new Activity();
+                        act.TatArtID = activity.TatArtID;
+                        act.RecID = activity.RecID;
+                        act.Zeit = activity.Zeit;
                         // Different days give a zero Delta. For example 10:00 to 13:30 on the same
                         // day gives 3:30.
-                        if (i + 1 < _sortActivitiesColl.Count())
+                        if (i + 1 < sortActivitiesColl.Count())
                         {
-                            var _nextActivity = _sortActivitiesColl.ElementAt(i + 1);
-                            if (activity.Zeit.Date == _nextActivity.Zeit.Date)
-                                _act.Delta = _nextActivity.Zeit.TimeOfDay.Subtract(activity.Zeit.TimeOfDay);
+                            var nextActivity = sortActivitiesColl.ElementAt(i + 1);
+                            if (activity.Zeit.Date == nextActivity.Zeit.Date)
+                                act.Delta = nextActivity.Zeit.TimeOfDay.Subtract(activity.Zeit.TimeOfDay);
                         }
                         else
                         {
                             // For the last entry the Delta runs to midnight: 22:15 gives 1:45.
                             var days = activity.Zeit.Date.AddDays(1);
                             var dayToMidnight = days.Subtract(activity.Zeit.TimeOfDay);
-                            _act.Delta = dayToMidnight.TimeOfDay;
+                            act.Delta = dayToMidnight.TimeOfDay;
                         }
-                        _act.TatArtOrgin = ActivityStatus.PeriodWithUnknownStatus;
-                        _act.TatArt = activity.TatArt;
+                        act.TatArtOrgin = ActivityStatus.PeriodWithUnknownStatus;
+                        act.TatArt = activity.TatArt;
                         // KStat is flipped: 0 becomes 1, and any other value becomes 0.
                         if (activity.KStat == 0)
-                            _act.KStat = 1;
+                            act.KStat = 1;
                         else
-                            _act.KStat = 0;
-                        _validateColl.Add(_act);
+                            act.KStat = 0;
+                        validateColl.Add(act);
                     }
                 }
             }
@@ -401,7 +401,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 logger.Error(ex);
                 throw ex;
             }
-            return _validateColl;
+            return validateColl;
         }
         private void ValidateSelectedStartDate()
         {

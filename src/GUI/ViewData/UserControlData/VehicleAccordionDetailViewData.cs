@@ -141,9 +141,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             // offset.
             TimeSpan endTime = new TimeSpan(24, 0, 0);
             TimeSpan beginTime = new TimeSpan(0, 0, 0);
-            // Despite the name this is one day, since the four-argument constructor starts with
-            // days.
-            TimeSpan oneHour = new TimeSpan(1, 0, 0, 0);
+            TimeSpan oneDay = new TimeSpan(1, 0, 0, 0);
             bool isNotFirstRun = false;
 
             //Query
@@ -273,7 +271,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                     {
                         ID = act.ImportID,
                         StartDate = act.Zeit.TimeOfDay.ToString24TimeFormat(),
-                        EndDate = (_reportTime == ReportTime.UTC ? endTime : endTime.Subtract(oneHour)).ToString24TimeFormat(), //Because report will substract one hour later
+                        EndDate = (_reportTime == ReportTime.UTC ? endTime : endTime.Subtract(oneDay)).ToString24TimeFormat(), //Because report will substract one hour later
                         Duration = duration.ToString24TimeFormat(),
                         ActivityState = act.TatArt.ToString(),
                         ActivityText = GetTextFromActivityStatus(act.TatArt),

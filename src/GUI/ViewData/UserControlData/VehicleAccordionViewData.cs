@@ -260,18 +260,18 @@ namespace TachiFox.GUI.ViewData.UserControlData
         /// </summary>
         public static string CalculateDurationOfActivities(ActivityCollection activities, ActivityStatus type)
         {
-            var collect = string.Empty;
-            if (activities == null || !activities.Any()) return collect;
-            var mew = new TimeSpan();
+            var result = string.Empty;
+            if (activities == null || !activities.Any()) return result;
+            var duration = new TimeSpan();
             for (int i = 0; i < activities.Count(); i++)
             {
                 if (activities.ElementAt(i).TatArt == type)
                 {
-                    mew += activities.ElementAt(i).Delta;
+                    duration += activities.ElementAt(i).Delta;
                 }
             }
-            collect = mew.ToString24TimeFormat();
-            return collect;
+            result = duration.ToString24TimeFormat();
+            return result;
         }
 
         /// <summary>

@@ -33,17 +33,17 @@ namespace TachiFox.GUI.ViewData.UserControlData
         public WorkspaceTemplateViewData(ComboBoxItem[] items)
         {
             _settings = new Settings();
-            var ppFooterTypeID = -1;
+            var selectedID = -1;
             if (items != null && items.Length != 0)
             {
                 _selectedItem = items[0];
                 _items = items;
                 // Tag must convert to an integer; any other value throws here and the
                 // constructor fails.
-                ppFooterTypeID = Convert.ToInt32(items[0].Tag);
+                selectedID = Convert.ToInt32(items[0].Tag);
             }
 
-            SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime);
+            SetDataContext(selectedID, (ReportTime)_settings.RapportTime);
 
             IsDropDownVisbile = true;
 
@@ -56,14 +56,14 @@ namespace TachiFox.GUI.ViewData.UserControlData
         {
             _settings = new Settings();
             _param = param;
-            var ppFooterTypeID = -1;
+            var selectedID = -1;
             if (items != null && items.Length != 0)
             {
                 _selectedItem = items[0];
                 _items = items;
-                ppFooterTypeID = Convert.ToInt32(items[0].Tag);
+                selectedID = Convert.ToInt32(items[0].Tag);
             }
-            SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime, param);
+            SetDataContext(selectedID, (ReportTime)_settings.RapportTime, param);
 
             IsDropDownVisbile = true;
 
@@ -72,7 +72,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
         public WorkspaceTemplateViewData(ComboBoxItem[] items, object param, BaseViewData.DataContextType ctxType)
         {
-            var ppFooterTypeID = -1;
+            var selectedID = -1;
             _settings = new Settings();
             _param = param;
             _ctxType = ctxType;
@@ -80,9 +80,9 @@ namespace TachiFox.GUI.ViewData.UserControlData
             {
                 _selectedItem = items[0];
                 _items = items;
-                ppFooterTypeID = Convert.ToInt32(items[0].Tag);
+                selectedID = Convert.ToInt32(items[0].Tag);
             }
-            SetDataContext(ppFooterTypeID, (ReportTime)_settings.RapportTime, param, ctxType);
+            SetDataContext(selectedID, (ReportTime)_settings.RapportTime, param, ctxType);
 
             IsDropDownVisbile = true;
 

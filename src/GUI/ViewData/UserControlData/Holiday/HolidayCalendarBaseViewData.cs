@@ -429,9 +429,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
 
                 if (SelectedYears != null && SelectedYearsOrgin != null)
                 {
-                    foreach (var property in SelectedYearsOrgin)
+                    foreach (var year in SelectedYearsOrgin)
                     {
-                        if (!SelectedYears.Contains(property))
+                        if (!SelectedYears.Contains(year))
                         {
                             count++;
                         }

@@ -311,9 +311,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
             if (scheme.SelectedYears != null && scheme.SelectedYears.Any())
             {
                 holidayComunity.Years = new ObservableCollection<HolidayYear>();
-                foreach (var years in scheme.Years)
+                foreach (var year in scheme.Years)
                 {
-                    holidayComunity.Years.Add(years);
+                    holidayComunity.Years.Add(year);
                 }
             }
 

@@ -155,9 +155,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
             // Report time and time model are read again from fresh settings on every command, so
             // setting changes made since construction are used.
-            TachiFox.Common.Settings settings_ = new TachiFox.Common.Settings();
-            _reportTime = (TachiFoxLib.Models.Base.ReportTime)settings_.RapportTime;
-            _timeModelID = settings_.TimeModel;
+            TachiFox.Common.Settings settings = new TachiFox.Common.Settings();
+            _reportTime = (TachiFoxLib.Models.Base.ReportTime)settings.RapportTime;
+            _timeModelID = settings.TimeModel;
 
             try {
                 #region Cmd switch
@@ -498,10 +498,10 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
             // Both external reports write the same source and PDF file names. Each run overwrites
             // the previous file.
             reportWriter.FilePath = _pdfSourcePath + EXTERNAL_SOURCE_FILE_NAME;
-            TachiFoxLib.Models.Report.Movement.MovementExternalRidesReport oMonth = new TachiFoxLib.Models.Report.Movement.MovementExternalRidesReport(startDate, endDate, _reportTime, isIncludeInactive);
+            TachiFoxLib.Models.Report.Movement.MovementExternalRidesReport oExternalRides = new TachiFoxLib.Models.Report.Movement.MovementExternalRidesReport(startDate, endDate, _reportTime, isIncludeInactive);
             TachiFoxLib.Models.Report.BaseReport.ProgramName = !string.IsNullOrEmpty(CompanyName) ? CompanyName : TachiFox.Properties.Resources.ProgramName;
             TachiFoxLib.Models.Report.BaseReport.ProgramLanguageID = TachiFox.Common.Settings.Language;
-            reportWriter.Write(oMonth.BuildXmlStore());
+            reportWriter.Write(oExternalRides.BuildXmlStore());
 
             // Create PDF and Open it
             string pdfFileName = _pdfBasePath + EXTERNAL_PDF_FILE_NAME;
@@ -514,10 +514,10 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
             ReportBuilder reportWriter = new ReportBuilder();
             reportWriter.FilePath = _pdfSourcePath + EXTERNAL_SOURCE_FILE_NAME;
-            TachiFoxLib.Models.Report.Movement.MovementExternalDriverReport oMonth = new TachiFoxLib.Models.Report.Movement.MovementExternalDriverReport(startDate, endDate, _reportTime, isIncludeInactive);
+            TachiFoxLib.Models.Report.Movement.MovementExternalDriverReport oExternalDriver = new TachiFoxLib.Models.Report.Movement.MovementExternalDriverReport(startDate, endDate, _reportTime, isIncludeInactive);
             TachiFoxLib.Models.Report.BaseReport.ProgramName = !string.IsNullOrEmpty(CompanyName) ? CompanyName : TachiFox.Properties.Resources.ProgramName;
             TachiFoxLib.Models.Report.BaseReport.ProgramLanguageID = TachiFox.Common.Settings.Language;
-            reportWriter.Write(oMonth.BuildXmlStore());
+            reportWriter.Write(oExternalDriver.BuildXmlStore());
 
             // Create PDF and Open it
             string pdfFileName = _pdfBasePath + EXTERNAL_PDF_FILE_NAME;
@@ -671,25 +671,25 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
                             TachiFoxLib.Models.TachoDrive.InternalData.DataTypes.HolderName holderName = new TachiFoxLib.Models.TachoDrive.InternalData.DataTypes.HolderName();
 
                             string content = viewData.SelectedItemValue.Content as string;
-                            string[] split2 = null;
+                            string[] names = null;
                             // The driver item is read as "Surname, First names". Without a comma
                             // the holder name stays empty. Text after a second comma is ignored.
                             if (!string.IsNullOrEmpty(content) && content.Contains(',')) {
-                                split2 = content.Split(',');
-                                if (split2 != null && split2.Length >= 1) {
-                                    holderName.setHolderSurname(new TachiFoxLib.Models.TachoDrive.InternalData.DataTypes.Name() { name = split2[0].Trim() });
+                                names = content.Split(',');
+                                if (names != null && names.Length >= 1) {
+                                    holderName.setHolderSurname(new TachiFoxLib.Models.TachoDrive.InternalData.DataTypes.Name() { name = names[0].Trim() });
                                 }
-                                if (split2 != null && split2.Length >= 2) {
-                                    holderName.setHolderFirstNames(new TachiFoxLib.Models.TachoDrive.InternalData.DataTypes.Name() { name = split2[1].Trim() });
+                                if (names != null && names.Length >= 2) {
+                                    holderName.setHolderFirstNames(new TachiFoxLib.Models.TachoDrive.InternalData.DataTypes.Name() { name = names[1].Trim() });
                                 }
                             }
 
-                            TachiFoxLib.Models.Report.Movement.MovementDriverReport oVehicle =
+                            TachiFoxLib.Models.Report.Movement.MovementDriverReport oDriver =
                                 new TachiFoxLib.Models.Report.Movement.MovementDriverReport(vinID, activityCollection, startDate, endDate, _timeModelID, holderName);
 
                             TachiFoxLib.Models.Report.BaseReport.ProgramName = !string.IsNullOrEmpty(CompanyName) ? CompanyName : TachiFox.Properties.Resources.ProgramName;
 
-                            appWrapper.Write(oVehicle.XmlStore);
+                            appWrapper.Write(oDriver.XmlStore);
                             break;
                         }
                 }

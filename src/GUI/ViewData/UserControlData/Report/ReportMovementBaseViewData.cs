@@ -189,7 +189,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
                 new ListItem(Properties.Resources.From_Date, SelectedStartDate.ToShortDateString()),
                 new ListItem(Properties.Resources.To_Date, SelectedEndDate.ToShortDateString())
             };
-            var dxnVh = ControlDateViewData.Create(Properties.Resources.NoActivities_Database,
+            var controlDateViewData = ControlDateViewData.Create(Properties.Resources.NoActivities_Database,
                                                    detail,
                                                    Properties.Resources.Report_NoActivities_CreateQuest,
                                                    Visibility.Visible,
@@ -197,7 +197,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
                                                    Visibility.Collapsed,
                                                    WPFMessageBoxImage.Question);
 
-            return BaseViewData.ShowDialog(Title, dxnVh);
+            return BaseViewData.ShowDialog(Title, controlDateViewData);
         }
 
         public void Cancel()

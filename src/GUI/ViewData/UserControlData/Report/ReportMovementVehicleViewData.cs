@@ -253,7 +253,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
             try
             {
                 int firstYear = SelectedStartDate.Year;
-                int endYear = 19;
+                int yearSpan = 19;
                 // Rounds the year down to a multiple of 20 and loads a twenty-year window from it.
                 // Example: start year 2023 gives 2023 % 20 = 3, so the window runs from 1 Jan 2020
                 // to 31 Dec 2039.
@@ -262,7 +262,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
                 // get the current data by selected year
                 DateTime startDate = new DateTime(firstYear, 1, 1);
-                DateTime endDate = new DateTime(firstYear + endYear, 12, 31);
+                DateTime endDate = new DateTime(firstYear + yearSpan, 12, 31);
                 // Earlier activities of the vehicle are loaded too.
                 List<int> years = TVU.PRDT_Activities.GetYearsByID(_currentID);
                 if (years.Count > 0 && years[0] < firstYear) startDate = new DateTime(years[0], 1, 1);

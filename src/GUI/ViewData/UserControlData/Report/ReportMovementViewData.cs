@@ -257,9 +257,9 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
             var activityDates = from activity in activities
                                       group activity by activity.Zeit.Date;
 
-            foreach (var activity in activityDates)
+            foreach (var dayGroup in activityDates)
             {
-                highlightedDates.Add(new DateRangeHelper(activity.Key.Date));
+                highlightedDates.Add(new DateRangeHelper(dayGroup.Key.Date));
             }
 
             this.HighlightedDates = highlightedDates;

@@ -82,7 +82,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                 Mouse.OverrideCursor = Cursors.Wait;
                 CurrentUser = User.LoadUserById(_userID);
 
-                List<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay> s;
+                List<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay> listedDays;
                 var schema = HolidaySchemeFlat.LoadScheme(-1, -1, false, false);
                 var pairs = schema.GetSchemeKeyPairs();
                 // A user whose scheme ID is not among the loaded schemes keeps an empty scheme
@@ -98,13 +98,13 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                 // already been set.
                 if (specialDays == null) return;
 
-                s = new List<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay>();
+                listedDays = new List<TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay>();
 
                 for (int i = 0; i < specialDays.Count; i++)
                 {
                     TachiFoxLib.Models.Content.SpecialDayModel.SpecialDay day = specialDays[i];
                     // Later rows of a series already listed are merged into its first row.
-                    if (day.SeriesIndex > 0 && s.Any(d => d.SeriesIndex == day.SeriesIndex))
+                    if (day.SeriesIndex > 0 && listedDays.Any(d => d.SeriesIndex == day.SeriesIndex))
                         continue;
                     // A fresh GUID per loaded row gives each entry an identity in the view,
                     // because it is not taken from the stored ID.
@@ -144,11 +144,11 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                     }
 
                     //add first element of series or a single day element
-                    s.Add(day);
+                    listedDays.Add(day);
                 }
 
                 // Entries are shown by start date, whatever order they were loaded in.
-                var sorted = s.OrderBy(d => d.StartDate);
+                var sorted = listedDays.OrderBy(d => d.StartDate);
                 if (sorted == null) return;
                 foreach (var item in sorted)
                 {
@@ -177,7 +177,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
 
                 foreach (var specialType in specialDayTypes)
                 {
-                    Brush b = Brushes.Black;
+                    Brush background = Brushes.Black;
                     var tooltip = TFProUIStrings.SpecialDayType_Tooltip_NotRelevant;
                     // Only 26-week-relevant types get a colour: blue for work, red for absence.
                     // All other types stay black with the "not relevant" tooltip.
@@ -185,12 +185,12 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                     {
                         if (specialType.IsWork)
                         {
-                            b = Brushes.Blue;
+                            background = Brushes.Blue;
                             tooltip = TFProUIStrings.SpecialDayType_Tooltip_Work;
                         }
                         else
                         {
-                            b = (Brush)new BrushConverter().ConvertFrom("#E61C24");
+                            background = (Brush)new BrushConverter().ConvertFrom("#E61C24");
                             tooltip = TFProUIStrings.SpecialDayType_Tooltip_Absence;
                         }
                     }
@@ -198,7 +198,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.SpecialDay
                     {
                         ID = specialType.ID,
                         Title = _languageID == (int)Base.Language.German ? specialType.DescriptionDE : specialType.DescriptionFR,
-                        Background = b,
+                        Background = background,
                         ToolTip = tooltip,
                         IsSelected = false,
                     });
