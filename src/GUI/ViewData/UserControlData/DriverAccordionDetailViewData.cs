@@ -27,7 +27,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             _reportTime = reportTime;
             // Data is reloaded through this object's own PropertyChanged event whenever the date
             // changes.
-            PropertyChanged += ActivityDetailViewData_PropertyChanged;
+            PropertyChanged += DriverAccordionDetailViewData_PropertyChanged;
         }
 
         public bool IsARV26WeekVisible
@@ -267,7 +267,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             return text;
         }
 
-        private void ActivityDetailViewData_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void DriverAccordionDetailViewData_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if(e.PropertyName == "SelectedActivityDateTime")
             {

@@ -115,7 +115,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
             // Subscribed after SetYears, so building the initial list never triggers month
             // loading; only a later SelectedYear change does.
-            PropertyChanged += ActivityViewData_PropertyChanged;
+            PropertyChanged += DriverAccordionViewData_PropertyChanged;
         }
 
         /// <summary>
@@ -479,7 +479,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
             return delta;
         }
 
-        private void ActivityViewData_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void DriverAccordionViewData_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName != "SelectedYear")
                 return;

@@ -274,7 +274,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			{
 				foreach(Setting item in e.NewItems)
 				{
-					item.PropertyChanged += new PropertyChangedEventHandler(OnSpecialDayPropertyChanged);
+					item.PropertyChanged += new PropertyChangedEventHandler(OnSettingPropertyChanged);
 				}
 			}
 
@@ -282,12 +282,12 @@ namespace TachiFox.GUI.ViewData.UserControlData
 			{
 				foreach(Setting item in e.OldItems)
 				{
-					item.PropertyChanged -= new PropertyChangedEventHandler(OnSpecialDayPropertyChanged);
+					item.PropertyChanged -= new PropertyChangedEventHandler(OnSettingPropertyChanged);
 				}
 			}
 		}
 
-		private static void OnSpecialDayPropertyChanged(object sender, PropertyChangedEventArgs e)
+		private static void OnSettingPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			Setting setting = (Setting)sender;
 			if(setting != null)

@@ -34,7 +34,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         {
             this._vinID = vinID;
             _reportTime = reportTime;
-            PropertyChanged += ActivityDetailViewData_PropertyChanged;
+            PropertyChanged += VehicleAccordionDetailViewData_PropertyChanged;
         }
         
         private static List<ActivityDetailItem> LoadActivityDetails(int vinID, DateTime currentActivityDate)
@@ -362,7 +362,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
 
         #endregion Publics
 
-        private void ActivityDetailViewData_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        private void VehicleAccordionDetailViewData_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName != "SelectedActivityDateTime")
                 return;

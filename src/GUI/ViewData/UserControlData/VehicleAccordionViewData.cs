@@ -86,7 +86,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 CurrentVIN = VIN.GetByID(vinID);
                 SetVinHistory(vinID);
                 SetYears();
-                PropertyChanged += ActivityViewData_PropertyChanged;
+                PropertyChanged += VehicleAccordionViewData_PropertyChanged;
             }
             catch (Exception ex)
             {
@@ -106,7 +106,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
                 if (CurrentVIN != null && CurrentVIN.State != VIN_History.VehicleState.Off) _replVehicleLimitDays = replVehicleLimitDays;
                 SetVinHistory(vinID);
                 SetYears();
-                PropertyChanged += ActivityViewData_PropertyChanged;
+                PropertyChanged += VehicleAccordionViewData_PropertyChanged;
             }
             catch (Exception ex)
             {
@@ -397,7 +397,7 @@ namespace TachiFox.GUI.ViewData.UserControlData
         }
         #endregion
 
-        private void ActivityViewData_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void VehicleAccordionViewData_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName != "SelectedYear") return;
             try

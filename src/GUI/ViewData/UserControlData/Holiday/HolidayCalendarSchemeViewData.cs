@@ -504,7 +504,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Holiday
 
         #endregion
 
-        #region IsSchoolYearExist
+        #region IsSchemeIndexExist
 
         private bool IsSchemeIndexExist(HolidayCalendarBaseViewData.HolidayCalendarScheme item)
         {

@@ -76,7 +76,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
             this.ComboBoxText = Properties.Resx.TFPro.TFProUIStrings.DriverFilter;
             this.RadioButtonListText = Properties.Resx.TFPro.TFProUIStrings.ReportMovement_SelectInfo;
 
-            this.PropertyChanged += new PropertyChangedEventHandler(ReportMovementViewData_PropertyChanged);
+            this.PropertyChanged += new PropertyChangedEventHandler(ReportMovementVehicleViewData_PropertyChanged);
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
             this.ComboBoxText = Properties.Resx.TFPro.TFProUIStrings.DriverFilter;
             this.RadioButtonListText = Properties.Resx.TFPro.TFProUIStrings.ReportMovement_SelectInfo;
 
-            this.PropertyChanged += new PropertyChangedEventHandler(ReportMovementViewData_PropertyChanged);
+            this.PropertyChanged += new PropertyChangedEventHandler(ReportMovementVehicleViewData_PropertyChanged);
         }
 
         #endregion Constructors
@@ -472,7 +472,7 @@ namespace TachiFox.GUI.ViewData.UserControlData.Report
 
         #region Event Handlers
 
-        private void ReportMovementViewData_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void ReportMovementVehicleViewData_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "SelectedRadioButton")
             {
