@@ -89,8 +89,17 @@ namespace TachiFoxLib.Models.TachoDrive
         /// </summary>
         public static IEnumerable<string> OrderConfigFiles(IEnumerable<string> files)
         {
-            return files.Where(f => Path.GetFileName(f).IndexOf('_') > 0 && int.TryParse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_')), out _))
-                        .OrderBy(f => int.Parse(Path.GetFileName(f).Substring(0, Path.GetFileName(f).IndexOf('_'))));
+            return files.Where(f => ConfigNumber(f).HasValue).OrderBy(ConfigNumber);
+        }
+
+        /// <summary>
+        /// The n of a file &lt;n&gt;_&lt;name&gt;; null without a numeric prefix.
+        /// </summary>
+        private static int? ConfigNumber(string file)
+        {
+            string name = Path.GetFileName(file);
+            int separator = name.IndexOf('_');
+            return separator > 0 && int.TryParse(name.Substring(0, separator), out int number) ? number : (int?)null;
         }
 
         /// <summary>
